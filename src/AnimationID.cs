@@ -1,0 +1,4 @@
+public enum AnimationID {
+    EastEnter = 0,
+    SouthEastEnter = 1,
+}

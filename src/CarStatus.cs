@@ -1,0 +1,10 @@
+public enum CarStatus {
+	Steady,
+	Turn,
+	SpeedUp,
+	SpeedDown,
+	TakeOff,
+	Landing,
+	Climb,
+	Glissade
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Popup with no behaviour beyond the PopPanel base.
+/// </summary>
+public class PartElementPanel : PopPanel
+{
+}

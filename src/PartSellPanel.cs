@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Panel with no behaviour beyond the UIPanelView base.
+/// </summary>
+public class PartSellPanel : UIPanelView 
+{
+}

@@ -1,0 +1,48 @@
+using UnityEngine;
+
+namespace Twitchy
+{
+    /// <summary>
+    /// Holds a state index and passes every change on to the concurrent changers in nextChangerAry.
+    /// </summary>
+    public abstract class TwitchyChanger : TwitchyObject
+    {
+        [SerializeField]
+        [Tooltip("Changers that will change concurrently.")]
+        protected TwitchyChanger[] nextChangerAry;
+
+        protected int currentStateIndex = 0;
+
+        public int CurrentStateIndex
+        {
+            get { return currentStateIndex; }
+            // Subclasses react first in ReportState, and only then is the new state propagated.
+            set
+            {
+                currentStateIndex = value;
+                ReportState();
+                ReportRunNextChangers();
+            }
+        }
+        public TwitchyChanger[] NextChangerAry { get { return nextChangerAry; } }
+
+        protected abstract void ReportState();
+
+        protected virtual void ReportRunNextChangers()
+        {
+            if (NextChangerAry == null)
+            {
+                return;
+            }
+
+
+
+            for (int i = 0; i < NextChangerAry.Length; i++)
+            {
+                // The chain is followed recursively, so a cycle of changers would recurse until
+                // the stack overflows.
+                NextChangerAry[i].CurrentStateIndex = CurrentStateIndex;
+            }
+        }
+    }
+}
