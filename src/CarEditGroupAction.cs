@@ -5,7 +5,7 @@ using UnityEngine;
 using Twitchy.Iterators;
 
 [ActionCategory("GameUI")]
-public class CarEditGroupAction : WDGroupedAction
+public class CarEditGroupAction : TwitchyGroupedAction
 {
     /// <summary>
     /// Snapshot of the car's slot-to-part-id map taken when the editing group opens and again after

@@ -3,7 +3,7 @@ using UnityEngine;
 using HutongGames.PlayMaker;
 
 [ActionCategory("GameUI")]
-public class DrawingGroupAction:WDGroupedAction{
+public class DrawingGroupAction:TwitchyGroupedAction{
 	protected static int opponenetSelectedIdx = 0;
 
 	protected override void groupFirstPageEntering (){

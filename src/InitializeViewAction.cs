@@ -27,7 +27,7 @@ using System;
       DLCManager.AddErrorCallback( HandleError );
       DLCManager.AddCompleteCallback( HandleComplete );
       DLCManager.CheckAndDownloadAsset();
-      RalmeroDebug.Log("Version:"+GlobalSettings.bundleVersion + (ServerCommManager.IsProduction() ? "" : " testing"));
+      TwitchyDebug.Log("Version:"+GlobalSettings.bundleVersion + (ServerCommManager.IsProduction() ? "" : " testing"));
     }
 
     private void HandleStart(int taskCount) {
@@ -43,7 +43,7 @@ using System;
       // Task -1 shows the localized error: update messages open the store and anything else quits.
       // Task 0 offers a retry that reruns the whole check. Other tasks show nothing.
       if(task == -1) {
-        PopupPanel p = PopupController.AddMessagePopup ("",  Ralmero.Localization.RalmeroDynamicLocalizer.Get(error) );
+        PopupPanel p = PopupController.AddMessagePopup ("",  Twitchy.Localization.TwitchyDynamicLocalizer.Get(error) );
         p.onResponded = (PopupPanel.ResponseEnum _response) => {
           if(error == "VERSION_UPDATE" || error.Contains("更新") || error.Contains("pdate")) {
            Application.OpenURL(GlobalSettings.storeLink);
@@ -56,9 +56,9 @@ using System;
       }else if (task == 0)
       {
         PopupPanel p = PopupController.AddConfirmPopup(" ",
-          Ralmero.Localization.RalmeroDynamicLocalizer.Get("CONNECT_ERROR"),
-          Ralmero.Localization.RalmeroDynamicLocalizer.Get("RETRY"),
-          Ralmero.Localization.RalmeroDynamicLocalizer.Get("QUIT"));
+          Twitchy.Localization.TwitchyDynamicLocalizer.Get("CONNECT_ERROR"),
+          Twitchy.Localization.TwitchyDynamicLocalizer.Get("RETRY"),
+          Twitchy.Localization.TwitchyDynamicLocalizer.Get("QUIT"));
         p.onResponded = (PopupPanel.ResponseEnum _response) => {
           if(_response == PopupPanel.ResponseEnum.Yes) {
             DLCManager.CheckAndDownloadAsset();

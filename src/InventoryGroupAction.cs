@@ -7,7 +7,7 @@ using Twitchy.Localization;
     /// one created by the first group page.
     /// </summary>
     [ActionCategory ("GameUI")]
-    public class InventoryGroupAction : WDGroupedAction
+    public class InventoryGroupAction : TwitchyGroupedAction
 	{
         [UIHint(UIHint.Variable)]
         public FsmInt playerCoins;

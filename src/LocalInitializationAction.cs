@@ -1,10 +1,10 @@
 using System;
-using Ralmero.Localization;
+using Twitchy.Localization;
 using UnityEngine;
 using HutongGames.PlayMaker;
 
   [ActionCategory("GameUI")]
-  public class LocalInitializationAction : RalmeroAction
+  public class LocalInitializationAction : TwitchyAction
   {
     private LoadingPanelView loadingPanel;
 
@@ -60,7 +60,7 @@ using HutongGames.PlayMaker;
         });
         break;
       case 4:
-        RalmeroLocalizeBase.ReloadLanguage();
+        TwitchyLocalizeBase.ReloadLanguage();
         if (_completionRatioCallback != null)
             _completionRatioCallback(1f);
           this.pageLoading(5, _callback, _completionRatioCallback);

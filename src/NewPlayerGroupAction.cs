@@ -9,7 +9,7 @@ using Twitchy.Localization;
 /// between the separate actions of the group.
 /// </summary>
 [ActionCategory("GameUI")]
-public class NewPlayerGroupAction : WDGroupedAction
+public class NewPlayerGroupAction : TwitchyGroupedAction
 {
     public FsmString playerName;
     public FsmString avatarID;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Delegate;
+using static Delegate;
 
 /// <summary>
 /// Part detail screen that forwards the detail box's menu clicks to whoever subscribes.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Delegate;
+using static Delegate;
 
 /// <summary>
 /// Part mod screen showing name, grade, level progress and one button per mod slot.

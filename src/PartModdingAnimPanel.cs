@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using Delegate;
+using static Delegate;
 using Twitchy;
 using Twitchy.UI;
 

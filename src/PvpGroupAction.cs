@@ -5,7 +5,7 @@ using HutongGames.PlayMaker;
 using Twitchy.UI;
 
 [ActionCategory("GameUI")]
-public class PvpGroupAction : WDGroupedAction
+public class PvpGroupAction : TwitchyGroupedAction
 {
     [UIHint(UIHint.Variable)]
     public FsmString selectedCarID;

@@ -20,7 +20,7 @@ using ICSharpCode.SharpZipLib.Checksums;
 /// in flight.
 /// </summary>
 [ActionCategory("GameUI")]
-public class RaceCarSelectGroupAction : WDGroupedAction
+public class RaceCarSelectGroupAction : TwitchyGroupedAction
 {
   #region Defined variables
 

@@ -5,7 +5,7 @@ using BestHTTP;
 using FBWrapper.JSON;
 
 [ActionCategory("GameUI")]
-public class RaceGroupAction : WDGroupedAction {
+public class RaceGroupAction : TwitchyGroupedAction {
 	#region FSMVariables
 	/// <summary>
 	/// The stage identifier selected.

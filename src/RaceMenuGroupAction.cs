@@ -16,7 +16,7 @@ using ICSharpCode.SharpZipLib.Checksums;
 
 
 [ActionCategory("GameUI")]
-public class RaceMenuGroupAction : WDGroupedAction
+public class RaceMenuGroupAction : TwitchyGroupedAction
 {
   #region Defined variables
   

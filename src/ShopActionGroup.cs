@@ -41,7 +41,7 @@ public class ShopAction : ShopGroupAction
 }
 
 [ActionCategory("GameUI")]
-public class ShopGroupAction : WDGroupedAction
+public class ShopGroupAction : TwitchyGroupedAction
 {	
 	[UIHint(UIHint.Variable)]
 	public FsmInt shopCategoryIndex = -1;

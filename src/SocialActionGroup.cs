@@ -389,7 +389,7 @@ public class FriendsAction : SocialGroupAction
 }
 
 [ActionCategory("GameUI")]
-public class SocialGroupAction : WDGroupedAction
+public class SocialGroupAction : TwitchyGroupedAction
 {
 	/// <summary>
 	/// Static so every tab action shares the one group panel; it is set when the group page is

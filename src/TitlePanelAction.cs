@@ -7,7 +7,7 @@ using Twitchy.Localization;
 using Facebook.Unity;
 
 [ActionCategory("GameUI")]
-public class TitlePanelAction : WDGroupedAction
+public class TitlePanelAction : TwitchyGroupedAction
 {
     public FsmEvent tapStart;
     TitlePanelView titlePanelView;

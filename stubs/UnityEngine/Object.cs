@@ -89,6 +89,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         bool activeSelfValue = true;
         internal Transform tr;
+        internal bool dying;
         public string tag = "Untagged";
         public int layer;
 
@@ -208,9 +209,9 @@ namespace UnityEngine
 
         internal override void DestroyNow()
         {
-            if (destroyed) return;
+            if (destroyed || dying) return;
+            dying = true;
             foreach (Transform child in new List<Transform>(tr.children)) child.gameObject.DestroyNow();
-            bool wasActive = activeInHierarchy;
             foreach (Component c in components.ToArray()) c.DestroyNow();
             destroyed = true;
             if (tr.parent != null) tr.parent.children.Remove(tr);
@@ -256,7 +257,7 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (destroyed) return;
-            if (this is Transform && go != null && !go.destroyed) { go.DestroyNow(); return; }
+            if (this is Transform && go != null && !go.dying) { go.DestroyNow(); return; }
             PlayerLoop.Removed(this);
             destroyed = true;
             if (go != null) go.components.Remove(this);

@@ -11,7 +11,7 @@ namespace HutongGames.PlayMaker.Actions
 	/// The 3D showroom where the player browses, adds, deletes, renames and sets the main car.
 	/// </summary>
 	[ActionCategory("GameUI")]
-	public class CarSelect3DWorldAction : WDGroupedAction 
+	public class CarSelect3DWorldAction : TwitchyGroupedAction 
 	{
 		[UIHint(UIHint.Variable)]
 		public FsmInt selectedCar;
