@@ -56,6 +56,13 @@ namespace UnityEngine
 
         static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
+            if (from is ISerializationCallbackReceiver) ((ISerializationCallbackReceiver)from).OnBeforeSerialize();
+            CopyEach(from, to, map);
+            if (to is ISerializationCallbackReceiver) ((ISerializationCallbackReceiver)to).OnAfterDeserialize();
+        }
+
+        static void CopyEach(object from, object to, Dictionary<object, object> map)
+        {
             for (Type t = from.GetType(); t != null && t != typeof(Object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
