@@ -28,17 +28,17 @@ public partial class GameServer
     void NewPlayer(PlayerState p, Dictionary<string, object> pack, DateTime now)
     {
         var begin = Beginning;
-        p.Coins = Json.I(Json.Get(pack, "coins"), Json.I(Json.Get(begin, "coins")));
-        p.Gems = Json.I(Json.Get(pack, "gems"), Json.I(Json.Get(begin, "gems")));
-        p.GiftPoints = Json.I(Json.Get(begin, "giftpoints"));
+        p.Coins = Json.I(Json.Get(begin, "startCoins"));
+        p.Gems = Json.I(Json.Get(begin, "startGems"));
         p.TutorialDone = !TutorialStages().Any();
-        var meters = data.Section(begin, "stamina");
+        var meters = data.Section(begin, "meters");
         foreach (string name in MeterNames)
         {
             var m = data.Section(meters, name);
-            int max = Json.I(Json.Get(m, "max"));
-            p.Stamina[name] = new PlayerState.Meter { Qty = Json.I(Json.Get(m, "qty"), max), Max = max, Interval = Json.I(Json.Get(m, "interval")), LastUpdate = now };
+            p.Stamina[name] = new PlayerState.Meter { Max = Json.I(Json.Get(m, "max")), Interval = Json.I(Json.Get(m, "interval")), LastUpdate = now };
         }
+        LevelUp(p);
+        foreach (var meter in p.Stamina.Values) meter.Qty = meter.Max;
         var limits = data.Section(begin, "limits");
         foreach (var limitCost in data.Section(data.Game("StoreData"), "LimitCost"))
         {
@@ -95,6 +95,16 @@ public partial class GameServer
             if (Json.D(slot) != null) part.Slot.Add(Json.D(slot));
         p.Parts[part.ItemId] = part;
         return part;
+    }
+
+    /// <summary>Stamina's max follows the player's level: PlayerData PlayerLevel [{exp, staminaMax}].</summary>
+    void LevelUp(PlayerState p)
+    {
+        var levels = Json.L(Json.Get(data.Game("PlayerData"), "PlayerLevel")) ?? new List<object>();
+        PlayerState.Meter stamina;
+        if (levels.Count == 0 || !p.Stamina.TryGetValue("Stamina", out stamina)) return;
+        var reached = levels.Select(Json.D).Where(l => p.Exp >= Json.I(Json.Get(l, "exp"))).LastOrDefault() ?? Json.D(levels[0]);
+        stamina.Max = Json.I(Json.Get(reached, "staminaMax"), (int)stamina.Max);
     }
 
     IEnumerable<string> TutorialStages()
@@ -176,7 +186,7 @@ public partial class GameServer
                 case "coins": qty = (int)Math.Round(qty * coinFactor); p.Coins += qty; break;
                 case "gems": p.Gems += qty; break;
                 case "giftpoints": case "giftPoints": p.GiftPoints += qty; break;
-                case "exp": qty = (int)Math.Round(qty * expFactor); p.Exp += qty; break;
+                case "exp": qty = (int)Math.Round(qty * expFactor); p.Exp += qty; LevelUp(p); break;
                 case "mat": case "rndmat":
                     if (id == null) continue;
                     p.Materials[id] = (p.Materials.ContainsKey(id) ? p.Materials[id] : 0) + qty;

@@ -353,7 +353,7 @@ public partial class GameServer
 
     /// <summary>
     /// One event per act, its stages in data order; each story stage needs the one before it
-    /// cleared. Cost is the stage's stam_value, paid in the given meter.
+    /// cleared. Cost is the stage's stam_value, paid in its stam_type (else the given meter).
     /// </summary>
     static List<object> StageEvents(string type, Dictionary<string, object> table, string costType)
     {
@@ -373,7 +373,7 @@ public partial class GameServer
             }
             var activation = new Dictionary<string, object>
             {
-                { "stageId", stageId }, { "cost", Json.I(Json.Get(stage, "stam_value")) }, { "costType", costType }
+                { "stageId", stageId }, { "cost", Json.I(Json.Get(stage, "stam_value")) }, { "costType", Json.S(Json.Get(stage, "stam_type")) ?? costType }
             };
             if (type == "story" && previous != null) activation["prereqId"] = previous;
             previous = stageId;

@@ -67,7 +67,7 @@ public partial class GameServer
         return Ok(new Dictionary<string, object> { { "info", Info(c.Player) }, { "rewards", rewards } });
     }
 
-    // ---- Draws: DrawList {id: {cost, currency, active, pool: [partId...]}} ----
+    // ---- Draws: DrawList {id: {cost, currency, active, pool: [{partId, weight}]}} ----
 
     Dictionary<string, object> GashaponInfo()
     {
@@ -90,9 +90,16 @@ public partial class GameServer
         var draw = Json.D(Json.Get(data.Game("DrawList"), drawId));
         if (draw == null) return Error(404, "SRVERR_NOTFOUND", "Unknown draw " + drawId);
         if (draw.ContainsKey("active") && !Json.B(draw["active"])) return Error(400, "SRVERR_INVALID", "Draw not active");
-        var pool = (Json.L(Json.Get(draw, "pool")) ?? new List<object>()).Where(x => data.Part(Json.S(x)) != null).ToList();
+        var pool = (Json.L(Json.Get(draw, "pool")) ?? new List<object>()).Select(Json.D)
+            .Where(x => x != null && data.Part(Json.S(Json.Get(x, "partId"))) != null && Json.I(Json.Get(x, "weight"), 1) > 0).ToList();
         if (pool.Count == 0) return Error(400, "SRVERR_INVALID", "Draw has no parts");
-        string partId = Json.S(Pick(pool));
+        int roll = RandomNumberGenerator.GetInt32(pool.Sum(x => Json.I(Json.Get(x, "weight"), 1)));
+        string partId = null;
+        foreach (var entry in pool)
+        {
+            roll -= Json.I(Json.Get(entry, "weight"), 1);
+            if (roll < 0) { partId = Json.S(entry["partId"]); break; }
+        }
         if (InventoryFull(c.Player, data.PartType(partId))) return Error(400, "SRVERR_INVLIMIT", "Inventory full");
         string currency = Json.S(Json.Get(draw, "currency"));
         if (!Pay(c.Player, currency, Json.I(Json.Get(draw, "cost")))) return ShortOf(currency);
@@ -215,8 +222,9 @@ public partial class GameServer
 
     /// <summary>
     /// Rolls a mod into a slot: coins per RaceData ModCost, materials per ModData ModMaterials
-    /// (the part's decomp_mat1 first, m0qty of it, then matlist); a subtype from ModData Mod for
-    /// the slot's type, a value in [0,1), and the slot's count goes up by one.
+    /// (the part's decomp_mat1 first, m0qty of it, then matlist); a subtype from ModData Mod with
+    /// the slot's slotType (an empty slot takes a random type), a value in [0,1), and the slot's
+    /// count goes up by one.
     /// </summary>
     Answer ModPart(Call c, string itemId)
     {
@@ -231,8 +239,8 @@ public partial class GameServer
         string slotType = Json.S(Json.Get(old, "type"));
         var mods = data.Section(data.Game("ModData"), "Mod");
         if (string.IsNullOrEmpty(slotType) || slotType == "none")
-            slotType = Json.S(Pick(new List<object> { "spd", "sta", "fun" }.Where(t => mods.Values.Any(m => Json.S(Json.Get(Json.D(m), "modSlotType")) == Json.S(t))).ToList())) ?? "spd";
-        var fitting = mods.Where(m => !Json.D(m.Value).ContainsKey("modSlotType") || Json.S(Json.D(m.Value)["modSlotType"]) == slotType).Select(m => (object)m.Key).ToList();
+            slotType = Json.S(Pick(new List<object> { "spd", "sta", "fun" }.Where(t => mods.Values.Any(m => SlotTypeOf(m) == Json.S(t))).ToList())) ?? "spd";
+        var fitting = mods.Where(m => SlotTypeOf(m.Value) == slotType).Select(m => (object)m.Key).ToList();
         if (fitting.Count == 0) return Error(400, "SRVERR_INVALID", "No mod for slot type " + slotType);
 
         int grade = Json.I(Json.Get(def, "grade"), 1);
@@ -265,6 +273,11 @@ public partial class GameServer
             { "value", Math.Round(RandomNumberGenerator.GetInt32(1000) / 1000.0, 3) }
         };
         return Ok(PartAnswer(p, new[] { itemId }, new string[0]));
+    }
+
+    static string SlotTypeOf(object mod)
+    {
+        return Json.S(Json.Get(Json.D(mod), "slotType"));
     }
 
     /// <summary>The mod is applied when rolled, so confirming only returns the part.</summary>

@@ -25,8 +25,7 @@ public partial class GameServer
     }
 
     // ---- Story and event races ----
-    // A stage's activation (events) names its cost and meter; its data entry names the win's
-    // "coins", "exp" and "rewards" (reward definitions, see Grant).
+    // A stage's activation (events) names its cost and meter (stam_value, stam_type).
 
     Answer StartRace(Call c, string type, string eventId)
     {
@@ -55,13 +54,17 @@ public partial class GameServer
         return Ok(new Dictionary<string, object> { { "raceId", raceId }, { "stamina", StaminaOut(p, c.Now) } });
     }
 
-    /// <summary>Race wins: the stage's coins and exp (times the car's factors) and its item rewards.</summary>
+    /// <summary>
+    /// A win gives the stage's rewards {coins, exp, drops}: coins and exp times the car's factors,
+    /// each drop with its rate times the item factor.
+    /// </summary>
     List<object> StageRewards(PlayerState p, Dictionary<string, object> stage, PlayerState.Race race, DateTime now)
     {
+        var table = data.Section(stage, "rewards");
         var rewards = new List<object>();
-        if (Json.I(Json.Get(stage, "coins")) > 0) rewards.Add(new Dictionary<string, object> { { "type", "coins" }, { "qty", Json.I(stage["coins"]) } });
-        if (Json.I(Json.Get(stage, "exp")) > 0) rewards.Add(new Dictionary<string, object> { { "type", "exp" }, { "qty", Json.I(stage["exp"]) } });
-        rewards.AddRange(Json.L(Json.Get(stage, "rewards")) ?? new List<object>());
+        if (Json.I(Json.Get(table, "coins")) > 0) rewards.Add(new Dictionary<string, object> { { "type", "coins" }, { "qty", Json.I(table["coins"]) } });
+        if (Json.I(Json.Get(table, "exp")) > 0) rewards.Add(new Dictionary<string, object> { { "type", "exp" }, { "qty", Json.I(table["exp"]) } });
+        rewards.AddRange(Json.L(Json.Get(table, "drops")) ?? new List<object>());
         return Grant(p, rewards, now, race.CoinFactor, race.ExpFactor, race.ItemFactor);
     }
 
@@ -90,7 +93,7 @@ public partial class GameServer
     // ---- Ranked races ----
     // One ranked event per PvpData stage, id "pvp_<stageId>". A ticket (one PVCTicket) gives
     // PvpData setting ticket_round races within ticket_time seconds against the opponents drawn at
-    // registration. A win adds the stage's "win_pts", a loss takes its "lose_pts".
+    // registration. A win adds the stage's points_win, a loss adds its points_lose (negative).
 
     IEnumerable<string> PvpStageIds() { return data.Section(data.Stage("PvpData"), "stages").Keys; }
 
@@ -214,13 +217,13 @@ public partial class GameServer
         if (Json.I(Json.Get(c.Dict, "rank")) > 0)
         {
             r.Wins++;
-            r.RankingPts += Json.I(Json.Get(stage, "win_pts"));
+            r.RankingPts += Json.I(Json.Get(stage, "points_win"));
             rewards = StageRewards(p, stage, race, c.Now);
         }
         else
         {
             r.Losses++;
-            r.RankingPts = Math.Max(0, r.RankingPts - Json.I(Json.Get(stage, "lose_pts")));
+            r.RankingPts = Math.Max(0, r.RankingPts + Json.I(Json.Get(stage, "points_lose")));
         }
         return Ok(new Dictionary<string, object>
         {
