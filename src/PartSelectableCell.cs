@@ -5,7 +5,6 @@ using Twitchy;
 using Twitchy.UI;
 using Twitchy.Localization;
 using MathExt;
-using GameDataManager;
 using CircuitsEnums;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using CircuitsEnums;
-using GameDataManager;
 using System;
 
 public class PvpResultContent : MonoBehaviour {
@@ -44,15 +43,15 @@ public class PvpResultContent : MonoBehaviour {
     /// </summary>
     public void Init(int point, int rank, int total)
     {
-        currentBadgeIdx = (int)(PvpDataManager.GetBadgeIdx(point, rank, total));
+        currentBadgeIdx = (int)(GameDataManager.PvpDataManager.GetBadgeIdx(point, rank, total));
         currentPoint = point;
         currentRank = rank;
         totalPlayer = total;        
         badgeImg.sprite = UIResourceManager.BadgesSprites[currentBadgeIdx];
 
         badgeName.text = Twitchy.Localization.TwitchyDynamicLocalizer.Get(Util.GetName((PvpDataManager.Badge)currentBadgeIdx));
-        pointSlider.value = PvpDataManager.GetPointPercent(point, rank, total);
-        pointText.text = PvpDataManager.GetPointString(point, rank, total);
+        pointSlider.value = GameDataManager.PvpDataManager.GetPointPercent(point, rank, total);
+        pointText.text = GameDataManager.PvpDataManager.GetPointString(point, rank, total);
     }
 
     /// <summary>
@@ -67,7 +66,7 @@ public class PvpResultContent : MonoBehaviour {
         // The point counter animates only the change. For example, 1200 before and 1250 after
         // animates 50.
         pointVal = point - currentPoint;
-        int _badgeIdx = (int)PvpDataManager.GetBadgeIdx(point, rank, total);
+        int _badgeIdx = (int)GameDataManager.PvpDataManager.GetBadgeIdx(point, rank, total);
         // The badge sprite is swapped only when the badge index rose, not when it fell.
         badgeUp = (_badgeIdx > currentBadgeIdx);
         currentPoint = point;
@@ -147,8 +146,8 @@ public class PvpResultContent : MonoBehaviour {
                 {
                     point.StartFilp(0f, pointVal, delegate
                     {
-                        pointSlider.value = PvpDataManager.GetPointPercent(currentPoint, currentRank, totalPlayer);
-                        pointText.text = PvpDataManager.GetPointString(currentPoint, currentRank, totalPlayer);
+                        pointSlider.value = GameDataManager.PvpDataManager.GetPointPercent(currentPoint, currentRank, totalPlayer);
+                        pointText.text = GameDataManager.PvpDataManager.GetPointString(currentPoint, currentRank, totalPlayer);
 
                             if (badgeUp)
                             {
@@ -177,8 +176,8 @@ public class PvpResultContent : MonoBehaviour {
         point.Skip(pointVal);
 
         itemListBox.Skip();
-        pointSlider.value = PvpDataManager.GetPointPercent(currentPoint, currentRank, totalPlayer);
-        pointText.text = PvpDataManager.GetPointString(currentPoint, currentRank, totalPlayer);
+        pointSlider.value = GameDataManager.PvpDataManager.GetPointPercent(currentPoint, currentRank, totalPlayer);
+        pointText.text = GameDataManager.PvpDataManager.GetPointString(currentPoint, currentRank, totalPlayer);
 
         if (badgeUp)
         {

@@ -5,7 +5,6 @@ using Twitchy;
 using Twitchy.UI;
 using Twitchy.Localization;
 using MathExt;
-using GameDataManager;
 
 /// <summary>
 /// Base list cell. It holds serialized UI references and toggles a set of highlight objects to

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using CircuitsEnums;
-using GameDataManager;
 
 /// <summary>
 /// Stage clear result screen: stars, time, score, coins, exp and reward items.

@@ -223,8 +223,8 @@ public partial class GameServer
     /// <summary>
     /// Rolls a mod into a slot: coins per RaceData ModCost, materials per ModData ModMaterials
     /// (the part's decomp_mat1 first, m0qty of it, then matlist); a subtype from ModData Mod with
-    /// the slot's slotType (an empty slot takes a random type), a value in [0,1), and the slot's
-    /// count goes up by one.
+    /// the slot's slotType (an empty slot takes a random type that has mods), a value in [0,1),
+    /// and the slot's count goes up by one.
     /// </summary>
     Answer ModPart(Call c, string itemId)
     {
@@ -236,9 +236,12 @@ public partial class GameServer
         if (slotIndex < 0 || slotIndex >= Json.I(Json.Get(def, "slot"))) return Error(400, "SRVERR_INVALID", "No such slot");
         var old = slotIndex < part.Slot.Count ? Json.D(part.Slot[slotIndex]) : null;
         int count = Json.I(Json.Get(old, "count"));
-        string slotType = Json.S(Json.Get(old, "type"));
+        string slotType = Json.S(Json.Get(old, "type")) ?? "none";
+        // The materials are those of the slot's present type (none for an empty slot), as the
+        // client shows them before the roll.
+        string materialType = slotType;
         var mods = data.Section(data.Game("ModData"), "Mod");
-        if (string.IsNullOrEmpty(slotType) || slotType == "none")
+        if (slotType == "none")
             slotType = Json.S(Pick(new List<object> { "spd", "sta", "fun" }.Where(t => mods.Values.Any(m => SlotTypeOf(m) == Json.S(t))).ToList())) ?? "spd";
         var fitting = mods.Where(m => SlotTypeOf(m.Value) == slotType).Select(m => (object)m.Key).ToList();
         if (fitting.Count == 0) return Error(400, "SRVERR_INVALID", "No mod for slot type " + slotType);
@@ -249,7 +252,7 @@ public partial class GameServer
         int coins = Json.I(Json.Get(Json.D(Json.Get(costs, step.ToString())), "rank" + grade));
         var needs = new Dictionary<string, int>();
         var row = data.Section(data.Game("ModData"), "ModMaterials").Values.Select(Json.D)
-            .Where(r => Json.S(Json.Get(r, "partType")) == part.PartType && Json.S(Json.Get(r, "modSlotType")) == slotType && Json.I(Json.Get(r, "rank")) == grade).ToList();
+            .Where(r => Json.S(Json.Get(r, "partType")) == part.PartType && Json.S(Json.Get(r, "modSlotType")) == materialType && Json.I(Json.Get(r, "rank")) == grade).ToList();
         if (row.Count == 1)
         {
             string own = Json.S(Json.Get(def, "decomp_mat1"));

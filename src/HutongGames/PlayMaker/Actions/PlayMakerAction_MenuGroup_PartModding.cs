@@ -3,7 +3,6 @@ using Twitchy.Localization;
 using System.Collections.Generic;
 using UnityEngine;
 using HutongGames.PlayMaker;
-using GameDataManager;
 
 #region [Actions]
 namespace HutongGames.PlayMaker.Actions {
@@ -70,7 +69,7 @@ namespace HutongGames.PlayMaker.Actions {
         /// being modified when there is one, otherwise to the equipped part, otherwise stays null.
         /// </summary>
         protected void ReportEquiptablePartInvsListAndPartIdxStates() {
-            partInvsIDs = PlayerDataManager.GetPartsList(CarEditGroupAction.partsType); // Inventory
+            partInvsIDs = GameDataManager.PlayerDataManager.GetPartsList(CarEditGroupAction.partsType); // Inventory
             partIDEquipped = null;
             partIDFocused = null;
 
@@ -210,7 +209,7 @@ namespace HutongGames.PlayMaker.Actions {
                 partSelectPanel.SetEnableEquipBtn(false, true);
                 partSelectPanel.SetEnableModifyBtn(false, true);
             }
-            else if (!CarRoomController.CheckPartEquiptable(PlayerDataManager.GetPartsData(partIDFocused), CarEditGroupAction.ModifiedCarDetail, out errorMsg)) {
+            else if (!CarRoomController.CheckPartEquiptable(GameDataManager.PlayerDataManager.GetPartsData(partIDFocused), CarEditGroupAction.ModifiedCarDetail, out errorMsg)) {
                 partSelectPanel.SetEnableEquipBtn(false, true);
             }
 
@@ -237,7 +236,7 @@ namespace HutongGames.PlayMaker.Actions {
             // The car is saved before the modify screen opens. The callback goes on whatever the
             // save result is.
             saveCar((bool success) => {
-                CarEditGroupAction.partModifying = PlayerDataManager.GetPartsData(_partID);
+                CarEditGroupAction.partModifying = GameDataManager.PlayerDataManager.GetPartsData(_partID);
                 changeGroupAction((int)SelectPartGroupEvents.PART_TO_MODIFY, MainUIController.ChangePanelSubmission.ChangeActionFlag.Default);
             });
         }
@@ -252,7 +251,7 @@ namespace HutongGames.PlayMaker.Actions {
             partSelectPanel.SetEnableModifyBtn(partIDFocused != null, false);
 
             string errorMsg = string.Empty;
-            if (CarRoomController.CheckPartEquiptable(PlayerDataManager.GetPartsData(partIDFocused), CarEditGroupAction.ModifiedCarDetail, out errorMsg)) {
+            if (CarRoomController.CheckPartEquiptable(GameDataManager.PlayerDataManager.GetPartsData(partIDFocused), CarEditGroupAction.ModifiedCarDetail, out errorMsg)) {
                 partSelectPanel.SetEnableEquipBtn(true, false);
             }
             else {
@@ -266,7 +265,7 @@ namespace HutongGames.PlayMaker.Actions {
                 partSelectPanel.SetEquipBtnTxt(true);
             }
 
-            PartsData partData = PlayerDataManager.GetPartsData(_partID);
+            PartsData partData = GameDataManager.PlayerDataManager.GetPartsData(_partID);
             // Only body parts have a sticker. Every other type gets an empty string.
             string partSticker = (CarEditGroupAction.partsType == PartsType.body) ? ((BodyData)partData).sticker : string.Empty;
 
@@ -283,7 +282,7 @@ namespace HutongGames.PlayMaker.Actions {
         protected void atEquipPart(string _partID) {
             // Data is read for the focused part, not for _partID. Both must stay the same for the
             // equip branch to stay correct.
-            PartsData partData = PlayerDataManager.GetPartsData(partIDFocused);
+            PartsData partData = GameDataManager.PlayerDataManager.GetPartsData(partIDFocused);
             // Pressing equip on the part already equipped unequips it.
             if (partIDEquipped == _partID) { // Unequip part of _ID
                 AudioManager.PlaySFX(AudioManager.SFXEnum.PART_UNEQUIP);
@@ -303,7 +302,7 @@ namespace HutongGames.PlayMaker.Actions {
                 if (unequipPart(_partID, out roomCarEditingPart)) {
                     partSelectPanel.SetUsedPart(_partID);
 
-                    PartsData rollerData = PlayerDataManager.GetPartsData(_partID);
+                    PartsData rollerData = GameDataManager.PlayerDataManager.GetPartsData(_partID);
                     if (rollerData != null && rollerData.type == PartsType.roller) {
                         CarRoomController.Instance.SetCarPart(roomCarEditingPart, rollerData.partsId, string.Empty);
                     }
@@ -320,7 +319,7 @@ namespace HutongGames.PlayMaker.Actions {
                     if (unequipPart(partIDEquipped, out roomCarEditingPart)) {
                         partSelectPanel.SetUsedPart(partIDEquipped);
 
-                        PartsData rollerData = PlayerDataManager.GetPartsData(partIDEquipped);
+                        PartsData rollerData = GameDataManager.PlayerDataManager.GetPartsData(partIDEquipped);
                         // The old roller is remounted on the model only when it belongs to the car
                         // being edited.
                         if (rollerData != null && rollerData.carId == selectedCarID.Value && rollerData.type == PartsType.roller) {
@@ -434,7 +433,7 @@ namespace HutongGames.PlayMaker.Actions {
             // is put back before the type changes. partIDEquipped must not be null here, or the
             // part data lookup and its use fail.
             if (partIDEquipped != partIDFocused) {
-                PartsData partData = PlayerDataManager.GetPartsData(partIDEquipped);
+                PartsData partData = GameDataManager.PlayerDataManager.GetPartsData(partIDEquipped);
                 string partSticker = (CarEditGroupAction.partsType == PartsType.body) ? ((BodyData)partData).sticker : string.Empty;
 
                 CarRoomController.Instance.SetCarPart(CarEditGroupAction.editablePartType, partData.partsId, partSticker, () => {
@@ -476,7 +475,7 @@ namespace HutongGames.PlayMaker.Actions {
             if (_executingEvent == groupInternalEvents[(int)SelectPartGroupEvents.CHANGE_PANEL].Name) {
                 PartsData _partData = null;
                 if (CarEditGroupAction.ModifiedCarDetail.ContainsKey(Twitchy.Util.GetName(CarEditGroupAction.editablePartType))) {
-                    _partData = PlayerDataManager.GetPartsData(CarEditGroupAction.ModifiedCarDetail[Twitchy.Util.GetName(CarEditGroupAction.editablePartType)]);
+                    _partData = GameDataManager.PlayerDataManager.GetPartsData(CarEditGroupAction.ModifiedCarDetail[Twitchy.Util.GetName(CarEditGroupAction.editablePartType)]);
                 }
 
                 // An empty slot, or an id with no data, is unmounted so the model does not keep a
@@ -546,7 +545,7 @@ namespace HutongGames.PlayMaker.Actions {
         /// itself.
         /// </summary>
         protected void setUpgradePanelStartingStates() {
-            partInvsIDs = PlayerDataManager.GetPartsList(CarEditGroupAction.partsType); // Inventory
+            partInvsIDs = GameDataManager.PlayerDataManager.GetPartsList(CarEditGroupAction.partsType); // Inventory
             partInvsIDs.Remove(CarEditGroupAction.partModifying.id);
 
             upgradePanel.SetPartsData(partInvsIDs, CarEditGroupAction.partModifying.id, CarEditGroupAction.editablePartType);
@@ -567,7 +566,7 @@ namespace HutongGames.PlayMaker.Actions {
                 if (_isSuccess) {
                     // Data is read again after success, because the old object holds the level
                     // from before the upgrade.
-                    CarEditGroupAction.partModifying = PlayerDataManager.GetPartsData(CarEditGroupAction.partModifying.id);
+                    CarEditGroupAction.partModifying = GameDataManager.PlayerDataManager.GetPartsData(CarEditGroupAction.partModifying.id);
                     if (CarEditGroupAction.partModifying.level > lastLevel) {
                         AudioManager.PlaySFX(AudioManager.SFXEnum.PART_LEVELUP);
                         upgradePanel.ShowLevelUpAnimation();
@@ -658,7 +657,7 @@ namespace HutongGames.PlayMaker.Actions {
 
             // When coins fall short the upgrade is not run. The player can go to the shop from the
             // popup.
-            if (cost > PlayerDataManager.GetCurrency(StoreDataManager.Currency.coins)) {
+            if (cost > GameDataManager.PlayerDataManager.GetCurrency(StoreDataManager.Currency.coins)) {
                 StoreDataManager.ShowCurrencyNotEnoughPopup(StoreDataManager.Currency.coins, (bool gotoAdd) => { if (gotoAdd) { MenuPairManager.GoToShortcut(MenuShortcut.MenuBtnIdx.SHOP); } });
                 FlurryTopManager.LogFailUpgrade(CarEditGroupAction.partModifying.type, CarEditGroupAction.partModifying.partsId, CarEditGroupAction.partModifying.level, "Not Enough Coins");
             }
