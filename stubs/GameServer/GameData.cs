@@ -178,11 +178,6 @@ namespace GameServerStandIn
             return null;
         }
 
-        public IEnumerable<string> PartTypes()
-        {
-            return Game("PartsData").Keys;
-        }
-
         /// <summary>A story or activity stage by its stage_id (the entries are keyed by any id).</summary>
         public Dictionary<string, object> StoryStage(string stageId)
         {
