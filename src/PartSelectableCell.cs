@@ -5,7 +5,6 @@ using Twitchy;
 using Twitchy.UI;
 using Twitchy.Localization;
 using MathExt;
-using CircuitsEnums;
 
 /// <summary>
 /// Card for one part in a selection list. It adds part info and state setters to SelectableCell.

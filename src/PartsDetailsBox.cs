@@ -429,19 +429,19 @@ public class PartsDetailsBox : MonoBehaviour
                             // mods gives 12, not 12.1.
                             if (attribute.type == ModAttributeType.frontalArea)
                             {
-                                fArea += (attribute.valueType == ModAttributeValueType.flat)
+                                fArea += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : bData.frontalArea * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.shapeCoefficient)
                             {
-                                sCoefficient += (attribute.valueType == ModAttributeValueType.flat)
+                                sCoefficient += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : bData.shapeCoefficient * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : bData.weight * (attribute.value / 100.0f);
                             }
@@ -467,19 +467,19 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.frontalArea)
                             {
-                                _fArea += (attribute.valueType == ModAttributeValueType.flat)
+                                _fArea += (attribute.valueType == ValueType.value)
                                 ? attribute.value
                                     : _bData.frontalArea * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.shapeCoefficient)
                             {
-                                _sCoefficient += (attribute.valueType == ModAttributeValueType.flat)
+                                _sCoefficient += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _bData.shapeCoefficient * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                _weight += (attribute.valueType == ModAttributeValueType.flat)
+                                _weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _bData.weight * (attribute.value / 100.0f);
                             }
@@ -517,13 +517,13 @@ public class PartsDetailsBox : MonoBehaviour
                             // roller angle are shown as stored.
                             if (attribute.type == ModAttributeType.climbBrake)
                             {
-                                brake += (attribute.valueType == ModAttributeValueType.flat)
+                                brake += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.brakeLevel * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.weight * (attribute.value / 100.0f);
                             }
@@ -548,13 +548,13 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.climbBrake)
                             {
-                                _brake += (attribute.valueType == ModAttributeValueType.flat)
+                                _brake += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _cData.brakeLevel * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                _weight += (attribute.valueType == ModAttributeValueType.flat)
+                                _weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _cData.weight * (attribute.value / 100.0f);
                             }
@@ -593,13 +593,13 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.climbBrake)
                             {
-                                brake += (attribute.valueType == ModAttributeValueType.flat)
+                                brake += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : ffData.brakeLevel * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : ffData.weight * (attribute.value / 100.0f);
                             }
@@ -622,13 +622,13 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.climbBrake)
                             {
-                                _brake += (attribute.valueType == ModAttributeValueType.flat)
+                                _brake += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _ffData.brakeLevel * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                _weight += (attribute.valueType == ModAttributeValueType.flat)
+                                _weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _ffData.weight * (attribute.value / 100.0f);
                             }
@@ -661,7 +661,7 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : fData.weight * (attribute.value / 100.0f);
                             }
@@ -683,7 +683,7 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.mass)
                             {
-                                _weight += (attribute.valueType == ModAttributeValueType.flat)
+                                _weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _fData.weight * (attribute.value / 100.0f);
                             }
@@ -713,13 +713,13 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.climbBrake)
                             {
-                                brake += (attribute.valueType == ModAttributeValueType.flat)
+                                brake += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : bData.brakeLevel * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : bData.weight * (attribute.value / 100.0f);
                             }
@@ -743,13 +743,13 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.climbBrake)
                             {
-                                _brake += (attribute.valueType == ModAttributeValueType.flat)
+                                _brake += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _bData.brakeLevel * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                _weight += (attribute.valueType == ModAttributeValueType.flat)
+                                _weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _bData.weight * (attribute.value / 100.0f);
                             }
@@ -779,7 +779,7 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.weight * (attribute.value / 100.0f);
                             }
@@ -802,7 +802,7 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.mass)
                             {
-                                _weight += (attribute.valueType == ModAttributeValueType.flat)
+                                _weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _cData.weight * (attribute.value / 100.0f);
                             }
@@ -837,7 +837,7 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.weight * (attribute.value / 100.0f);
                             }
@@ -861,7 +861,7 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.mass)
                             {
-                                _weight += (attribute.valueType == ModAttributeValueType.flat)
+                                _weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _cData.weight * (attribute.value / 100.0f);
                             }
@@ -901,25 +901,25 @@ public class PartsDetailsBox : MonoBehaviour
                             // its own base value for percent mods.
                             if (attribute.type == ModAttributeType.enConsRate)
                             {
-                                currentCnsp += (attribute.valueType == ModAttributeValueType.flat)
+                                currentCnsp += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.currentCnsp * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.engineRpm)
                             {
-                                rpm += (attribute.valueType == ModAttributeValueType.flat)
+                                rpm += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.rpm * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.engineTorque)
                             {
-                                torque += (attribute.valueType == ModAttributeValueType.flat)
+                                torque += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.torque * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.weight * (attribute.value / 100.0f);
                             }
@@ -945,25 +945,25 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.enConsRate)
                             {
-                                _currentCnsp += (attribute.valueType == ModAttributeValueType.flat)
+                                _currentCnsp += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _cData.currentCnsp * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.engineRpm)
                             {
-                                _rpm += (attribute.valueType == ModAttributeValueType.flat)
+                                _rpm += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _cData.rpm * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.engineTorque)
                             {
-                                _torque += (attribute.valueType == ModAttributeValueType.flat)
+                                _torque += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _cData.torque * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                _weight += (attribute.valueType == ModAttributeValueType.flat)
+                                _weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _cData.weight * (attribute.value / 100.0f);
                             }
@@ -999,7 +999,7 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.weight * (attribute.value / 100.0f);
                             }
@@ -1022,7 +1022,7 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.mass)
                             {
-                                _weight += (attribute.valueType == ModAttributeValueType.flat)
+                                _weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _cData.weight * (attribute.value / 100.0f);
                             }
@@ -1054,13 +1054,13 @@ public class PartsDetailsBox : MonoBehaviour
                             // Radius and mass are the only wheel stats mods can change.
                             if (attribute.type == ModAttributeType.wheelRadius)
                             {
-                                radius += (attribute.valueType == ModAttributeValueType.flat)
+                                radius += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.radius * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.weight * (attribute.value / 100.0f);
                             }
@@ -1084,13 +1084,13 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.wheelRadius)
                             {
-                                _radius += (attribute.valueType == ModAttributeValueType.flat)
+                                _radius += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _cData.radius * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                _weight += (attribute.valueType == ModAttributeValueType.flat)
+                                _weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : _cData.weight * (attribute.value / 100.0f);
                             }
@@ -1133,19 +1133,19 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.frontalArea)
                             {
-                                fArea += (attribute.valueType == ModAttributeValueType.flat)
+                                fArea += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : bData.frontalArea * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.shapeCoefficient)
                             {
-                                sCoefficient += (attribute.valueType == ModAttributeValueType.flat)
+                                sCoefficient += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : bData.shapeCoefficient * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : bData.weight * (attribute.value / 100.0f);
                             }
@@ -1178,13 +1178,13 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.climbBrake)
                             {
-                                brake += (attribute.valueType == ModAttributeValueType.flat)
+                                brake += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.brakeLevel * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.weight * (attribute.value / 100.0f);
                             }
@@ -1220,13 +1220,13 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.climbBrake)
                             {
-                                brake += (attribute.valueType == ModAttributeValueType.flat)
+                                brake += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : ffData.brakeLevel * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : ffData.weight * (attribute.value / 100.0f);
                             }
@@ -1257,7 +1257,7 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : tData.weight * (attribute.value / 100.0f);
                             }
@@ -1287,13 +1287,13 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.climbBrake)
                             {
-                                brake += (attribute.valueType == ModAttributeValueType.flat)
+                                brake += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : bData.brakeLevel * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : bData.weight * (attribute.value / 100.0f);
                             }
@@ -1323,7 +1323,7 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : tData.weight * (attribute.value / 100.0f);
                             }
@@ -1354,7 +1354,7 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : tData.weight * (attribute.value / 100.0f);
                             }
@@ -1390,25 +1390,25 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.enConsRate)
                             {
-                                currentCnsp += (attribute.valueType == ModAttributeValueType.flat)
+                                currentCnsp += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.currentCnsp * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.engineRpm)
                             {
-                                rpm += (attribute.valueType == ModAttributeValueType.flat)
+                                rpm += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.rpm * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.engineTorque)
                             {
-                                torque += (attribute.valueType == ModAttributeValueType.flat)
+                                torque += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.torque * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.weight * (attribute.value / 100.0f);
                             }
@@ -1444,7 +1444,7 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.weight * (attribute.value / 100.0f);
                             }
@@ -1474,13 +1474,13 @@ public class PartsDetailsBox : MonoBehaviour
                         {
                             if (attribute.type == ModAttributeType.wheelRadius)
                             {
-                                radius += (attribute.valueType == ModAttributeValueType.flat)
+                                radius += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.radius * (attribute.value / 100.0f);
                             }
                             else if (attribute.type == ModAttributeType.mass)
                             {
-                                weight += (attribute.valueType == ModAttributeValueType.flat)
+                                weight += (attribute.valueType == ValueType.value)
                                     ? attribute.value
                                         : cData.weight * (attribute.value / 100.0f);
                             }

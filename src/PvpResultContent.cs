@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CircuitsEnums;
 using System;
 
 public class PvpResultContent : MonoBehaviour {

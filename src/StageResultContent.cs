@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using CircuitsEnums;
 
 /// <summary>
 /// Stage clear result screen: stars, time, score, coins, exp and reward items.
