@@ -1,6 +1,6 @@
 // Stand-in for the community MeshSerializer script (a binary mesh reader): a small layout of its own, little-endian:
 // int32 vertex count, int32 triangle index count, then per vertex x,y,z (float32), per vertex u,v (float32), then the
-// triangle indices (int32). No mesh file ships (art is a blank placeholder); empty or short data gives an empty mesh.
+// triangle indices (int32). The data ships empty mesh files (art is a blank placeholder): they give an empty mesh.
 using System.IO;
 using UnityEngine;
 
