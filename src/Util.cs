@@ -1,5 +1,7 @@
-// Util is reached as Twitchy.Util, and as Util from every file, with or without "using Twitchy;".
+// Util is reached as Twitchy.Util, and as Util (with its extension methods) from every file, with or without
+// "using Twitchy;".
 global using Util = Twitchy.Util;
+global using static Twitchy.Util;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
