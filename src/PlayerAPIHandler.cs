@@ -443,6 +443,7 @@ public static class PlayerAPIHandler
 		ServerCommManager.GetAllPlayerData((_isSuccess, _data) => {
 			if(_isSuccess)
 			{
+				GameDataManager.PlayerDataManager.SetStartingData((Dictionary<string, object>)_data["data"]);
 				callback(true);
 			}
 			else 
