@@ -16,6 +16,7 @@ namespace Twitchy.Android { }
 namespace Twitchy.NGUIExtensions { }
 namespace Twitchy.CoreUI.Basic { }
 namespace Ralmero { }
+namespace TwitchyBind.ValueProvider { }
 namespace MathExt { }
 namespace Ranking { }
 namespace Source.GameData.Stage { }

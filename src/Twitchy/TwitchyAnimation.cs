@@ -20,7 +20,8 @@ namespace Twitchy
 			ReverseAnimate,
 			AtReverseAnimationStart,
 			AtReverseAnimationMiddle,
-			AtReverseAnimationEnd
+			AtReverseAnimationEnd,
+			Off
 		}
 		#endregion
 

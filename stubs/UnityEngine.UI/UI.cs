@@ -113,8 +113,11 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [SerializeField] protected string m_Text = "";
+        [SerializeField] int m_CharacterLimit;
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+        /// <summary>Cut to characterLimit when that is above 0.</summary>
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; if (m_CharacterLimit > 0 && m_Text.Length > m_CharacterLimit) m_Text = m_Text.Substring(0, m_CharacterLimit); } }
+        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = value; text = m_Text; } }
     }
 
     public class LayoutElement : UIBehaviour, ILayoutElement
