@@ -57,11 +57,10 @@ public class MainUIController :  MonoBehaviour
 		set { 
 			currentDisplayedRaceGroup = value;
 			// Needs the PlayerInfo panel to exist already; otherwise GetPanelView returns null and
-			// the calls below throw. Groups other than Drift, Event and Pvp leave the ticket type
-			// as it was.
+			// the calls below throw.
 			PlayerInfoBar player = (PlayerInfoBar)Instance.GetPanelView(PanelViewID.PlayerInfo);
 			
-			if( currentDisplayedRaceGroup == RaceGroupEnum.Drift )
+			if( currentDisplayedRaceGroup == RaceGroupEnum.Act )
 			{
 				player.ChangeTicketType( TicketTimer.TicketTypeEnum.Stamina );
 			}

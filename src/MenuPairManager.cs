@@ -43,11 +43,11 @@ public class MenuPairManager : TwitchySingleton<MenuPairManager> {
 
 		// Each of these early returns drops a tap on the shortcut whose page is already the active
 		// FSM state, so the page is not entered again.
-		if (btnIdx == (int)MenuShortcut.MenuBtnIdx.CARSTORE && MainUIController.Instance.UIFsm.ActiveStateName == "ActEventMenu") {
+		if (btnIdx == (int)MenuShortcut.MenuBtnIdx.RACE && MainUIController.Instance.UIFsm.ActiveStateName == "ActEventMenu") {
 			return;	
 		}
 		
-		if (btnIdx == (int)MenuShortcut.MenuBtnIdx.CARGARAGE && MainUIController.Instance.UIFsm.ActiveStateName == "CarSelect3DWorld") {
+		if (btnIdx == (int)MenuShortcut.MenuBtnIdx.CUSTOMIZE && MainUIController.Instance.UIFsm.ActiveStateName == "CarSelect3DWorld") {
 			return;	
 		}
 		
@@ -55,11 +55,11 @@ public class MenuPairManager : TwitchySingleton<MenuPairManager> {
 			return;	
 		}
 
-		if (btnIdx == (int)MenuShortcut.MenuBtnIdx.DRAW_MENU && MainUIController.Instance.UIFsm.ActiveStateName == "DrawMenu") {
+		if (btnIdx == (int)MenuShortcut.MenuBtnIdx.DRAW && MainUIController.Instance.UIFsm.ActiveStateName == "DrawMenu") {
 			return;
 		}
 		
-		if (btnIdx == (int)MenuShortcut.MenuBtnIdx.FRIEND && MainUIController.Instance.UIFsm.ActiveStateName == "Friends") {
+		if (btnIdx == (int)MenuShortcut.MenuBtnIdx.SOCIAL && MainUIController.Instance.UIFsm.ActiveStateName == "Friends") {
 			return;
 		}
 

@@ -10,6 +10,11 @@ using Twitchy.Localization;
 /// </summary>
 public class PlayerInfoBar : UIPanelView 
 {
+    /// <summary>
+    /// The bar's buttons, by their place in buttonList: the avatar and the energy (ticket) display.
+    /// </summary>
+    public enum UIIdx { Avt, Energy }
+
     public Sprite[] sps_avaterThumb;         //玩家的大頭貼
 
     public Image img_avatarThumb;
