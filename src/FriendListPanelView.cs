@@ -32,7 +32,7 @@ public class FriendListPanelView : UIPanelView
 	protected bool isTopGuildFirstBatchLoaded;
 	protected TwitchyAnimationController currentContentContainerAnimController;
     [SerializeField]
-    protected UITabbedFolder tabbedFolder;
+    protected UITabbedFolderSeperate tabbedFolder;
     [SerializeField]
     protected UITabbedFolderContent[] tabbedFolderContent;
     [SerializeField]

@@ -13,7 +13,7 @@ public class MailsPanel : UIPanelView
     public const string TempMailMsgKey = "TEMP_MAIL_MSG_";
 
     [SerializeField]
-    protected UITabbedFolder tabbedFolder;
+    protected UITabbedFolderSeperate tabbedFolder;
     [SerializeField]
     protected ItemCellSetter systemMailSetter;
     [SerializeField]

@@ -16,7 +16,7 @@ public class RanksPanelView : UIPanelView
 {
     [SerializeField] protected Vector2 carAnimPosAtController;
 
-    [SerializeField] private UITabbedFolder tabbedFolder;
+    [SerializeField] private UITabbedFolderSeperate tabbedFolder;
     [SerializeField] private UI.ScrollRect scrollRect;
     [SerializeField] private UITableCell raceCellPrefeb;
     [SerializeField] private UITableCell challengerCellPrefeb;
