@@ -184,7 +184,7 @@ public class TwitchyGroupedAction : TwitchyAction
     }
 
     protected override void changeAction(string _eventName,
-        Action _leaveCompleteCallback,
+        Action _leaveCompleteCallback = null,
         MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = 0)
     {
         List<MainUIController.PanelViewID> leavePanelIDs = new List<MainUIController.PanelViewID>();

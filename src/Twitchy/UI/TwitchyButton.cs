@@ -209,7 +209,7 @@ namespace Twitchy.UI
 			isClickedRecently = false;
 		}
 		
-		public void SetState(int _state, bool _isAnim)
+		public void SetState(int _state, bool _isAnim = true)
 		{
 			state = _state;
 			
