@@ -205,7 +205,7 @@ public class CarSpecs {
         // The position layout is applied before the width layout, so width multipliers also scale
         // the reductions made here.
         switch (rollerPosSetUp) {
-            case RollerPosSetUp.None:
+            case RollerPosSetUp.Unable:
                 break;
             case RollerPosSetUp.Side:
                 straightResistance -= (_frontRollerLevel + _midRollerLevel) / 2;
@@ -224,7 +224,7 @@ public class CarSpecs {
                 break;
         }
         switch (rollerWidthSetUp) {
-            case RollerWidthSetUp.None:
+            case RollerWidthSetUp.Unable:
                 break;
             case RollerWidthSetUp.Wide:
                 straightResistance *= 1.05f;
@@ -268,100 +268,100 @@ public class CarSpecs {
                             foreach (ModAttributeData modAttrData in modSlotData.attributes) {
                                 switch (modAttrData.type) {
                                     case ModAttributeType.frontalArea:
-                                        modAttrVal[0] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : _frontalArea * (modAttrData.value / 100f);
+                                        modAttrVal[0] += modAttrData.valueType == ValueType.value ? modAttrData.value : _frontalArea * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.shapeCoefficient:
-                                        modAttrVal[1] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : _shapeCoefficient * (modAttrData.value / 100f);
+                                        modAttrVal[1] += modAttrData.valueType == ValueType.value ? modAttrData.value : _shapeCoefficient * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.engineTorque:
-                                        modAttrVal[2] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : engineTorque * (modAttrData.value / 100f);
+                                        modAttrVal[2] += modAttrData.valueType == ValueType.value ? modAttrData.value : engineTorque * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.engineRpm:
-                                        modAttrVal[3] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : engineRpm * (modAttrData.value / 100f);
+                                        modAttrVal[3] += modAttrData.valueType == ValueType.value ? modAttrData.value : engineRpm * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.engineEfficiency:
-                                        modAttrVal[2] += modAttrData.valueType == ModValueType.Add ? modAttrData.value / 2f : engineTorque * (modAttrData.value / 200f);
-                                        modAttrVal[3] += modAttrData.valueType == ModValueType.Add ? modAttrData.value / 2f : engineRpm * (modAttrData.value / 200f);
+                                        modAttrVal[2] += modAttrData.valueType == ValueType.value ? modAttrData.value / 2f : engineTorque * (modAttrData.value / 200f);
+                                        modAttrVal[3] += modAttrData.valueType == ValueType.value ? modAttrData.value / 2f : engineRpm * (modAttrData.value / 200f);
                                         break;
                                     case ModAttributeType.gearEfficiency:
-                                        modAttrVal[5] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : _tireResi * (modAttrData.value / 100f);
+                                        modAttrVal[5] += modAttrData.valueType == ValueType.value ? modAttrData.value : _tireResi * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.chassisEfficiency:
-                                        modAttrVal[6] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : _chassisResi * (modAttrData.value / 100f);
+                                        modAttrVal[6] += modAttrData.valueType == ValueType.value ? modAttrData.value : _chassisResi * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.wheelRadius:
-                                        modAttrVal[7] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : wheelRadius * (modAttrData.value / 100f);
+                                        modAttrVal[7] += modAttrData.valueType == ValueType.value ? modAttrData.value : wheelRadius * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.mass:
                                         // A mass mod changes only this part's weight. A percent
                                         // mod uses the weight as already changed by earlier mass
                                         // mods on the same part, so unlike the other attributes it
                                         // compounds.
-                                        attributeValueWeight += modAttrData.valueType == ModValueType.Add ? modAttrData.value : attributeValueWeight * (modAttrData.value / 100f);
+                                        attributeValueWeight += modAttrData.valueType == ValueType.value ? modAttrData.value : attributeValueWeight * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.climbBrake:
                                         if (partData.Value.type == PartsType.chassis) {
                                             // The brake mod goes to whichever brake-bearing part
                                             // carries it. On any other part type it is dropped.
-                                            _brakeLevel += modAttrData.valueType == ModValueType.Add ? modAttrData.value : ((ChassisData)partData.Value).brakeLevel * (modAttrData.value / 100f);
+                                            _brakeLevel += modAttrData.valueType == ValueType.value ? modAttrData.value : ((ChassisData)partData.Value).brakeLevel * (modAttrData.value / 100f);
                                         } else if (partData.Value.type == PartsType.frontstay) {
-                                            _frontBrakeLevel += modAttrData.valueType == ModValueType.Add ? modAttrData.value : ((FrontStayData)partData.Value).brakeLevel * (modAttrData.value / 100f);
+                                            _frontBrakeLevel += modAttrData.valueType == ValueType.value ? modAttrData.value : ((FrontStayData)partData.Value).brakeLevel * (modAttrData.value / 100f);
                                         } else if (partData.Value.type == PartsType.rearstay) {
-                                            _rearBrakeLevel += modAttrData.valueType == ModValueType.Add ? modAttrData.value : ((RearStayData)partData.Value).brakeLevel * (modAttrData.value / 100f);
+                                            _rearBrakeLevel += modAttrData.valueType == ValueType.value ? modAttrData.value : ((RearStayData)partData.Value).brakeLevel * (modAttrData.value / 100f);
                                         }
                                         break;
                                     case ModAttributeType.jumpAngle:
-                                        modAttrVal[10] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : jumpAngleDec * (modAttrData.value / 100f);
+                                        modAttrVal[10] += modAttrData.valueType == ValueType.value ? modAttrData.value : jumpAngleDec * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.jumpSpeed:
-                                        modAttrVal[11] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : jumpSpeedDec * (modAttrData.value / 100f);
+                                        modAttrVal[11] += modAttrData.valueType == ValueType.value ? modAttrData.value : jumpSpeedDec * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.stabSegmentSafe:
                                         // Slot 12 is filled here but never read. The safe band is
                                         // later boosted by a fixed 12% instead.
-                                        modAttrVal[12] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : stabSegments[0] * (modAttrData.value / 100f);
+                                        modAttrVal[12] += modAttrData.valueType == ValueType.value ? modAttrData.value : stabSegments[0] * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.stabSegmentNormal:
-                                        modAttrVal[13] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : stabSegments[1] * (modAttrData.value / 100f);
+                                        modAttrVal[13] += modAttrData.valueType == ValueType.value ? modAttrData.value : stabSegments[1] * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.stabSegmentDanger:
-                                        modAttrVal[14] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : stabSegments[2] * (modAttrData.value / 100f);
+                                        modAttrVal[14] += modAttrData.valueType == ValueType.value ? modAttrData.value : stabSegments[2] * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.straightResistance:
-                                        modAttrVal[15] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : straightResistance * (modAttrData.value / 100f);
+                                        modAttrVal[15] += modAttrData.valueType == ValueType.value ? modAttrData.value : straightResistance * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.cornerResistance:
-                                        modAttrVal[16] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : cornerResistance * (modAttrData.value / 100f);
+                                        modAttrVal[16] += modAttrData.valueType == ValueType.value ? modAttrData.value : cornerResistance * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.climbResistance:
-                                        modAttrVal[17] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : climbResistance * (modAttrData.value / 100f);
+                                        modAttrVal[17] += modAttrData.valueType == ValueType.value ? modAttrData.value : climbResistance * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.cornerStability:
-                                        modAttrVal[18] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : cornerStability * (modAttrData.value / 100f);
+                                        modAttrVal[18] += modAttrData.valueType == ValueType.value ? modAttrData.value : cornerStability * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.stabIncRate:
-                                        modAttrVal[19] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : stabIncRate * (modAttrData.value / 100f);
+                                        modAttrVal[19] += modAttrData.valueType == ValueType.value ? modAttrData.value : stabIncRate * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.stabDecRate:
-                                        modAttrVal[20] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : stabDecRate * (modAttrData.value / 100f);
+                                        modAttrVal[20] += modAttrData.valueType == ValueType.value ? modAttrData.value : stabDecRate * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.energy:
-                                        modAttrVal[21] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : energy * (modAttrData.value / 100f);
+                                        modAttrVal[21] += modAttrData.valueType == ValueType.value ? modAttrData.value : energy * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.enConsRate:
-                                        modAttrVal[22] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : enConsRate * (modAttrData.value / 100f);
+                                        modAttrVal[22] += modAttrData.valueType == ValueType.value ? modAttrData.value : enConsRate * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.enPowers:
-                                        modAttrVal[23] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : enPowerEfficiency * (modAttrData.value / 100f);
+                                        modAttrVal[23] += modAttrData.valueType == ValueType.value ? modAttrData.value : enPowerEfficiency * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.coinFactor:
-                                        modAttrVal[24] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : coinFactor * (modAttrData.value / 100f);
+                                        modAttrVal[24] += modAttrData.valueType == ValueType.value ? modAttrData.value : coinFactor * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.expFactor:
-                                        modAttrVal[25] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : expFactor * (modAttrData.value / 100f);
+                                        modAttrVal[25] += modAttrData.valueType == ValueType.value ? modAttrData.value : expFactor * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.giftFactor:
-                                        modAttrVal[26] += modAttrData.valueType == ModValueType.Add ? modAttrData.value : giftFactor * (modAttrData.value / 100f);
+                                        modAttrVal[26] += modAttrData.valueType == ValueType.value ? modAttrData.value : giftFactor * (modAttrData.value / 100f);
                                         break;
                                 }
                             }

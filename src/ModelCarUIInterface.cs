@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds a ModelCar for the garage screens, with its animations (Anims) and its shadow.
+/// </summary>
+public class ModelCarUIInterface : Twitchy.TwitchyGeneralInterface {
+	public ModelCar car;
+
+	[SerializeField]
+	private VoxelCarShadowController carShadow;
+
+	public VoxelCarShadowController CarShadow {
+		get { return carShadow; }
+	}
+
+	/// <summary>
+	/// Puts the car on this interface, at its origin.
+	/// </summary>
+	public void SetModelCar(ModelCar _car) {
+		car = _car;
+		car.CacheTransform.SetParent(transform, false);
+		car.CacheTransform.localPosition = Vector3.zero;
+		car.CacheTransform.localRotation = Quaternion.identity;
+	}
+}
