@@ -9,9 +9,7 @@ public enum LeanTweenType { notUsed, linear, easeOutBack, easeInOutQuint, easeIn
 
 public class LTDescr
 {
-    static int lastId;
-    public readonly int id = ++lastId;
-    public GameObject gameObject;
+    internal GameObject gameObject;
     public Action onComplete;
     internal Action<object> onCompleteObject;
     internal object onCompleteParam;

@@ -10,7 +10,6 @@ namespace HutongGames.PlayMaker
 {
     public class Fsm
     {
-        public string Name = "FSM";
         public MonoBehaviour Owner { get; internal set; }
         public GameObject GameObject { get { return Owner != null ? Owner.gameObject : null; } }
         public FsmState[] States = new FsmState[0];
@@ -24,19 +23,18 @@ namespace HutongGames.PlayMaker
         public void Event(FsmEvent fsmEvent) { if (fsmEvent != null) Event(fsmEvent.Name); }
         public void Event(FsmEventTarget eventTarget, FsmEvent fsmEvent) { Event(fsmEvent); }
 
-        public FsmState GetState(string stateName) { return Array.Find(States, s => s.Name == stateName); }
         /// <summary>Leaves the active state (its actions' OnExit) and enters the named one (each action's OnEnter).</summary>
         public void SetState(string stateName)
         {
-            FsmState next = GetState(stateName);
+            FsmState next = Array.Find(States, s => s.Name == stateName);
             if (next == null) throw new ArgumentException("No state named " + stateName);
             if (ActiveState != null) foreach (FsmStateAction a in ActiveState.Actions) a.OnExit();
             PreviousActiveState = ActiveState;
             ActiveState = next;
             foreach (FsmStateAction a in next.Actions)
             {
-                a.Fsm = this; a.State = next; a.Finished = false;
                 if (ActiveState != next) return;
+                a.Fsm = this; a.Finished = false;
                 a.OnEnter();
             }
         }
@@ -50,8 +48,6 @@ namespace HutongGames.PlayMaker
 
     public class FsmState
     {
-        public FsmState(Fsm fsm) { Fsm = fsm; }
-        public Fsm Fsm { get; private set; }
         public string Name;
         public FsmStateAction[] Actions = new FsmStateAction[0];
     }
@@ -59,7 +55,6 @@ namespace HutongGames.PlayMaker
     public abstract class FsmStateAction
     {
         public Fsm Fsm { get; set; }
-        public FsmState State { get; set; }
         public GameObject Owner { get { return Fsm != null ? Fsm.GameObject : null; } }
         /// <summary>True once the action has called Finish in its state.</summary>
         public bool Finished { get; set; }
