@@ -313,6 +313,7 @@ public class CarStatusController : MonoBehaviour {
                 // car afterwards.
                 GameObject.Destroy(trail.gameObject);
                 mini4WD.PowerOff();
+                failed = true;
                 if (OnCarFail != null) {
                     OnCarFail(carIdx);
                 }

@@ -1,0 +1,278 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The race below RaceManager: a start pack's car gets its figures from CarSpecs, and runs the
+/// track's lanes through CarStatusController, stepped as RaceManager.FixedUpdate steps it.
+/// </summary>
+public class RaceTests : IDisposable
+{
+    /// <summary>Steps the cars as RaceManager.FixedUpdate does, counting the race time in ms.</summary>
+    class RaceClock : MonoBehaviour
+    {
+        public List<CarStatusController> cars = new List<CarStatusController>();
+        public float timePass;
+
+        void FixedUpdate()
+        {
+            float dt = Time.deltaTime;
+            timePass += dt * 1000;
+            foreach (CarStatusController car in cars) car.UpdateCar(dt);
+        }
+    }
+
+    /// <summary>What a car reported in a race.</summary>
+    class Run
+    {
+        public List<int> lapEnds = new List<int>();
+        public int goalLap;
+        public float goalTime = float.PositiveInfinity;
+        public float failTime = float.PositiveInfinity;
+    }
+
+    readonly List<GameObject> made = new List<GameObject>();
+    readonly PartsDataManager parts;
+    readonly RaceStaticFactors factors;
+
+    /// <summary>
+    /// The scene's managers as the start wires them: GameDataManager holding PartsDataManager (given
+    /// the gameData texts, and the engine curve the scene gives it: a DC motor's torque falls linearly
+    /// from full at rest to none at its rated rpm) and SystemSettingManager (given SystemData).
+    /// </summary>
+    public RaceTests()
+    {
+        GameDataManager data = UnityEngine.Object.FindObjectOfType<GameDataManager>();
+        if (data == null)
+        {
+            data = Make("GameDataManager").AddComponent<GameDataManager>();
+        }
+        parts = (PartsDataManager)Field(data, "_partsDataManager");
+        if (parts == null)
+        {
+            parts = Make("PartsDataManager").AddComponent<PartsDataManager>();
+            parts.Initialize(GameData("PartsData"), GameData("RaceData"), GameData("ModData"));
+            Field(data, "_partsDataManager", parts);
+        }
+        parts.engineCurves = new AnimationCurve[] { new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0)) };
+        if ((SystemSettingManager)Field(data, "_settingManager") == null)
+        {
+            SystemSettingManager settings = Make("SystemSettingManager").AddComponent<SystemSettingManager>();
+            settings.Initialize(GameData("SystemData"));
+            Field(data, "_settingManager", settings);
+        }
+        factors = GameDataManager.PartsDataManager.RaceStaticFactors;
+    }
+
+    public void Dispose()
+    {
+        foreach (GameObject go in made) UnityEngine.Object.DestroyImmediate(go);
+    }
+
+    GameObject Make(string name)
+    {
+        GameObject go = new GameObject(name);
+        made.Add(go);
+        return go;
+    }
+
+    static object Field(GameDataManager data, string name)
+    {
+        return typeof(GameDataManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(data);
+    }
+
+    static void Field(GameDataManager data, string name, object value)
+    {
+        typeof(GameDataManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(data, value);
+    }
+
+    static string GameData(string name)
+    {
+        string dir = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(dir, "src", "BuildInAssets"))) dir = Path.GetDirectoryName(dir);
+        return File.ReadAllText(Path.Combine(dir, "src", "BuildInAssets", "gameData.unity3d", name + ".txt"));
+    }
+
+    /// <summary>
+    /// The first start pack's car (PACK_SPEED) with the battery the race adds (E0001), as
+    /// LoadInGameAction hands it to RaceManager; motorId, when given, replaces the pack's motor.
+    /// </summary>
+    RaceCarData StartPackCar(string motorId = null)
+    {
+        var beginning = (Dictionary<string, object>)MiniJSON.Json.Deserialize(GameData("BeginningData"));
+        var pack = (Dictionary<string, object>)((List<object>)beginning["startPack"])[0];
+        var car = (Dictionary<string, object>)pack["car"];
+        car["name"] = "Starter";
+        if (motorId != null) ((Dictionary<string, object>)car["motor"])["partId"] = motorId;
+        RaceCarData carData = parts.GetRaceCarData(car);
+        carData.partsDict.Add(EditablePartTypeEnum.battery, new BatteryData(parts.GetPartsDict("E0001")));
+        return carData;
+    }
+
+    /// <summary>
+    /// The track of the stages (track_01) from the built-in content the game installs, instantiated
+    /// from its bundle's main asset as RaceManager.SetupTrack does.
+    /// </summary>
+    Track LoadTrack()
+    {
+        TextAsset content = Resources.Load("BuildInAssets", typeof(TextAsset)) as TextAsset;
+        byte[] bundleBytes;
+        using (ZipArchive zip = new ZipArchive(new MemoryStream(content.bytes)))
+        using (Stream entry = zip.GetEntry("Tracks/track_01.unity3d").Open())
+        {
+            MemoryStream m = new MemoryStream();
+            entry.CopyTo(m);
+            bundleBytes = m.ToArray();
+        }
+        AssetBundle bundle = AssetBundle.CreateFromMemoryImmediate(bundleBytes);
+        GameObject trackGO = UnityEngine.Object.Instantiate(bundle.mainAsset) as GameObject;
+        made.Add(trackGO);
+        bundle.Unload(false);
+        return trackGO.GetComponent<Track>();
+    }
+
+    /// <summary>
+    /// Races the cars on the track (car i on lane i) as RaceManager does: a holder with a
+    /// CarStatusController and the car's model for each, Init, TurnOn, then a fixed step a frame.
+    /// Runs until every car has reached the goal or failed.
+    /// </summary>
+    List<Run> Race(Track track, params CarSpecs[] specs)
+    {
+        RaceClock clock = Make("RaceManager").AddComponent<RaceClock>();
+        List<Run> runs = new List<Run>();
+        for (int i = 0; i < specs.Length; i++)
+        {
+            GameObject holder = Make("CAR" + i.ToString("00"));
+            CarStatusController car = holder.AddComponent<CarStatusController>();
+            ModelCar model = new GameObject("ModelCar").AddComponent<ModelCar>();
+            model.CacheTransform.SetParent(holder.transform);
+            car.Init(i, specs[i], factors, track, model);
+
+            Run run = new Run();
+            car.OnEnterLapEnd += (idx, lap, goal) => {
+                if (goal) { run.goalLap = lap; run.goalTime = clock.timePass; }
+                else run.lapEnds.Add(lap);
+            };
+            car.OnCarFail += idx => run.failTime = clock.timePass;
+            runs.Add(run);
+            clock.cars.Add(car);
+        }
+        foreach (CarStatusController car in clock.cars) car.TurnOn();
+        PlayerLoop.RunUntil(() => clock.cars.TrueForAll(c => c.Goal || c.Failed), 10000);
+        return runs;
+    }
+
+    [Fact]
+    public void StartPackCarGetsItsFiguresFromItsParts()
+    {
+        CarSpecs specs = new CarSpecs(StartPackCar(), factors);
+
+        // Wheel wh_01 (radius 11) with tire tr_01 (4 thick): r = 0.015 m; motor m_01: 14000 rpm,
+        // torque 2; gearset gr_01: ratio 4.
+        // Speed: 0.015 * 14000 / 4 * 0.10472 * 3.6 = 19.792 km/h, to 2 places 19.79.
+        Assert.Equal(19.79f, specs.CarSpeed(), 3);
+        // Drive force: 2 / 1000 * 4 / 0.015 = 0.5333, to 2 places 0.53, times 1000.
+        Assert.Equal(530f, specs.CarDriveForce(), 3);
+        // Weight: body 18 + chassis 30 + motor 17 + gearset 4 + wheel 8 + tire 8 + stays 4, 3, 4
+        // + rollers 2, 2, 2 + battery 46 = 148 g.
+        Assert.Equal(148f, specs.CarWeight(), 3);
+        // Rollers rr_01, rr_01, rr_02 (anti-resistance 250, 250, 300; angle 0): all three set
+        // (ALL) and, front size S+S against rear M+S, set for stability (Stable). With the maximum
+        // 1000: straight (1000 - 800/3) * 1.1 * 1.15 - 800/3 = 661.0; corner (1000 - 550/2) * 1.15
+        // - 800/3 = 567.083; in-car 2000 - (gearset 300 + chassis 300) = 1400.
+        // 4 * 1000 - 661.0 - 567.083 - 1400 = 1371.917.
+        Assert.Equal(1371.917f, specs.CarTotalAntiRes(), 0.01f);
+        // Stability: rollers 120 + 120 + 150 = 390, * 1.1 (ALL) * 1.2 (Stable) = 514.8, * 0.001,
+        // shown * 1000 and cut to 514.
+        Assert.Equal(514, specs.CarStability());
+    }
+
+    [Fact]
+    public void StartPackCarRunsTheLanesToTheGoal()
+    {
+        Track track = LoadTrack();
+        CarSpecs specs = new CarSpecs(StartPackCar(), factors);
+
+        Run run = Race(track, specs)[0];
+
+        // Three lanes, three laps: laps 2 and 3 begin at the lane's LapEnd points, and the goal
+        // reports one more than the laps run, as CarStatusController counts it.
+        Assert.Equal(3, track.lanesData.numOfLanes);
+        Assert.Equal(new List<int> { 2, 3 }, run.lapEnds);
+        Assert.Equal(4, run.goalLap);
+        Assert.True(float.IsPositiveInfinity(run.failTime));
+        // No car covers the race distance faster than at its top speed all the way: the track
+        // moves a car 2 units a second for each km/h.
+        float fastest = track.CountPathLength() / (specs.CarSpeed() * 2) * 1000;
+        Assert.InRange(run.goalTime, fastest, 60000f);
+    }
+
+    [Fact]
+    public void CarWithAWeakerMotorFinishesLater()
+    {
+        Track track = LoadTrack();
+        // m_01 (14000 rpm, torque 2.0) against m_03 (15500 rpm, torque 2.6), the rest the same.
+        CarSpecs weaker = new CarSpecs(StartPackCar(), factors);
+        CarSpecs stronger = new CarSpecs(StartPackCar("m_03"), factors);
+
+        List<Run> runs = Race(track, weaker, stronger);
+
+        Assert.Equal(4, runs[0].goalLap);
+        Assert.Equal(4, runs[1].goalLap);
+        Assert.True(runs[0].goalTime > runs[1].goalTime);
+    }
+
+    [Fact]
+    public void CarThatLosesItsStabilityIsThrownOffTheTrackAndFails()
+    {
+        Track track = LoadTrack();
+        float[] failTimes = new float[2];
+        for (int attempt = 0; attempt < 2; attempt++)
+        {
+            CarSpecs specs = new CarSpecs(StartPackCar(), factors);
+            // Its stability drains twenty times as fast in the turns: at the next corner point the
+            // dice is rolled against the low bands' fail rates, a failed roll throws the car into a
+            // jump, and it flies straight on while the turn bends away.
+            specs.stabDecRate *= 20;
+            UnityEngine.Random.InitState(7);
+
+            Run run = Race(track, specs)[0];
+
+            Assert.False(float.IsPositiveInfinity(run.failTime));
+            Assert.Equal(0, run.goalLap);
+            failTimes[attempt] = run.failTime;
+        }
+        // The same seed repeats the same race.
+        Assert.Equal(failTimes[0], failTimes[1]);
+    }
+
+    [Fact]
+    public void Mini4WDStepsFromRest()
+    {
+        CarSpecs specs = new CarSpecs(StartPackCar(), factors);
+        Mini4WD car = Make("Mini4WD").AddComponent<Mini4WD>();
+        car.Init(specs, GameDataManager.PartsDataManager.engineCurves[0], factors);
+        car.PowerOn();
+
+        // At rest the motor gives its full torque: 2 / 1000 * 1.05 (the battery's first stage, full
+        // above 60 %) = 0.0021; drive force 0.0021 * 4 / 0.015 = 0.56 N, and nothing resists yet.
+        // a = 0.56 / 0.148 = 3.78378 m/s2, v = 0.02 * a = 0.0756757 m/s = 0.272432 km/h.
+        car.DoPhysics(0.02f);
+        Assert.Equal(0.272432f, car.ResultSpeed, 4);
+        // Energy 400 * 3600 = 1440000, drained by 60 * 100 / 0.7 a second: 171.4286 in the step.
+        Assert.Equal(1f - 171.4286f / 1440000f, car.CurrentEnergyPercent, 6);
+
+        // Second step: the motor turns at v / r / 0.10472 * 4 = 192.70 rpm, so the torque falls to
+        // 2 * (1 - 0.019270 / 1.4) / 1000 * 1.05 = 0.0020711, plus the wheels' inertia 0.016 *
+        // 0.015 / 2 * a = 0.00045405: drive force 0.0025252 * 4 / 0.015 = 0.67338 N. Against it:
+        // rolling (0.005 + 0.02) * v = 0.0018919, air v^2 * 0.00171 * 1.2 = 0.0000118, inertia
+        // 0.148 * a = 0.56, straight and in-car (0.00661 + 0.014) * v = 0.0015597: 0.56346 N.
+        // a = (0.67338 - 0.56346) / 0.148 = 0.74270, v = 0.0756757 + 0.0148540 = 0.0905297 m/s.
+        car.DoPhysics(0.02f);
+        Assert.Equal(0.0905297f * 3.6f, car.ResultSpeed, 3);
+    }
+}
