@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// The track: the component on a track bundle's main asset. It holds the parts TrackBuilder lays out,
@@ -25,14 +26,7 @@ public class Track : MonoBehaviour {
 	/// index. Events on the same point keep their order.
 	/// </summary>
 	public LaneEventData[] GetLaneEventDataArray(int lane) {
-		List<LaneEventData> events = new List<LaneEventData>(lanesData.lanes[lane].events);
-		List<LaneEventData> sorted = new List<LaneEventData>();
-		foreach (LaneEventData e in events) {
-			int i = sorted.Count;
-			while (i > 0 && sorted[i - 1].point > e.point) i--;
-			sorted.Insert(i, e);
-		}
-		return sorted.ToArray();
+		return lanesData.lanes[lane].events.OrderBy(e => e.point).ToArray();
 	}
 
 	/// <summary>
