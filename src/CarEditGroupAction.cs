@@ -201,7 +201,7 @@ public class CarEditGroupAction : TwitchyGroupedAction
     {
         addPage(MainUIController.PageEnum.Loader, delegate {
             Dictionary<string, string> dict = GameDataManager.PlayerDataManager.GetCarPartIdDict(carId);
-            var changedKeys = carDetail.DictFindValueDiff<string, string>(dict);
+            var changedKeys = IteratorGeneral.DictFindValueDiff<string, string>(carDetail, dict);
             int cnt = changedKeys.Length;
             if (cnt <= 0) {
                 if (_isCarSaveCallback != null) {

@@ -223,7 +223,7 @@ public class DailyBonusPanel : UIPanelView
 
 				// Body parts use a tint taken from an integer colour plus a sticker overlay; this
 				// branch assumes the cell is a PartItemCell.
-				if (partType == PartsType.Body)
+				if (partType == PartsType.body)
 				{
 					var st = dict["sticker"].ToString();
 					var cl = System.Convert.ToInt32(dict["color"]);

@@ -234,6 +234,7 @@ public enum RollerWidthSetUp
 
 public enum SizeType
 {
+    none = -1,
     XS,
     S,
     M,

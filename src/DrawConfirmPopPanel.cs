@@ -71,7 +71,7 @@ public class DrawConfirmPopPanel : ConfirmPopPanel
 				partsDetailsBox.SetData(string.Empty, partsData);
 
 				UIResourceManager.SetPartIcon(partsData.resId, Interfaces[3].imgs[0], partsData.type, true);
-				if(partsData.type == PartsType.Body)
+				if(partsData.type == PartsType.body)
 				{
 					UIResourceManager.SetPartIcon(((BodyData)partsData).sticker, Interfaces[3].imgs[1], partsData.type, true);
 					Interfaces[3].imgs[0].color = ((BodyData)partsData).color;
@@ -164,7 +164,7 @@ public class DrawConfirmPopPanel : ConfirmPopPanel
 				UIResourceManager.SetPartIcon(id, item.IconImage, partsType);
 
 				item.Text = string.Empty;
-				if (partsType == PartsType.Body)
+				if (partsType == PartsType.body)
 				{
 					var st = dict["sticker"].ToString();
 					var cl = System.Convert.ToInt32(dict["color"]);

@@ -150,7 +150,7 @@ public class MailsPanel : UIPanelView
 
                                 // Body parts are tinted with their stored colour and get their
                                 // sticker drawn over the base icon.
-                                if(partType == PartsType.BODY)
+                                if(partType == PartsType.body)
                                 {
                                     Dictionary<string, object> bodyParts = GameDataManager.PartsDataManager.GetPartsDict(partId);
                                     string stickerId = bodyParts["sticker"].ToString();

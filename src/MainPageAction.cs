@@ -568,7 +568,7 @@ public class MainPageAction : TwitchyAction
 				
 				// Wheel crowns are drawn as a tinted base icon with a sticker icon layered over
 				// it.
-				if(PartsType == PartsType.WheelCrown)
+				if(PartsType == PartsType.body)
 				{
 					string stickerPartId = redeemablePart["sticker"].ToString();
 					int colorInt = Convert.ToInt32(redeemablePart["color"]);

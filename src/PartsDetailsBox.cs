@@ -145,7 +145,7 @@ public class PartsDetailsBox : MonoBehaviour
     /// </summary>
     private void HandleOnClickModSlot(int idx)
     {
-        if (partData.modSlots[idx].type == ModSlotType.non)
+        if (partData.modSlots[idx].type == ModSlotType.none)
         {
             if (onClickMenuButton != null)
                 onClickMenuButton(1);
@@ -335,7 +335,7 @@ public class PartsDetailsBox : MonoBehaviour
             modSlotObj.onClickButton = HandleOnClickModSlot;
             // Empty and "NONE" slots both get the "MOD_NOW" label. Their colour still follows the
             // slot type below.
-            if (modSlots[i].type == ModSlotType.non)
+            if (modSlots[i].type == ModSlotType.none)
             {
                 modSlotObj.ButtonName.text = TwitchyDynamicLocalizer.Get("MOD_NOW");
             }

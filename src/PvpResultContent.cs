@@ -112,11 +112,11 @@ public class PvpResultContent : MonoBehaviour {
                     PartItemCell itemCell = (PartItemCell)cell;
                     if (itemKeys[i] == "giftpoints")
                     {
-                        itemCell.icon = UIResourceManager.GetCurrencyIcon(GameDataManager.StoreDataManager.Currency.giftpoints);
+                        itemCell.icon = UIResourceManager.GetCurrencyIcon(StoreDataManager.Currency.giftpoints);
                     }
                     else if (itemKeys[i] == "Stamina")
                     {
-                        itemCell.icon = UIResourceManager.GetStaminaIcon(CircuitsEnums.StaminaType.Stamina);
+                        itemCell.icon = UIResourceManager.GetStaminaIcon(StaminaType.Stamina);
                     }                    
                     itemCell.Text = "x" + (itemQty[i]).ToString();
                 });

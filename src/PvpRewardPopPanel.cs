@@ -52,7 +52,7 @@ public class PvpRewardPopPanel : PopPanel
 		playerReward.icon = UIResourceManager.BadgesSprites[(int)playerBadge];
 		playerReward.RewardTitle = TwitchyDynamicLocalizer.Get(playerBadgeName);
 		// The none badge gets an icon and title but no reward items.
-		if (playerBadge !=  PvpDataManager.Badge.none)
+		if (playerBadge !=  PvpDataManager.Badge.Nothing)
 		{
 			playerReward.SetItems(rewardItems.Count, delegate(int itemIdx, ItemCell rewardItem) {
 				Dictionary<string, object> _reward = (Dictionary<string, object>)rewardItems[itemIdx];

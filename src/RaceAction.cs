@@ -70,7 +70,7 @@ public class PvpTrackInfoAction : PvpGroupAction {
 							if (_isRaceStartable) {
 								changeGroupAction(0, MainUIController.ChangePanelSubmission.ChangeActionFlag.HideMenuPair);
 							} else {
-								removePage(MainUIController.PageEnum.Loader, ignoreTitle: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
+								removePage(MainUIController.PageEnum.Loader, _changeActionFlag: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
 								// When the race cannot start, the panel's third internal button is
 								// exited so it no longer stays pressed.
 								pvpTrackInfoPanel.InternalButtonAry[2].AtExit();
@@ -80,7 +80,7 @@ public class PvpTrackInfoAction : PvpGroupAction {
 				} else {	// 不符合比賽規定
 					var popup = PopupController.AddMessagePopup(" ", notRaceable);
 					popup.onResponded = respond => {
-						removePage(MainUIController.PageEnum.Loader, ignoreTitle: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
+						removePage(MainUIController.PageEnum.Loader, _changeActionFlag: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
 					};
 				}
 			} else {
@@ -88,7 +88,7 @@ public class PvpTrackInfoAction : PvpGroupAction {
 				// choice and a tap on the dim background all close it the same way.
 				swapPage(MainUIController.PageEnum.CarNotRaceablePopPanel, MainUIController.PageEnum.Loader, () => {
 					Action popPanelBack = () => {
-						removePage(MainUIController.PageEnum.CarNotRaceablePopPanel, ignoreTitle: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
+						removePage(MainUIController.PageEnum.CarNotRaceablePopPanel, _changeActionFlag: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
 					};
 					var confirmPopPanel = (ConfirmPopPanel)(MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.CarNotRaceablePopPanel));
 					var popPanelDimBackground = (PopPanelDimBackgroundPanel)(MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.PopPanelDimBackground));
@@ -97,9 +97,9 @@ public class PvpTrackInfoAction : PvpGroupAction {
 						popPanelBack();
 					};
 					popPanelDimBackground.OnClickDimBackground  += popPanelBack;
-				}, ignoreTitle: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
+				}, _changeActionFlag: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
 			}
-		}, ignoreTitle: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
+		}, _changeActionFlag: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
 	} 
 	protected override void firstPageEntering () {
 		pvpTrackInfoPanel = (PvpTrackInfoPanel)MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.PvpTrackInfo);

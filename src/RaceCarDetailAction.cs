@@ -110,7 +110,7 @@ public class RaceCarDetailAction : RaceCarSelectGroupAction {
 			} else {
 				swapPage(MainUIController.PageEnum.CarNotRaceablePopPanel, MainUIController.PageEnum.Loader, () => {
 					Action popPanelBack = () => {
-						removePage(MainUIController.PageEnum.CarNotRaceablePopPanel, ignoreTitle: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
+						removePage(MainUIController.PageEnum.CarNotRaceablePopPanel, _changeActionFlag: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
 					};
 					var confirmPopPanel = (ConfirmPopPanel)(MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.CarNotRaceablePopPanel));
 					var popPanelDimBackground = (PopPanelDimBackgroundPanel)(MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.PopPanelDimBackground));
@@ -119,9 +119,9 @@ public class RaceCarDetailAction : RaceCarSelectGroupAction {
 						popPanelBack();
 					};
 					popPanelDimBackground.OnClickDimBackground  += popPanelBack;
-				}, ignoreTitle: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
+				}, _changeActionFlag: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
 			}
-		}, ignoreTitle: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
+		}, _changeActionFlag: MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
 	}
 
 	#region MonoBehavior

@@ -665,7 +665,7 @@ public class RaceManager : Twitchy.TwitchySingleton<RaceManager> {
 
     if (goal) {
       switch (winType) {
-        case WinType.arrive: {
+        case WinType.win_opponent: {
             // When the race ends, cars are ranked by finish time, earliest first. Cars that failed
             // or did not finish keep PositiveInfinity, so they sort after every finisher.
             carPos.Sort((int p1, int p2) => {

@@ -162,7 +162,7 @@ public class StageResultContent : MonoBehaviour {
                     {
                         if (itemKeys[i] == "gems")
                         {
-                            cell.icon = UIResourceManager.GetCurrencyIcon(GameDataManager.StoreDataManager.Currency.gems);
+                            cell.icon = UIResourceManager.GetCurrencyIcon(StoreDataManager.Currency.gems);
                         }
                         else if (itemKeys[i] == "part")
                         {

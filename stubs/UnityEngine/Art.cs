@@ -226,7 +226,11 @@ namespace UnityEngine
         public void MovePosition(Vector3 p) { transform.position = p; }
         public void MoveRotation(Quaternion r) { transform.rotation = r; }
     }
-    public class Collider : Component { public bool enabled = true, isTrigger; public Bounds bounds; public PhysicMaterial material; }
+    public class Collider : Component
+    {
+        public bool enabled = true, isTrigger; public Bounds bounds; public PhysicMaterial material;
+        public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { hit = new RaycastHit(); return false; }
+    }
     public class BoxCollider : Collider { public Vector3 center, size = Vector3.one; }
     public class SphereCollider : Collider { public Vector3 center; public float radius = 0.5f; }
     public class MeshCollider : Collider { public Mesh sharedMesh; }

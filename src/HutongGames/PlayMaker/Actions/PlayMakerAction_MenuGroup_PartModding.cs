@@ -407,18 +407,18 @@ namespace HutongGames.PlayMaker.Actions {
         }
 
         /// <summary>
-        /// Steps through EditablePartTypeEnum with wrap-around and never stops on sticker. Going
-        /// forward from sticker lands on body and going back lands on rearwing. For example, if
-        /// sticker follows rearwing, rearwing with +1 gives body instead of sticker.
+        /// Steps through EditablePartTypeEnum with wrap-around and never stops on battery. Going
+        /// forward from battery lands on body and going back lands on rearroller. For example,
+        /// rearroller with +1 gives body instead of battery.
         /// </summary>
         private int NextEditablePartTypeEnum(int current, int delta) {
             int next = Twitchy.Math.MathGeneral.IndexLoop((int)System.Enum.GetValues(typeof(EditablePartTypeEnum)).Length, current, delta);
 
-            if (next == (int)EditablePartTypeEnum.sticker && delta > 0) {
+            if (next == (int)EditablePartTypeEnum.battery && delta > 0) {
                 next = (int)EditablePartTypeEnum.body;
             }
-            else if (next == (int)EditablePartTypeEnum.sticker && delta < 0) {
-                next = (int)EditablePartTypeEnum.rearwing;
+            else if (next == (int)EditablePartTypeEnum.battery && delta < 0) {
+                next = (int)EditablePartTypeEnum.rearroller;
             }
 
             return next;
