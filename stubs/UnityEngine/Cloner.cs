@@ -1,5 +1,6 @@
 // Stand-in for Unity's Instantiate: copies a GameObject hierarchy with its components' serialized fields
-// (public or [SerializeField]), pointing references inside the copied hierarchy at their copies, as Unity does.
+// (public or [SerializeField]), pointing references inside the copied hierarchy at their copies, as Unity does;
+// and, like Unity's serializer, gives a new component's serialized fields empty values instead of null.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -70,6 +71,25 @@ namespace UnityEngine
                     bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), true);
                     if (!serialized || !Serializable(f.FieldType)) continue;
                     f.SetValue(to, Copy(f.GetValue(from), map));
+                }
+        }
+
+        /// <summary>What Unity's serializer does for a new component: its serialized fields left null get an empty
+        /// string, an empty array or list, or a new instance of a serializable class.</summary>
+        internal static void InitSerialized(object target, int depth = 0)
+        {
+            if (depth > 7) return;
+            for (Type t = target.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
+                    Type ft = f.FieldType;
+                    if (!Serializable(ft) || typeof(Object).IsAssignableFrom(ft) || ft.IsValueType || f.GetValue(target) != null) continue;
+                    object value;
+                    if (ft == typeof(string)) value = "";
+                    else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
+                    else { value = Activator.CreateInstance(ft, true); if (!(value is IList)) InitSerialized(value, depth + 1); }
+                    f.SetValue(target, value);
                 }
         }
 

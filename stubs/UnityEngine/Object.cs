@@ -127,6 +127,7 @@ namespace UnityEngine
         internal Component AttachComponent(Type type)
         {
             Component c = (Component)Activator.CreateInstance(type, true);
+            Cloner.InitSerialized(c);
             c.go = this;
             if (c is Transform && tr != null) throw new InvalidOperationException("A GameObject has one Transform.");
             if (c is Transform) tr = (Transform)c;
