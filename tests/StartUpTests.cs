@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>One init scene for the start-up tests, as the start program builds it, with its own data folder and
+/// server state; the start-up chain is run once.</summary>
+public class StartedGame : IDisposable
+{
+    public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+    public readonly InitScene Scene;
+    public readonly bool ContentInstalled, LocalInitialized;
+
+    public StartedGame()
+    {
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(DataFolder, "data"));
+        Scene = InitScene.Start(Path.Combine(DataFolder, "server"));
+        ContentInstalled = StartChain.DownloadContent(Console.WriteLine);
+        LocalInitialized = StartChain.LocalInitialization(null);
+    }
+
+    public void Dispose()
+    {
+        Scene.Dispose();
+        Directory.Delete(DataFolder, true);
+    }
+}
+
+[CollectionDefinition("started game")]
+public class StartedGameCollection : ICollectionFixture<StartedGame> { }
+
+[Collection("started game")]
+public class StartUpTests
+{
+    readonly StartedGame game;
+    public StartUpTests(StartedGame game) { this.game = game; }
+
+    [Fact]
+    public void BuiltInContentIsUnpackedIndexedAndTheServersItemInstalled()
+    {
+        Assert.True(game.ContentInstalled);
+        string data = Application.persistentDataPath;
+        Assert.True(File.Exists(Path.Combine(data, "gameData.unity3d")));
+        Dictionary<string, object> history = GameLocalSaveManager.GetUpdateHistory();
+        Assert.True(history.ContainsKey("InstalledBuildInAssets"));
+        // Every item the server lists is recorded with its version.
+        Assert.True(history.Count >= 2);
+        DLCManager dlc = UnityEngine.Object.FindObjectOfType<DLCManager>();
+        Assert.NotEmpty(dlc.DownloadedRefDict);
+    }
+
+    [Fact]
+    public void MaintenanceAnswerReachesTheErrorCallback()
+    {
+        string error = null;
+        DLCManager.AddErrorCallback((task, e) => error = e);
+        game.Scene.Server.Maintenance = true;
+        try
+        {
+            DLCManager.CheckAndDownloadAsset();
+            PlayerLoop.RunUntil(() => error != null, 5000);
+        }
+        finally { game.Scene.Server.Maintenance = false; }
+        Assert.Equal("SRV_MAINT", error);
+    }
+
+    [Fact]
+    public void GameDataLoadsPartFigures()
+    {
+        Assert.True(game.LocalInitialized);
+        PartsDataManager parts = GameDataManager.PartsDataManager;
+        List<string> motors = parts.GetPartsList(PartsType.motor);
+        Assert.NotEmpty(motors);
+        Dictionary<string, object> motor = parts.GetPartsDict(motors[0]);
+        Assert.True(motor.ContainsKey("maxLevel"));
+        Assert.Equal(PartsType.motor, PartsDataManager.GetPartsTypeByPartId(motors[0]));
+    }
+
+    [Fact]
+    public void LocalSaveIsEncryptedAndReadsBack()
+    {
+        GameLocalSaveManager.SetPlayerCredential("P123", "secret0001");
+        string raw = File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerLocal.dat"));
+        Assert.DoesNotContain("secret0001", raw);
+        Assert.NotEqual('{', raw[0]);
+        GameLocalSaveManager.ReloadPlayerLocalData();
+        Assert.Equal("secret0001", GameLocalSaveManager.GetPlayerCredential()["secret"]);
+        GameLocalSaveManager.RemovePlayerCredential();
+    }
+
+    [Fact]
+    public void LanguageSwitchesAndKeysResolve()
+    {
+        string[] languages = Twitchy.Localization.TwitchyLocalizeBase.KnownLanguages;
+        string target = languages[languages.Length - 1];
+        Twitchy.Localization.TwitchyLocalizeBase.Language = target;
+        PlayerLoop.RunFrames(3);
+        Assert.Equal(target, Twitchy.Localization.TwitchyLocalizeBase.Language);
+        Assert.True(Twitchy.Localization.TwitchyDynamicLocalizer.Exists("LOADING"));
+        Assert.NotEqual("LOADING", Twitchy.Localization.TwitchyDynamicLocalizer.Get("LOADING"));
+    }
+}
