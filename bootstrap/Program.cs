@@ -23,12 +23,25 @@ public static class Program
                 dlc.DownloadedMeshDict.Count + " meshes, " + dlc.DownloadedTextureDict.Count + " textures, " + dlc.DownloadedRefDict.Count + " reference files");
             if (!StartChain.LocalInitialization(p => Console.WriteLine("local initialisation " + (int)(p * 100) + "%"))) return 2;
             Report();
+            if (!PlayerStart.SignUpOrLogIn(Console.WriteLine)) return 3;
+            if (!PlayerStart.PreMainLoads()) return 4;
+            ReportPlayer();
             return 0;
         }
         finally
         {
             scene.Dispose();
         }
+    }
+
+    static void ReportPlayer()
+    {
+        PlayerDataManager player = GameDataManager.PlayerDataManager;
+        Console.WriteLine("player " + player.PlayerId + ", friend code " + player.FriendCode + ", coins " + player.GetCurrency(StoreDataManager.Currency.coins) +
+            ", gems " + player.GetCurrency(StoreDataManager.Currency.gems));
+        Console.WriteLine("parts: " + player.PlayerPartDict.Count + ", cars: " + player.NumOfCar + ", main car " + player.MainCarId);
+        Console.WriteLine("events: " + string.Join(", ", GameDataManager.StageDataManager.GetCurrentEventIds()));
+        Console.WriteLine("daily bonus due: " + player.HasDailyBonus() + ", mails: " + player.MailData.Count);
     }
 
     static void Report()
