@@ -51,7 +51,7 @@ public class CarEditGroupAction : TwitchyGroupedAction
     /// Sets one slot and returns the part id it held before, or null if the slot had no entry, so
     /// callers can tell which part was swapped out.
     /// </summary>
-    protected string UpdateModifiedCarDetail(string key, string value)
+    protected string UpdateModifiedCarDetail(string key, string value = null)
     {
         TwitchyDebug.Log("UpdateModifiedCarDetail- " + key + ":" + value);
         string prev = null;

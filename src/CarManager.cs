@@ -12,6 +12,10 @@ public static class CarManager {
 		SetupRaceCar(car, GameDataManager.PlayerDataManager.GetRaceCarData(carId), callback);
 	}
 
+	public static void SetupPlayerCar(ModelCar car, Dictionary<string, string> carPartIdDict, Action<string> callback) {
+		SetupRaceCar(car, GameDataManager.PlayerDataManager.GetRaceCarData(carPartIdDict), callback);
+	}
+
 	public static void SetupRaceCar(ModelCar car, Dictionary<string, object> carDict, Action<string> callback) {
 		SetupRaceCar(car, GameDataManager.PartsDataManager.GetRaceCarData(carDict), callback);
 	}

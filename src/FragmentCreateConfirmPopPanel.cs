@@ -18,7 +18,7 @@ public class FragmentCreateConfirmPopPanel : ConfirmPopPanel
     protected override void Set()
     {
         string partId = (string)_partData["id"];
-        CircuitsEnums.PartsType partsType = GameDataManager.PartsDataManager.GetPartsTypeByPartId(partId);
+        PartsType partsType = PartsDataManager.GetPartsTypeByPartId(partId);
         int colorInt = Convert.ToInt32(_partData["color"]);
         Color partsColor = (Color)Util.IntToColor(colorInt);
         string modelId = partId;
@@ -28,7 +28,7 @@ public class FragmentCreateConfirmPopPanel : ConfirmPopPanel
         UIResourceManager.SetPartIcon(modelId, Interfaces[0].imgs[0], partsType, true);
         // Only body parts show a sticker layer and tint. Other parts hide the second image and
         // reset the tint to white.
-        if (partsType == CircuitsEnums.PartsType.body)
+        if (partsType == PartsType.body)
         {
             string sticker = (string)_partData["sticker"];
             UIResourceManager.SetPartIcon(sticker, Interfaces[0].imgs[1], partsType, true);

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds a ModelCar for the garage screens, with its animations (Anims) and its shadow.
+/// Holds a ModelCar for the garage screens, with its animations (Anims), its shadow and the swinger
+/// that sways it with the device's tilt.
 /// </summary>
 public class ModelCarUIInterface : Twitchy.TwitchyGeneralInterface {
 	public ModelCar car;
@@ -11,6 +12,13 @@ public class ModelCarUIInterface : Twitchy.TwitchyGeneralInterface {
 
 	public VoxelCarShadowController CarShadow {
 		get { return carShadow; }
+	}
+
+	[SerializeField]
+	private Twitchy.TwitchySwinger swinger;
+
+	public Twitchy.TwitchySwinger Swinger {
+		get { return swinger; }
 	}
 
 	/// <summary>

@@ -19,7 +19,7 @@ public class NewPlayerGroupAction : TwitchyGroupedAction
     protected static string newPlayerChosenAvatarID;
     protected static Dictionary<string,object> newPlayerPack;
 
-    protected static NewPlayerAction_SelectableCar[] selectableCars;
+    protected static ModelCarUIInterface[] selectableCars;
     protected static TwitchySwinger[] selectableCarShadows;
     protected System.Action onBeginDataRetrieved;
 

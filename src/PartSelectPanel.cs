@@ -13,6 +13,14 @@ using Twitchy.UI;
 public class PartSelectPanel : UIPanelView
 {
 	/// <summary>
+	/// States of the panel's animation; Default is its starting state.
+	/// </summary>
+	public enum AnimationGroup
+	{
+		Default
+	}
+
+	/// <summary>
 	/// A null ID stands for "no part"; string.IsNullOrEmpty checks alongside it also treat an empty
 	/// string as none.
 	/// </summary>
@@ -335,7 +343,7 @@ public class PartSelectPanel : UIPanelView
 	/// Restores the previously focused cell to equipped or default look, then focuses the new one
 	/// and refreshes the hint and detail box.
 	/// </summary>
-	public void SetFocusedPart(string _partID,  bool _isPlaySFX = true)
+	public void SetFocusedPart(string _partID = PART_EMPTY_ID,  bool _isPlaySFX = true)
 	{
         if (!string.IsNullOrEmpty(this.partIDFocused) && this.partIDFocused != PART_EMPTY_ID)
 		{
@@ -401,7 +409,7 @@ public class PartSelectPanel : UIPanelView
     /// Resets the old equipped cell and marks the new one; the old ID must already have a cell or
     /// the lookup throws.
     /// </summary>
-    public void SetEquipPart(string _partID, bool _isPlaySFX = true)
+    public void SetEquipPart(string _partID = PART_EMPTY_ID, bool _isPlaySFX = true)
     {
         if (this.partIDEquipped != null)
         {

@@ -149,7 +149,7 @@ public class PartUpgradePanel : UIPanelView
             PopupController.AddMessagePopup(" ", TwitchyDynamicLocalizer.Get("PARTS_LEVEL_MAX"));
             return;
         }
-        SelectableCell partCell = partCells[_id];
+        PartSelectableCell partCell = partCells[_id];
         if (partCell.IsUsed())
         {
             PopupController.AddMessagePopup(" ", TwitchyDynamicLocalizer.Get("UNABLE_SELECT"));

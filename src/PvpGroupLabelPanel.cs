@@ -11,6 +11,20 @@ using System;
 public class PvpGroupLabelPanel : UIPanelView
 {
 	/// <summary>
+	/// Sub-button indices of internal button 0 reported by OnClickCarBtns: the left (player's) car
+	/// buttons first, then the right (opponent's).
+	/// </summary>
+	public enum LeftCarButtonControls : byte
+	{
+		UpgradeCarButton
+	}
+
+	public enum RightCarButtonControls : byte
+	{
+		RightUpgradeCarButton = 1
+	}
+
+	/// <summary>
 	/// When the timer expired.
 	/// </summary>
 	public System.Action onExpiredTimer;

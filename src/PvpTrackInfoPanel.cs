@@ -11,6 +11,19 @@ using Twitchy.UI;
 /// </summary>
 public class PvpTrackInfoPanel : UIPanelView
 {
+	public enum AnimStateIndex
+	{
+		Idle,
+		Enter
+	}
+
+	/// <summary>
+	/// The start button is the third one, the button the action releases when a race cannot start.
+	/// </summary>
+	public enum ButtonID
+	{
+		StartPvc = 2
+	}
 
 	/// <summary>
 	/// When change lane.

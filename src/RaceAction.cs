@@ -107,7 +107,7 @@ public class PvpTrackInfoAction : PvpGroupAction {
 		pvpTrackInfoPanel.OnClickPanelButton += handleOnClickPvpTrackInfoPanelBtn;
 		pvpTrackInfoPanel.OnClickBackButton += pageBacked;
 		pvpTrackInfoPanel.OnChangeLane += handleOnClickChangeLane;
-		pvpTrackInfoPanel.PlayAnimation((int)PvpTrackInfoPanel.AnimStateIndex.Enter, isPlayEffectAnim: true);
+		pvpTrackInfoPanel.PlayAnimation((int)PvpTrackInfoPanel.AnimStateIndex.Enter, _isCompleteImmediately: true);
 		pageLoading(() => {
 			PvpGroupAction.pvpGroupLabelPanel.OnClickCarBtns += handleOnClickCarBtns;
 			ReloadExpiredTimerAndRound();

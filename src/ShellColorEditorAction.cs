@@ -1,5 +1,6 @@
 using UnityEngine;
 using Twitchy;
+using HutongGames.PlayMaker.Actions;
 
 [HutongGames.PlayMaker.ActionCategory("GameUI")]
 public class ShellColorEditorAction : ShellEditorMiniGroupAction
@@ -10,7 +11,7 @@ public class ShellColorEditorAction : ShellEditorMiniGroupAction
     /// </summary>
     protected void moveToShellColorEditorPage()
     {
-        ShellEditorPanel shellEditorPanel = (ShellEditorPanel)MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.ShellEditor);
+        ShellEditPanel shellEditorPanel = (ShellEditPanel)MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.ShellEditor);
 
         shellEditorPanel.OnClickPanelButton = delegate(int _btnIdx)
         {
@@ -18,7 +19,7 @@ public class ShellColorEditorAction : ShellEditorMiniGroupAction
         };
         shellEditorPanel.OnClickBackButton = pageBacked;
         shellEditorPanel.OnColorPicked = handleOnColorPicked;
-        shellEditorPanel.SetStartingState(CarRoomController.Instance.CustomModelCar.GetPart(PartsID.Body).PartsMaterial.color);
+        shellEditorPanel.SetStartingColor(CarRoomController.Instance.CustomModelCar.GetPart(PartsID.Body).PartsMaterial.color);
     }
 
     protected override void firstPageEntering()

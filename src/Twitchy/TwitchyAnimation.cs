@@ -58,7 +58,7 @@ namespace Twitchy
 		/// Setting this runs the animation first and then passes the same index on to the
 		/// concurrent changers.
 		/// </summary>
-		public int RequestedStateIndex
+		public override int RequestedStateIndex
 		{ 
 			get { return requestedStateIndex; } 
 			set 

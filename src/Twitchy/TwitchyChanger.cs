@@ -24,6 +24,15 @@ namespace Twitchy
                 ReportRunNextChangers();
             }
         }
+        /// <summary>
+        /// A plain changer has no animation, so a requested state is reached at once; an animation
+        /// moves to it.
+        /// </summary>
+        public virtual int RequestedStateIndex
+        {
+            get { return currentStateIndex; }
+            set { CurrentStateIndex = value; }
+        }
         public TwitchyChanger[] NextChangerAry { get { return nextChangerAry; } }
 
         protected abstract void ReportState();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Twitchy
@@ -5,7 +6,7 @@ namespace Twitchy
 	/// <summary>
 	/// Sways its object sideways along swingAxis by the value DelegatePosValue gives (a device tilt, say, from -1
 	/// to 1), easing toward it each frame. Only the sway is added to the position, so the object can be moved by
-	/// others meanwhile; Reset takes the sway off again.
+	/// others meanwhile; Reset takes the sway off again. The objects in Items sway along with it.
 	/// </summary>
 	public class TwitchySwinger : TwitchyObject
 	{
@@ -13,10 +14,13 @@ namespace Twitchy
 		[SerializeField] protected Vector3 swingAxis = Vector3.right;
 		[SerializeField] protected float swingRange = 1f;
 		[SerializeField] protected float followSpeed = 5f;
+		[SerializeField] protected List<GameObject> items = new List<GameObject>();
 
 		protected float requestedValue;
 		protected float currentValue;
 		#endregion
+
+		public List<GameObject> Items { get { return items; } }
 
 		#region Methods
 		/// <summary>
@@ -36,7 +40,7 @@ namespace Twitchy
 			}
 
 			float nextValue = Mathf.Lerp(currentValue, requestedValue, followSpeed * Time.deltaTime);
-			transform.localPosition += swingAxis * (nextValue - currentValue);
+			Move(swingAxis * (nextValue - currentValue));
 			currentValue = nextValue;
 		}
 
@@ -55,10 +59,19 @@ namespace Twitchy
 				return;
 			}
 
-			transform.localPosition -= swingAxis * currentValue;
+			Move(-swingAxis * currentValue);
 			currentValue = 0f;
 			requestedValue = 0f;
 			isSet = false;
+		}
+
+		protected void Move(Vector3 _delta)
+		{
+			transform.localPosition += _delta;
+			for (int i = 0; i < items.Count; i++)
+			{
+				items[i].transform.localPosition += _delta;
+			}
 		}
 		#endregion
 	}

@@ -359,7 +359,7 @@ namespace HutongGames.PlayMaker.Actions
 			}
 			else if (_idx == 3)
 			{
-				FlurryTopManager.LogClickInventoryButton(MainUIController.Instance.CurrentPage.ToString());
+				FlurryTopManager.LogClickInventoryButton(startingPage.ToString());
 				changeAction(inventoryEvent);
 			}
 			else if(_idx == 4)

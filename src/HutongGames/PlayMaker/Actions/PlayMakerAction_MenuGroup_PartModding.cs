@@ -167,7 +167,7 @@ namespace HutongGames.PlayMaker.Actions {
             TwitchyDebug.UpdateDictionary("originalCarDetail", CarEditGroupAction.originalCarDetail);
             TwitchyDebug.UpdateDictionary("ModifiedCarDetail", CarEditGroupAction.ModifiedCarDetail);
 
-            MainUIController.Instance.SetMenuTitle(string.Concat("SELECT|", Twitchy.Util.GetName(CarEditGroupAction.editablePartType).ToUpper()));
+            MainUIController.Instance.SetMenuTitle(string.Concat("SELECT|", Twitchy.Util.GetName(CarEditGroupAction.editablePartType).ToUpper()), true);
             partSelectPanel = (PartSelectPanel)MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.PartSelect);
             partSelectPanel.onTypeArrowClicked += handleOnClickTypeArrow;
             partSelectPanel.onPartSelect = atModifyingPart;
@@ -658,7 +658,7 @@ namespace HutongGames.PlayMaker.Actions {
             // When coins fall short the upgrade is not run. The player can go to the shop from the
             // popup.
             if (cost > GameDataManager.PlayerDataManager.GetCurrency(StoreDataManager.Currency.coins)) {
-                StoreDataManager.ShowCurrencyNotEnoughPopup(StoreDataManager.Currency.coins, (bool gotoAdd) => { if (gotoAdd) { MenuPairManager.GoToShortcut(MenuShortcut.MenuBtnIdx.SHOP); } });
+                GameDataManager.StoreDataManager.ShowCurrencyNotEnoughPopup(StoreDataManager.Currency.coins, (bool gotoAdd) => { if (gotoAdd) { MenuPairManager.GoToShortcut(MenuShortcut.MenuBtnIdx.SHOP); } });
                 FlurryTopManager.LogFailUpgrade(CarEditGroupAction.partModifying.type, CarEditGroupAction.partModifying.partsId, CarEditGroupAction.partModifying.level, "Not Enough Coins");
             }
             else {
