@@ -5,6 +5,7 @@ using Twitchy;
 using Twitchy.Events;
 using Twitchy.Iterators;
 using Twitchy.UI;
+using Twitchy.Localization;
 using HutongGames.PlayMaker;
 
 [ActionCategory("GameUI")]
