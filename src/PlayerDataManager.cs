@@ -257,6 +257,10 @@ public class PlayerDataManager : MonoBehaviour {
 			if (!_stamina.ContainsKey(type.GetName())) return;
 		}
 		if (StaminaTimer.Instance == null || PVCTicketTimer.Instance == null || EventKeyTimer.Instance == null) return;
+		// Each timer sets the shared clock from its meter's serverTime, so every meter carries the clock as it is
+		// now: an older serverTime would set the clock back.
+		string serverNow = (DateTime.UtcNow + TicketTimer.TimeOffset + TimeSpan.FromSeconds(10)).ToString(timeFormat, CultureInfo.InvariantCulture);
+		foreach (object meter in _stamina.Values) ((Dictionary<string, object>)meter)["serverTime"] = serverNow;
 		TicketTimer.SetAllTimerStartingStates(_stamina);
 	}
 	#endregion

@@ -5,40 +5,16 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
+[Collection("started game")]
 public class PlayerDataManagerTests
 {
     static readonly string[] mounts = { "body", "chassis", "motor", "gearset", "wheel", "tire", "frontstay", "midstay", "rearstay", "frontroller", "midroller", "rearroller" };
     static readonly string[] partIds = { "sh_01", "c_01", "m_01", "gr_01", "wh_01", "tr_01", "stf_01", "stm_01", "str_01", "rr_01", "rr_01", "rr_02" };
     static readonly DateTime serverNow = new DateTime(2026, 1, 1, 12, 0, 0);
-    static PlayerDataManager player;
+    /// <summary>The scene's PlayerDataManager, after the start-up chain.</summary>
+    static PlayerDataManager Player() { return GameDataManager.PlayerDataManager; }
 
-    /// <summary>
-    /// The scene's managers as the start wires them: GameDataManager holding PartsDataManager and
-    /// PlayerDataManager in its serialized fields, the local save, and the gameData texts.
-    /// </summary>
-    static PlayerDataManager Player()
-    {
-        if (player != null) return player;
-        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "pdm-tests-" + Guid.NewGuid().ToString("N")));
-        new GameObject("GameLocalSaveManager").AddComponent<GameLocalSaveManager>();
-        GameLocalSaveManager.Initialize();
-        GameDataManager data = new GameObject("GameDataManager").AddComponent<GameDataManager>();
-        PartsDataManager parts = new GameObject("PartsDataManager").AddComponent<PartsDataManager>();
-        PlayerDataManager created = new GameObject("PlayerDataManager").AddComponent<PlayerDataManager>();
-        typeof(GameDataManager).GetField("_partsDataManager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(data, parts);
-        typeof(GameDataManager).GetField("_playerDataManager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(data, created);
-        parts.Initialize(GameData("PartsData"), GameData("RaceData"), GameData("ModData"));
-        created.Initialize(GameData("PlayerData"), () => { });
-        player = created;
-        return player;
-    }
-
-    static string GameData(string name)
-    {
-        string dir = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(dir, "src", "BuildInAssets"))) dir = Path.GetDirectoryName(dir);
-        return File.ReadAllText(Path.Combine(dir, "src", "BuildInAssets", "gameData.unity3d", name + ".txt"));
-    }
+    public PlayerDataManagerTests(StartedGame game) { Assert.True(game.LocalInitialized); }
 
     static Dictionary<string, object> Part(string itemId, string partId, string carId)
     {

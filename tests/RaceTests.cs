@@ -10,6 +10,7 @@ using Xunit;
 /// The race below RaceManager: a start pack's car gets its figures from CarSpecs, and runs the
 /// track's lanes through CarStatusController, stepped as RaceManager.FixedUpdate steps it.
 /// </summary>
+[Collection("started game")]
 public class RaceTests : IDisposable
 {
     /// <summary>Steps the cars as RaceManager.FixedUpdate does, counting the race time in ms.</summary>
@@ -39,32 +40,11 @@ public class RaceTests : IDisposable
     readonly PartsDataManager parts;
     readonly RaceStaticFactors factors;
 
-    /// <summary>
-    /// The scene's managers as the start wires them: GameDataManager holding PartsDataManager (given
-    /// the gameData texts, and the engine curve the scene gives it: a DC motor's torque falls linearly
-    /// from full at rest to none at its rated rpm) and SystemSettingManager (given SystemData).
-    /// </summary>
-    public RaceTests()
+    /// <summary>The scene's managers, after the start-up chain.</summary>
+    public RaceTests(StartedGame game)
     {
-        GameDataManager data = UnityEngine.Object.FindObjectOfType<GameDataManager>();
-        if (data == null)
-        {
-            data = Make("GameDataManager").AddComponent<GameDataManager>();
-        }
-        parts = (PartsDataManager)Field(data, "_partsDataManager");
-        if (parts == null)
-        {
-            parts = Make("PartsDataManager").AddComponent<PartsDataManager>();
-            parts.Initialize(GameData("PartsData"), GameData("RaceData"), GameData("ModData"));
-            Field(data, "_partsDataManager", parts);
-        }
-        parts.engineCurves = new AnimationCurve[] { new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0)) };
-        if ((SystemSettingManager)Field(data, "_settingManager") == null)
-        {
-            SystemSettingManager settings = Make("SystemSettingManager").AddComponent<SystemSettingManager>();
-            settings.Initialize(GameData("SystemData"));
-            Field(data, "_settingManager", settings);
-        }
+        Assert.True(game.LocalInitialized);
+        parts = GameDataManager.PartsDataManager;
         factors = GameDataManager.PartsDataManager.RaceStaticFactors;
     }
 
@@ -78,16 +58,6 @@ public class RaceTests : IDisposable
         GameObject go = new GameObject(name);
         made.Add(go);
         return go;
-    }
-
-    static object Field(GameDataManager data, string name)
-    {
-        return typeof(GameDataManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(data);
-    }
-
-    static void Field(GameDataManager data, string name, object value)
-    {
-        typeof(GameDataManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(data, value);
     }
 
     static string GameData(string name)

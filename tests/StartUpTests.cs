@@ -14,6 +14,7 @@ public class StartedGame : IDisposable
 
     public StartedGame()
     {
+        PlayerLoop.Reset();
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(DataFolder, "data"));
         Scene = InitScene.Start(Path.Combine(DataFolder, "server"));
         ContentInstalled = StartChain.DownloadContent(Console.WriteLine);

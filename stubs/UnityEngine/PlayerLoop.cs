@@ -116,15 +116,15 @@ namespace UnityEngine
         }
         /// <summary>Runs n frames.</summary>
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) RunFrame(); }
-        /// <summary>Runs frames until the condition holds or maxFrames have run; true if it holds. Frames wait for I/O
-        /// (downloads) in real time when nothing else is left to do.</summary>
+        /// <summary>Runs frames until the condition holds or maxFrames have run; true if it holds. Each frame also lets
+        /// a millisecond of real time pass, so that answers from the network (downloads, server calls) can arrive.</summary>
         public static bool RunUntil(Func<bool> condition, int maxFrames = 100000)
         {
             for (int i = 0; i < maxFrames; i++)
             {
                 if (condition()) return true;
                 RunFrame();
-                if (WaitingOnIO()) System.Threading.Thread.Sleep(1);
+                System.Threading.Thread.Sleep(1);
             }
             return condition();
         }
@@ -132,7 +132,6 @@ namespace UnityEngine
         public static void AddFrameHook(Action hook) { frameHooks.Add(hook); }
         public static void RemoveFrameHook(Action hook) { frameHooks.Remove(hook); }
 
-        static bool WaitingOnIO() { foreach (Coroutine c in coroutines) if (c.waitingFor is WWW && !((WWW)c.waitingFor).isDone) return true; return false; }
 
         internal static void Added(Component c)
         {
