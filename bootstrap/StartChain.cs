@@ -27,12 +27,15 @@ public class StartChain : LocalInitializationAction
     public static bool DownloadContent(Action<string> report, int maxFrames = 20000)
     {
         string error = null;
+        int downloads = 0;
         InitializeViewAction action = new InitializeViewAction();
+        DLCManager.AddStartCallback(count => downloads = count);
         action.loadingViewObject = new FsmObject { Value = MakeLoadingPanel() };
         DLCManager.AddErrorCallback((task, e) => { error = e; });
         action.OnEnter();
         PlayerLoop.RunUntil(() => action.Finished || error != null, maxFrames);
         if (error != null) report("content check failed: " + error);
+        else report("content check: " + downloads + " item(s) downloaded from the server");
         return action.Finished;
     }
 

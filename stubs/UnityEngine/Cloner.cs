@@ -67,7 +67,7 @@ namespace UnityEngine
             for (Type t = from.GetType(); t != null && t != typeof(Object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
                     bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), true);
                     if (!serialized || !Serializable(f.FieldType)) continue;
                     f.SetValue(to, Copy(f.GetValue(from), map));
@@ -82,7 +82,7 @@ namespace UnityEngine
             for (Type t = target.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
+                    if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
                     Type ft = f.FieldType;
                     if (!Serializable(ft) || typeof(Object).IsAssignableFrom(ft) || ft.IsValueType || f.GetValue(target) != null) continue;
                     object value;
@@ -99,7 +99,8 @@ namespace UnityEngine
             if (type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)) return true;
             if (type.IsArray) return Serializable(type.GetElementType());
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(type.GetGenericArguments()[0]);
-            if (type.IsInterface || type.IsAbstract) return false;
+            // Unity serializes no other .NET library type (Dictionary, HashSet, ...), only the game's own and its own.
+            if (type.IsInterface || type.IsAbstract || type.Assembly == typeof(object).Assembly) return false;
             return type.IsValueType || type.IsDefined(typeof(SerializableAttribute), false);
         }
 
