@@ -56,6 +56,9 @@ public partial class GameServer
             if (method == "POST" && p0 == "dlc" && call.Path.Length == 1) return Ok(ContentList());
             if (method == "POST" && p0 == "player" && call.Path.Length == 1) return SignUp(call);
             if (method == "POST" && p0 == "sessions" && call.Path.Length == 1) return LogIn(call);
+            // A beta key is reserved before sign-up, with no session. The check stays in force: no voucher code
+            // exists, so none can be reserved or redeemed.
+            if (method == "POST" && p0 == "voucher" && (p1 == "reserve" || p1 == "redeem")) return Error(404, "SRVERR_NOTFOUND", "Voucher code not found");
 
             string auth;
             headers.TryGetValue("authorization", out auth);
@@ -112,11 +115,6 @@ public partial class GameServer
                 if (n == 2 && m == "GET" && p1 == "google") return Ok(StoreProducts());
                 if (n == 2 && m == "POST" && p1 == "google") return CompletePurchase(c);
                 if (n == 3 && m == "POST" && p1 == "coins") return BuyCoins(c, p2);
-                return null;
-            case "voucher":
-                // The beta key check stays in force: no voucher code exists, so none can be
-                // reserved or redeemed.
-                if (m == "POST" && (p1 == "reserve" || p1 == "redeem")) return Error(404, "SRVERR_NOTFOUND", "Voucher code not found");
                 return null;
             case "draw":
                 if (n == 2 && m == "GET" && p1 == "gashapons") return Ok(GashaponInfo());

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Sign-up, log-in and the pre-main loads through the game's handlers against the game server stand-in.</summary>
+[Collection("started game")]
+public class PlayerStartTests
+{
+    readonly StartedGame game;
+    public PlayerStartTests(StartedGame game) { this.game = game; }
+
+    static PlayerDataManager Player { get { return GameDataManager.PlayerDataManager; } }
+
+    static bool Wait(Action<Action<bool>> start, int maxFrames = 5000)
+    {
+        bool? result = null;
+        start(ok => result = ok);
+        PlayerLoop.RunUntil(() => result.HasValue, maxFrames);
+        return result == true;
+    }
+
+    /// <summary>A new player, signed up as on a first run.</summary>
+    static string NewPlayer()
+    {
+        GameLocalSaveManager.RemovePlayerCredential();
+        Assert.True(PlayerStart.SignUpOrLogIn(s => { }));
+        return Player.PlayerId;
+    }
+
+    /// <summary>Closes the popups left shown before (by the start or by other tests), so that the next one is the
+    /// call's.</summary>
+    static void ClosePopups()
+    {
+        while (PlayerLoop.RunUntil(() => PopupController.GetCurrentTopPupup() != null, 50))
+        {
+            PopupPanel popup = PopupController.GetCurrentTopPupup();
+            PopupController.DeletePopup(popup);
+            PlayerLoop.RunUntil(() => PopupController.GetCurrentTopPupup() != popup, 500);
+        }
+    }
+
+    /// <summary>Waits for the popup the game shows for the call and answers it as its button does.</summary>
+    static void Answer(PopupPanel.ResponseEnum response)
+    {
+        Assert.True(PlayerLoop.RunUntil(() => PopupController.GetCurrentTopPupup() != null, 2000));
+        PopupPanel popup = PopupController.GetCurrentTopPupup();
+        popup.onResponded(response);
+        PopupController.DeletePopup(popup);
+    }
+
+    /// <summary>The game server stand-in started again on the same state folder (no session survives), with the
+    /// game's server URL pointed at it until disposed.</summary>
+    sealed class RestartedServer : IDisposable
+    {
+        readonly ServerCommManager comm = UnityEngine.Object.FindObjectOfType<ServerCommManager>();
+        readonly GameServer server;
+        readonly string original;
+
+        public RestartedServer(StartedGame game)
+        {
+            original = game.Scene.ServerUrl;
+            server = new GameServer(Path.Combine(game.DataFolder, "server"), InitScene.Beside("GameServerData"), InitScene.Beside("GameServerContent"));
+            InitScene.SetSerialized(comm, "serverURL", server.Start());
+        }
+
+        public void Dispose()
+        {
+            InitScene.SetSerialized(comm, "serverURL", original);
+            server.Dispose();
+        }
+    }
+
+    [Fact]
+    public void SignUpThenLogInWithTheSavedCredential()
+    {
+        string playerId = NewPlayer();
+        string friendCode = Player.FriendCode;
+        Dictionary<string, object> saved = GameLocalSaveManager.GetPlayerCredential();
+        Assert.Equal(playerId, saved["playerId"]);
+        Assert.Equal(10, ((string)saved["secret"]).Length);
+        Assert.NotEmpty(Player.GetCarList());
+
+        Assert.True(PlayerStart.SignUpOrLogIn(s => { }));
+        Assert.Equal(playerId, Player.PlayerId);
+        Assert.Equal(friendCode, Player.FriendCode);
+    }
+
+    [Fact]
+    public void LogInWithAWrongSecretFailsAndKeepsTheSavedCredential()
+    {
+        string playerId = NewPlayer();
+        string secret = (string)GameLocalSaveManager.GetPlayerCredential()["secret"];
+        ClosePopups();
+        bool? result = null;
+        PlayerAPIHandler.Login(new Dictionary<string, object> { { "playerId", playerId }, { "secret", "WRONG00000" } }, ok => result = ok);
+        Answer(PopupPanel.ResponseEnum.No);
+        PlayerLoop.RunUntil(() => result.HasValue, 100);
+
+        Assert.False(result);
+        Assert.Equal(secret, GameLocalSaveManager.GetPlayerCredential()["secret"]);
+        Assert.Equal(playerId, Player.PlayerId);
+    }
+
+    [Fact]
+    public void AnUnknownSessionIsRenewedByLoggingInAgain()
+    {
+        string playerId = NewPlayer();
+        using (new RestartedServer(game))
+        {
+            Assert.True(Wait(PlayerAPIHandler.ReloadPlayerBasicData));
+            Assert.Equal(playerId, Player.PlayerId);
+        }
+    }
+
+    [Fact]
+    public void TheBetaKeyReservationIsRefused()
+    {
+        // As on a first run: no credential and no session the server knows.
+        GameLocalSaveManager.RemovePlayerCredential();
+        Dictionary<string, object> answer = null;
+        bool reserved = true;
+        using (new RestartedServer(game))
+        {
+            ServerCommManager.ReserveKey("ABCD1234", (ok, data) => { reserved = ok; answer = data; });
+            PlayerLoop.RunUntil(() => answer != null, 2000);
+        }
+        Assert.False(reserved);
+        Assert.Contains("Voucher code not found", (string)answer["desc"]);
+    }
+
+    [Fact]
+    public void ASignUpWithAnUnreservedKeyIsRefusedAndTheKeyDropped()
+    {
+        GameLocalSaveManager.RemovePlayerCredential();
+        GameLocalSaveManager.SaveBetaKey("ABCD1234", "RSV1");
+        ClosePopups();
+        bool? result = null;
+        PlayerAPIHandler.SignupBeta("Player", "av_01", "PACK_SPEED", "ABCD1234", "RSV1", ok => result = ok);
+        Answer(PopupPanel.ResponseEnum.No);
+        PlayerLoop.RunUntil(() => result.HasValue, 100);
+
+        Assert.False(result);
+        Assert.False(GameLocalSaveManager.HasPlayerCredential());
+        Assert.True(string.IsNullOrEmpty(GameLocalSaveManager.LoadBetaKey()));
+    }
+
+    [Fact]
+    public void ARewardMailIsRedeemedIntoThePlayerData()
+    {
+        NewPlayer();
+        Assert.True(Wait(PlayerAPIHandler.GetMailMessages));
+        Dictionary<string, object> mail = Player.MailData.ConvertAll(m => (Dictionary<string, object>)m).Find(m => (string)m["msgType"] == "reward");
+        string msgId = (string)mail["msgId"];
+        int coins = Player.GetCurrency(StoreDataManager.Currency.coins);
+        int gems = Player.GetCurrency(StoreDataManager.Currency.gems);
+
+        Player.CheckAndRedeemRewardMail();
+        Assert.True(PlayerLoop.RunUntil(() => GameLocalSaveManager.IsMailRead(msgId), 2000));
+
+        Assert.Equal(coins + 2000, Player.GetCurrency(StoreDataManager.Currency.coins));
+        Assert.Equal(gems + 20, Player.GetCurrency(StoreDataManager.Currency.gems));
+    }
+
+    [Fact]
+    public void TheDailyBonusIsClaimedOnceADay()
+    {
+        NewPlayer();
+        Assert.True(Wait(PlayerAPIHandler.GetDailyBonusData));
+        int coins = Player.GetCurrency(StoreDataManager.Currency.coins);
+
+        Assert.True(Wait(PlayerAPIHandler.GetDailyBonusItem));
+        Assert.Equal(coins + 500, Player.GetCurrency(StoreDataManager.Currency.coins));
+        Assert.True(Wait(PlayerAPIHandler.GetDailyBonusItem));
+        Assert.Empty((List<object>)Player.DailyBonusData["items"]);
+        Assert.Equal(coins + 500, Player.GetCurrency(StoreDataManager.Currency.coins));
+
+        // The server's totals agree with what the game applied.
+        Assert.True(Wait(PlayerAPIHandler.ReloadPlayerBasicData));
+        Assert.Equal(coins + 500, Player.GetCurrency(StoreDataManager.Currency.coins));
+    }
+}
