@@ -588,9 +588,9 @@ public class PvpDataManager : MonoBehaviour {
     }
 
     private Badge GetBadgeIdx(int rank, int totalPlayer) {
-        // For example, rank 5 of 100 gives 0.05. A totalPlayer of 0 produces infinity or NaN, not
-        // an exception.
-        float currentPercent = (float)rank / (float)totalPlayer;
+        // For example, rank 5 of 100 gives 5, on the scale of the percent badges' min and max. A
+        // totalPlayer of 0 produces infinity or NaN, not an exception.
+        float currentPercent = (float)rank / (float)totalPlayer * 100f;
         Badge myBadge = Badge.Diamond;
 
         foreach (var _pair in badgePercentData) {

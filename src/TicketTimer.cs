@@ -365,7 +365,7 @@ public class TicketTimer
             // Regains one unit per interval seconds since lastUpdate. Example: qty 3, max 10,
             // interval 300 and 750 seconds elapsed give floor(3 + 2.5) = 5. An interval of zero
             // gives infinity or NaN.
-            double diff = now.Subtract(lastUpdateTime).TotalSeconds;
+            double diff = Math.Max(0, now.Subtract(lastUpdateTime).TotalSeconds);
             // A value already at or over max, such as after a bonus, stays as is and is not cut
             // down to max.
             if (lastValue >= maxValue)

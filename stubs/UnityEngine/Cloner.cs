@@ -98,7 +98,8 @@ namespace UnityEngine
             if (typeof(System.Delegate).IsAssignableFrom(type)) return false;
             if (type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)) return true;
             if (type.IsArray) return Serializable(type.GetElementType());
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(type.GetGenericArguments()[0]);
+            // Of the generic types Unity serializes List<T> only (a Dictionary field stays null).
+            if (type.IsGenericType) return type.GetGenericTypeDefinition() == typeof(List<>) && Serializable(type.GetGenericArguments()[0]);
             if (type.IsInterface || type.IsAbstract) return false;
             return type.IsValueType || type.IsDefined(typeof(SerializableAttribute), false);
         }
