@@ -98,8 +98,9 @@ namespace UnityEngine
             if (typeof(System.Delegate).IsAssignableFrom(type)) return false;
             if (type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)) return true;
             if (type.IsArray) return Serializable(type.GetElementType());
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(type.GetGenericArguments()[0]);
-            // Unity serializes no other .NET library type (Dictionary, HashSet, ...), only the game's own and its own.
+            // Of the generic types Unity serializes List<T> only, and no other .NET library type (a Dictionary field
+            // stays null); the game's own types and the engine's are serialized.
+            if (type.IsGenericType) return type.GetGenericTypeDefinition() == typeof(List<>) && Serializable(type.GetGenericArguments()[0]);
             if (type.IsInterface || type.IsAbstract || type.Assembly == typeof(object).Assembly) return false;
             return type.IsValueType || type.IsDefined(typeof(SerializableAttribute), false);
         }
