@@ -364,8 +364,9 @@ public class TicketTimer
             DateTime now = DateTime.UtcNow + TimeOffset;
             // Regains one unit per interval seconds since lastUpdate. Example: qty 3, max 10,
             // interval 300 and 750 seconds elapsed give floor(3 + 2.5) = 5. An interval of zero
-            // gives infinity or NaN.
-            double diff = now.Subtract(lastUpdateTime).TotalSeconds;
+            // gives infinity or NaN. The clock held back may stand before lastUpdate; no time has
+            // passed then.
+            double diff = Math.Max(0, now.Subtract(lastUpdateTime).TotalSeconds);
             // A value already at or over max, such as after a bonus, stays as is and is not cut
             // down to max.
             if (lastValue >= maxValue)

@@ -399,4 +399,25 @@ public partial class GameServer
         answer["qty"] = have - need;
         return Ok(answer);
     }
+
+    /// <summary>
+    /// Test hook, not an endpoint: puts a reward mail holding the given rewards ({type, qty, id})
+    /// in a player's mailbox, as the game's operators send one. The client redeems it through
+    /// POST mail like any other reward mail. Returns the mail's id.
+    /// </summary>
+    public string SendRewardMail(string playerId, List<object> rewards)
+    {
+        lock (gate)
+        {
+            PlayerState p = players[playerId];
+            var mail = new PlayerState.Mail
+            {
+                MsgId = p.NextId("m"), MsgType = "reward",
+                Payload = new Dictionary<string, object> { { "reason", string.Empty }, { "rewards", rewards } }
+            };
+            p.Mails.Add(mail);
+            p.Save(stateFolder);
+            return mail.MsgId;
+        }
+    }
 }

@@ -1,0 +1,323 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The shop, draw, garage and inventory jobs, each through the handler its screen calls, against the game server
+/// stand-in; then the rules they rest on. Every test signs a new player up with the first start pack (PACK_SPEED:
+/// 3000 coins, 50 gems, one car of twelve parts and no free part).
+/// </summary>
+[Collection("started game")]
+public class ShopGarageTests
+{
+    readonly StartedGame game;
+    static PlayerDataManager Player { get { return GameDataManager.PlayerDataManager; } }
+    int Coins { get { return Player.GetCurrency(StoreDataManager.Currency.coins); } }
+    int Gems { get { return Player.GetCurrency(StoreDataManager.Currency.gems); } }
+
+    public ShopGarageTests(StartedGame game)
+    {
+        this.game = game;
+        Assert.True(game.LocalInitialized);
+        Assert.True(Call(done => PlayerAPIHandler.Signup("Shopper", "av_01", "PACK_SPEED", done)));
+    }
+
+    /// <summary>Starts a call and runs frames until its callback arrives; true if it reported success.</summary>
+    static bool Call(Action<Action<bool>> start)
+    {
+        bool? ok = null;
+        start(result => ok = result);
+        Assert.True(PlayerLoop.RunUntil(() => ok.HasValue, 5000));
+        return ok.Value;
+    }
+
+    static bool Call<T>(Action<Action<bool, T>> start, out T data)
+    {
+        bool? ok = null;
+        T got = default(T);
+        start((result, d) => { ok = result; got = d; });
+        Assert.True(PlayerLoop.RunUntil(() => ok.HasValue, 5000));
+        data = got;
+        return ok.Value;
+    }
+
+    /// <summary>Takes down the popups left up before this test (the start's messages, another test's notices), so
+    /// that the next one shown is this test's.</summary>
+    static void ClearPopups()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => {
+            PopupPanel top = PopupController.GetCurrentTopPupup();
+            if (top != null && !top.IsPlayingEnterPanelAnimation && !top.IsPlayingLeavePanelAnimation) PopupController.DeletePopup(top);
+            return top == null;
+        }, 5000));
+    }
+
+    /// <summary>Waits for the popup the game shows and presses its second (cancel) button.</summary>
+    static void Cancel()
+    {
+        PopupPanel popup = null;
+        Assert.True(PlayerLoop.RunUntil(() => (popup = PopupController.GetCurrentTopPupup()) != null && !popup.IsPlayingEnterPanelAnimation, 5000));
+        popup.InternalButtonAry[1].onClick(popup.InternalButtonAry[1].gameObject);
+    }
+
+    static Dictionary<string, object> Reward(string type, string id, int qty)
+    {
+        return new Dictionary<string, object> { { "type", type }, { "id", id }, { "qty", qty } };
+    }
+
+    /// <summary>Has the server mail the rewards to the player, then redeems the mail as the mailbox does
+    /// (MainPageAction).</summary>
+    void GetByMail(params Dictionary<string, object>[] rewards)
+    {
+        List<string> msgIds = new List<string> { game.Scene.Server.SendRewardMail(Player.PlayerId, rewards.Cast<object>().ToList()) };
+        Dictionary<string, object> answer;
+        Assert.True(Call<Dictionary<string, object>>(done => PlayerAPIHandler.RedeemMail(msgIds, done), out answer));
+        Dictionary<string, object> data = (Dictionary<string, object>)answer["data"];
+        Player.UpdateInfo((Dictionary<string, object>)data["info"]);
+        Player.AddRewards((List<object>)data["rewards"]);
+        Player.ReadMail(msgIds);
+    }
+
+    /// <summary>The player's parts of a part id that are on no car.</summary>
+    static List<string> FreeParts(string partId)
+    {
+        return Player.PlayerPartDict.Where(p => (string)p.Value["partId"] == partId && !Player.IsPartInUse(p.Key)).Select(p => p.Key).ToList();
+    }
+
+    static string MainCarPart(string mount)
+    {
+        return Player.GetCarPartIdDict(Player.MainCarId)[mount];
+    }
+
+    [Fact]
+    public void CoinsBoughtWithGemsChangeBothBalances()
+    {
+        Dictionary<string, object> result;
+        Assert.True(Call<Dictionary<string, object>>(done => StoreAPIHandler.PurchaseCoinPackage("COINS_PACK_M", done), out result));
+
+        // COINS_PACK_M: 5000 coins and 500 extra for 45 gems.
+        Assert.Equal(8500, Coins);
+        Assert.Equal(5, Gems);
+        Dictionary<string, int> update = (Dictionary<string, int>)result["update"];
+        Assert.Equal(5500, update["coins"]);
+        Assert.Equal(-45, update["gems"]);
+    }
+
+    [Fact]
+    public void APurchaseWithTooFewGemsIsRefusedAndChangesNothing()
+    {
+        ClearPopups();
+        bool? ok = null;
+        Dictionary<string, object> result = null;
+        // COINS_PACK_L costs 100 gems; the player has 50.
+        StoreAPIHandler.PurchaseCoinPackage("COINS_PACK_L", (success, data) => { ok = success; result = data; });
+        Cancel();
+        Assert.True(PlayerLoop.RunUntil(() => ok.HasValue, 5000));
+
+        Assert.False(ok.Value);
+        Assert.Null(result);
+        Assert.Equal(3000, Coins);
+        Assert.Equal(50, Gems);
+        Assert.True(Call(PlayerAPIHandler.ReloadAllPlayerData));
+        Assert.Equal(3000, Coins);
+        Assert.Equal(50, Gems);
+    }
+
+    [Fact]
+    public void StaminaIsRefilledForGems()
+    {
+        // A story race on stage a1s01 takes 5 of the 30 stamina.
+        string raceId;
+        Assert.True(Call<string>(done => RaceAPIHandler.StartStoryRace("a1s01",
+            new Dictionary<string, object> { { "coinfactor", 1 }, { "expfactor", 1 }, { "itemfactor", 1 } }, done), out raceId));
+        Assert.Equal(25, Player.GetStamina(StaminaType.Stamina));
+
+        Assert.True(Call(done => StoreAPIHandler.RefillStamina("Stamina", done)));
+
+        // A refill adds the meter's max for 10 gems, once of the five a day.
+        Assert.Equal(55, Player.GetStamina(StaminaType.Stamina));
+        Assert.Equal(40, Gems);
+        Assert.Equal(1, Convert.ToInt32(((Dictionary<string, object>)Player.StaminaData["Stamina"])["refills"]));
+    }
+
+    [Fact]
+    public void AnInventoryLimitIsRaisedToItsNextStep()
+    {
+        // The motor inventory's second step: 30 parts for 20 gems.
+        Assert.True(Call(done => StoreAPIHandler.UpgradePartLimit("motor", 20, StoreDataManager.Currency.gems, done)));
+
+        Assert.Equal(30, Convert.ToInt32(Player.InventoryData["motor"]));
+        Assert.Equal(30, Gems);
+        // The server charged what the client took off.
+        Assert.True(Call(PlayerAPIHandler.ReloadAllPlayerData));
+        Assert.Equal(30, Convert.ToInt32(Player.InventoryData["motor"]));
+        Assert.Equal(30, Gems);
+    }
+
+    [Fact]
+    public void AnInAppPackNotPaidForGivesNothing()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => VirtualStoreManager.GetStoreProductData() != null, 5000));
+        Assert.Contains("gems_pack_s", VirtualStoreManager.GetStoreProductData().Keys);
+
+        Dictionary<string, object> result;
+        Assert.False(Call<Dictionary<string, object>>(done => StoreAPIHandler.PurchaseProduct("gems_pack_s", done), out result));
+
+        Assert.Null(result);
+        Assert.Equal(50, Gems);
+        Assert.True(Call(PlayerAPIHandler.ReloadAllPlayerData));
+        Assert.Equal(50, Gems);
+    }
+
+    [Fact]
+    public void ADrawTakesItsCostAndAddsAPartFromItsPool()
+    {
+        int partsBefore = Player.PlayerPartDict.Count;
+        Assert.True(Call(StoreAPIHandler.GetGashaponInfo));
+        Dictionary<string, object> draw = GameDataManager.StoreDataManager.GetDrawData("DRAW_NORMAL");
+
+        Dictionary<string, object> result;
+        Assert.True(Call<Dictionary<string, object>>(done => StoreAPIHandler.DrawGashapon("DRAW_NORMAL", done), out result));
+
+        Assert.Equal(3000 - Convert.ToInt32(draw["cost"]), Coins);
+        Dictionary<string, object> reward = (Dictionary<string, object>)((List<object>)result["rewards"]).Single();
+        Assert.Equal("part", reward["type"]);
+        string itemId = (string)((Dictionary<string, object>)reward["data"])["itemId"];
+        Assert.Equal(partsBefore + 1, Player.PlayerPartDict.Count);
+        string partId = (string)Player.GetPlayerPart(itemId)["partId"];
+        Assert.Contains(partId, ((List<object>)draw["pool"]).Select(x => (string)((Dictionary<string, object>)x)["partId"]));
+    }
+
+    [Fact]
+    public void ACarIsCreatedFromFreePartsRenamedMadeMainAndDeleted()
+    {
+        string[] kit = { "sh_02", "c_01", "m_01", "gr_01", "wh_01", "tr_01", "stf_01", "stm_01", "str_01", "rr_02" };
+        GetByMail(kit.Select(id => Reward("part", id, 1)).ToArray());
+        string starter = Player.MainCarId;
+
+        Dictionary<string, string> newCar = Player.CreateCarFromFreeParts();
+        Assert.Equal(FreeParts("sh_02").Single(), newCar["body"]);
+        Assert.Equal(FreeParts("rr_02").Single(), newCar["frontroller"]);
+        Assert.True(Call(done => CustomizationAPIHandler.CreateCar(newCar, done)));
+        string carId = Player.CarList.Single(id => id != starter);
+        Assert.Equal(2, Player.NumOfCar);
+        Assert.True(Player.IsPartInUse(newCar["motor"]));
+        Assert.Equal(carId, Player.GetPartCarId(newCar["motor"]));
+
+        Dictionary<string, string> renamed = Player.GetCarList()[carId];
+        renamed["name"] = "Blue Comet";
+        Assert.True(Call(done => CustomizationAPIHandler.UpdateCar(carId, renamed, done)));
+        Assert.Equal("Blue Comet", Player.GetRaceCarData(carId).Name);
+
+        Assert.True(Call(done => CustomizationAPIHandler.SetMainCar(carId, done)));
+        Assert.Equal(carId, Player.MainCarId);
+
+        // The garage deletes only a car that is not the main car.
+        Assert.True(Call(done => CustomizationAPIHandler.SetMainCar(starter, done)));
+        Assert.True(Call(done => CustomizationAPIHandler.DeleteCar(carId, done)));
+        Assert.Equal(new List<string> { starter }, Player.CarList);
+        Assert.False(Player.IsPartInUse(newCar["motor"]));
+        Assert.Equal(starter, Player.MainCarId);
+    }
+
+    [Fact]
+    public void SoldPartsPayTheirPriceAndAreGone()
+    {
+        GetByMail(Reward("part", "m_02", 1), Reward("part", "rr_01", 1));
+        List<string> sold = FreeParts("m_02").Concat(FreeParts("rr_01")).ToList();
+
+        Assert.True(Call(done => CustomizationAPIHandler.SellParts(sold, done)));
+
+        // m_02 sells for 300, rr_01 for 100.
+        Assert.Equal(3400, Coins);
+        Assert.All(sold, id => Assert.Null(Player.GetPlayerPart(id)));
+    }
+
+    [Fact]
+    public void DecomposedPartsGiveTheirMaterials()
+    {
+        GetByMail(Reward("part", "m_02", 1), Reward("part", "rr_01", 1));
+        List<string> parts = FreeParts("m_02").Concat(FreeParts("rr_01")).ToList();
+
+        Dictionary<string, int> gained;
+        Assert.True(Call<Dictionary<string, int>>(done => CustomizationAPIHandler.DecomposeParts(parts, done), out gained));
+
+        // m_02 gives 3 mat_metal_2, rr_01 2 mat_metal_1.
+        Assert.Equal(new Dictionary<string, int> { { "mat_metal_2", 3 }, { "mat_metal_1", 2 } }, gained);
+        Assert.Equal(3, Player.GetMaterialQty("mat_metal_2"));
+        Assert.Equal(2, Player.GetMaterialQty("mat_metal_1"));
+        Assert.All(parts, id => Assert.Null(Player.GetPlayerPart(id)));
+    }
+
+    [Fact]
+    public void APartUpgradedWithFodderGainsItsExperienceAndLevel()
+    {
+        GetByMail(Reward("part", "m_01", 1), Reward("part", "m_01", 1));
+        string motor = MainCarPart("motor");
+        List<string> fodder = FreeParts("m_01");
+        Assert.Equal(1, Player.GetPartsData(motor).level);
+
+        Assert.True(Call(done => CustomizationAPIHandler.UpgradePart(motor, fodder, done)));
+
+        // Two level-1 m_01 give 50 exp each; level 2 starts at 100 exp. Each costs 100 coins at level 1.
+        PartsData upgraded = Player.GetPartsData(motor);
+        Assert.Equal(2, upgraded.level);
+        Assert.Equal(0, upgraded.currentExp);
+        Assert.Equal(2800, Coins);
+        Assert.Empty(FreeParts("m_01"));
+    }
+
+    [Fact]
+    public void APartModUsesItsMaterialsAndCoins()
+    {
+        GetByMail(Reward("mat", "mat_metal_1", 5));
+        string motor = MainCarPart("motor");
+        PartsData part = Player.GetPartsData(motor);
+        // What the mod confirmation shows for the part's empty first slot.
+        List<object> needs = GameDataManager.PartsDataManager.FindModMaterialList(part, part.modSlots[0].type);
+        Assert.NotEmpty(needs);
+        int cost = GameDataManager.PartsDataManager.GetModCost(part.modSlots[0].count, part.grade);
+
+        Assert.True(Call(done => CustomizationAPIHandler.ModPart(motor, 0, done)));
+
+        foreach (Dictionary<string, object> need in needs)
+            Assert.Equal(5 - Convert.ToInt32(need["qty"]), Player.GetMaterialQty((string)need["mat"]));
+        Assert.Equal(3000 - cost, Coins);
+        ModSlotData slot = Player.GetPartsData(motor).modSlots[0];
+        Assert.Equal(1, slot.count);
+        Assert.NotEqual(ModSlotType.none, slot.type);
+    }
+
+    [Fact]
+    public void ABodyStickerIsChangedForItsPrice()
+    {
+        string body = MainCarPart("body");
+        BodyData before = (BodyData)Player.GetPartsData(body);
+        string sticker = ResourcesManager.GetStickerResList(before.resId).Keys.First(s => s != before.sticker);
+
+        Assert.True(Call(done => CustomizationAPIHandler.UpdateBodySticker(body, sticker, new Color32(0x20, 0x40, 0xC0, 0xFF), done)));
+
+        BodyData after = (BodyData)Player.GetPartsData(body);
+        Assert.Equal(sticker, after.sticker);
+        Assert.Equal(0x2040C0, Twitchy.Util.ColorToInt(after.color));
+        // RaceData BodyEditCost: a sticker change costs 500 coins.
+        Assert.Equal(2500, Coins);
+    }
+
+    [Fact]
+    public void FragmentsMakeTheirPart()
+    {
+        // sh_01 is made from 10 fragments.
+        GetByMail(Reward("frag", "sh_01", 12));
+        Assert.Empty(FreeParts("sh_01"));
+
+        int left;
+        Assert.True(Call<int>(done => CustomizationAPIHandler.RedeemFragments("sh_01", done), out left));
+
+        Assert.Equal(2, left);
+        Assert.Equal(2, Player.FragmentData["sh_01"]);
+        Assert.Single(FreeParts("sh_01"));
+    }
+}
