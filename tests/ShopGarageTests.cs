@@ -54,7 +54,8 @@ public class ShopGarageTests
         }, 5000));
     }
 
-    /// <summary>Waits for the popup the game shows and presses its second (cancel) button.</summary>
+    /// <summary>Waits for the popup the game shows and presses its second (cancel) button. The blank popup's buttons
+    /// carry no response of their own, so it answers Default, which the handlers take as "no retry".</summary>
     static void Cancel()
     {
         PopupPanel popup = null;
@@ -157,7 +158,7 @@ public class ShopGarageTests
     }
 
     [Fact]
-    public void AnInAppPackNotPaidForGivesNothing()
+    public void AnInAppPackGivesNothingUntilPaidFor()
     {
         Assert.True(PlayerLoop.RunUntil(() => VirtualStoreManager.GetStoreProductData() != null, 5000));
         Assert.Contains("gems_pack_s", VirtualStoreManager.GetStoreProductData().Keys);
@@ -169,6 +170,13 @@ public class ShopGarageTests
         Assert.Equal(50, Gems);
         Assert.True(Call(PlayerAPIHandler.ReloadAllPlayerData));
         Assert.Equal(50, Gems);
+
+        // Paid (this test's own say), the receipt goes to the server, which gives the pack's 60 gems.
+        OnePF.OpenIAB.TestPurchasesSucceed = true;
+        try { Assert.True(Call<Dictionary<string, object>>(done => StoreAPIHandler.PurchaseProduct("gems_pack_s", done), out result)); }
+        finally { OnePF.OpenIAB.TestPurchasesSucceed = false; }
+        Assert.Equal(110, Gems);
+        Assert.Equal(60, ((Dictionary<string, int>)result["update"])["gems"]);
     }
 
     [Fact]
@@ -319,5 +327,98 @@ public class ShopGarageTests
         Assert.Equal(2, left);
         Assert.Equal(2, Player.FragmentData["sh_01"]);
         Assert.Single(FreeParts("sh_01"));
+    }
+
+    [Fact]
+    public void TheDrawListUpdateRepricesKnownDrawsAndAddsNewOnes()
+    {
+        StoreDataManager store = new GameObject("StoreDataManager").AddComponent<StoreDataManager>();
+        store.Initialize("{\"D1\": {\"icon\": \"d1\", \"grade\": \"Normal\", \"cost\": 1000, \"currency\": \"coins\", \"active\": true}}", "{}");
+
+        store.UpdataDarwList(new Dictionary<string, object> {
+            { "D1", new Dictionary<string, object> { { "cost", 800L }, { "currency", "gems" }, { "active", false } } },
+            { "D2", new Dictionary<string, object> { { "cost", 30L }, { "currency", "gems" }, { "active", true }, { "grade", "Premium" } } } });
+
+        // A known draw keeps its other keys; only cost, currency and active change.
+        Dictionary<string, object> d1 = store.GetDrawData("D1");
+        Assert.Equal(800L, d1["cost"]);
+        Assert.Equal("gems", d1["currency"]);
+        Assert.Equal("d1", d1["icon"]);
+        // A new draw is taken whole.
+        Assert.Equal("Premium", store.GetDrawData("D2")["grade"]);
+        Assert.Equal(new[] { "D2" }, store.GetActiveDrawDatas().Keys);
+        // A known draw's entry must name all three.
+        Assert.Throws<KeyNotFoundException>(() => store.UpdataDarwList(new Dictionary<string, object> {
+            { "D1", new Dictionary<string, object> { { "cost", 500L } } } }));
+        UnityEngine.Object.DestroyImmediate(store.gameObject);
+    }
+
+    [Fact]
+    public void TheShopOffersEachInventoryTheStepAfterItsSize()
+    {
+        // The scene's resource manager, without art: each part type and currency has a blank icon.
+        UIResourceManager icons = new GameObject("UIResourceManager").AddComponent<UIResourceManager>();
+        foreach (EditablePartTypeEnum type in Enum.GetValues(typeof(EditablePartTypeEnum))) icons.EditablePartTypesSprites[type] = null;
+        foreach (StoreDataManager.Currency currency in Enum.GetValues(typeof(StoreDataManager.Currency))) icons.CurrencyIcons[currency] = null;
+        Transform prefabs = new GameObject("prefabs").transform;
+        prefabs.gameObject.SetActive(false);
+        StorePackageCell cellPrefab = InitScene.Blank<StorePackageCell>(prefabs);
+        ItemCellSetter cells = InitScene.Blank<ItemCellSetter>(prefabs, setter => InitScene.SetSerialized(setter, "itemCellPrefab", cellPrefab));
+        ShopItemsPanelView panel = InitScene.Blank<ShopItemsPanelView>(prefabs, view => InitScene.SetSerialized(view, "inventorySetter", cells));
+        Dictionary<string, object> prices = GameDataManager.StoreDataManager.GetInventoryData();
+        Func<int, StorePackageCell> cell = idx => (StorePackageCell)cells.ItemList[idx];
+
+        // A new player's inventories hold 20 parts each: the next step is 30 for 20 gems. The friend list is no package.
+        panel.SetupInventoryPackage(Player.InventoryData, prices);
+        Assert.Equal(prices.Count - 1, cells.ItemList.Count);
+        Assert.Equal("20", cell(2).SubTexts[0].text);
+        Assert.Equal("30", cell(2).SubTexts[1].text);
+        Assert.Equal(20, cell(2).Cost);
+        Assert.Equal(StoreDataManager.Currency.gems, cell(2).Currency);
+
+        // Body (0) at 40 is offered 50 for 60 gems; motor (2) at the last step is not offered; chassis (1) at a
+        // size off the steps is offered the first step.
+        Dictionary<string, object> limits = new Dictionary<string, object>(Player.InventoryData);
+        limits["body"] = 40L;
+        limits["motor"] = 50L;
+        limits["chassis"] = 25L;
+        panel.SetupInventoryPackage(limits, prices);
+        Assert.Equal("50", cell(0).SubTexts[1].text);
+        Assert.Equal(60, cell(0).Cost);
+        Assert.False(cell(2).gameObject.activeSelf);
+        Assert.True(cell(1).gameObject.activeSelf);
+        Assert.Equal("20", cell(1).SubTexts[1].text);
+        Assert.Equal(0, cell(1).Cost);
+        UnityEngine.Object.DestroyImmediate(prefabs.gameObject);
+        UnityEngine.Object.DestroyImmediate(icons.gameObject);
+    }
+
+    static Dictionary<string, object> OwnedPart(string partId, int exp)
+    {
+        return new Dictionary<string, object> {
+            { "itemId", "x" }, { "partId", partId }, { "partType", PartsDataManager.GetPartsTypeByPartId(partId).ToString() },
+            { "exp", (long)exp }, { "slot", new List<object>() } };
+    }
+
+    [Fact]
+    public void AnUpgradeCostsPerFodderPartAtTheTargetsLevelAndProjectsTheLevelFromTheAddedExp()
+    {
+        PartsDataManager parts = GameDataManager.PartsDataManager;
+        // RaceData PartsLevel: 100 coins a fodder part at level 1, 150 at level 2, nothing at the top level (20).
+        Assert.Equal(100, parts.GetUpgradeCost(1));
+        Assert.Equal(150, parts.GetUpgradeCost(2));
+        Assert.Equal(0, parts.GetUpgradeCost(20));
+
+        // A fodder part gives its fodderExp times its level: m_03 (300) at 250 exp, level 3, gives 900.
+        PartsData fodder = parts.CreatePartsData(OwnedPart("m_03", 250));
+        Assert.Equal(3, fodder.level);
+        Assert.Equal(900, fodder.fodderExp);
+
+        // As PartUpgradePanel projects it: the target's exp plus the fodder's, read back as a level. 80 + 900 = 980
+        // lies in level 5 (700 to 1000): 280 of its 300.
+        PartsData projected = parts.CreatePartsData(OwnedPart("m_01", 80 + fodder.fodderExp));
+        Assert.Equal(5, projected.level);
+        Assert.Equal(280, projected.currentExp);
+        Assert.Equal(300, projected.maxExp);
     }
 }
