@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static GameCalls;
 
 /// <summary>Sign-up, log-in and the pre-main loads through the game's handlers against the game server stand-in.</summary>
 [Collection("started game")]
@@ -13,32 +14,12 @@ public class PlayerStartTests
 
     static PlayerDataManager Player { get { return GameDataManager.PlayerDataManager; } }
 
-    static bool Wait(Action<Action<bool>> start, int maxFrames = 5000)
-    {
-        bool? result = null;
-        start(ok => result = ok);
-        PlayerLoop.RunUntil(() => result.HasValue, maxFrames);
-        return result == true;
-    }
-
     /// <summary>A new player, signed up as on a first run.</summary>
     static string NewPlayer()
     {
         GameLocalSaveManager.RemovePlayerCredential();
         Assert.True(PlayerStart.SignUpOrLogIn(s => { }));
         return Player.PlayerId;
-    }
-
-    /// <summary>Closes the popups left shown before (by the start or by other tests), so that the next one is the
-    /// call's.</summary>
-    static void ClosePopups()
-    {
-        while (PlayerLoop.RunUntil(() => PopupController.GetCurrentTopPupup() != null, 50))
-        {
-            PopupPanel popup = PopupController.GetCurrentTopPupup();
-            PopupController.DeletePopup(popup);
-            PlayerLoop.RunUntil(() => PopupController.GetCurrentTopPupup() != popup, 500);
-        }
     }
 
     /// <summary>Waits for the popup the game shows for the call and answers it as its button does.</summary>

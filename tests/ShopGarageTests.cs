@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static GameCalls;
 
 /// <summary>
 /// The shop, draw, garage and inventory jobs, each through the handler its screen calls, against the game server
@@ -21,37 +22,7 @@ public class ShopGarageTests
     {
         this.game = game;
         Assert.True(game.LocalInitialized);
-        Assert.True(Call(done => PlayerAPIHandler.Signup("Shopper", "av_01", "PACK_SPEED", done)));
-    }
-
-    /// <summary>Starts a call and runs frames until its callback arrives; true if it reported success.</summary>
-    static bool Call(Action<Action<bool>> start)
-    {
-        bool? ok = null;
-        start(result => ok = result);
-        Assert.True(PlayerLoop.RunUntil(() => ok.HasValue, 5000));
-        return ok.Value;
-    }
-
-    static bool Call<T>(Action<Action<bool, T>> start, out T data)
-    {
-        bool? ok = null;
-        T got = default(T);
-        start((result, d) => { ok = result; got = d; });
-        Assert.True(PlayerLoop.RunUntil(() => ok.HasValue, 5000));
-        data = got;
-        return ok.Value;
-    }
-
-    /// <summary>Takes down the popups left up before this test (the start's messages, another test's notices), so
-    /// that the next one shown is this test's.</summary>
-    static void ClearPopups()
-    {
-        Assert.True(PlayerLoop.RunUntil(() => {
-            PopupPanel top = PopupController.GetCurrentTopPupup();
-            if (top != null && !top.IsPlayingEnterPanelAnimation && !top.IsPlayingLeavePanelAnimation) PopupController.DeletePopup(top);
-            return top == null;
-        }, 5000));
+        Assert.True(Wait(done => PlayerAPIHandler.Signup("Shopper", "av_01", "PACK_SPEED", done)));
     }
 
     /// <summary>Waits for the popup the game shows and presses its second (cancel) button. The blank popup's buttons
@@ -74,7 +45,7 @@ public class ShopGarageTests
     {
         List<string> msgIds = new List<string> { game.Scene.Server.SendRewardMail(Player.PlayerId, rewards.Cast<object>().ToList()) };
         Dictionary<string, object> answer;
-        Assert.True(Call<Dictionary<string, object>>(done => PlayerAPIHandler.RedeemMail(msgIds, done), out answer));
+        Assert.True(Wait<Dictionary<string, object>>(done => PlayerAPIHandler.RedeemMail(msgIds, done), out answer));
         Dictionary<string, object> data = (Dictionary<string, object>)answer["data"];
         Player.UpdateInfo((Dictionary<string, object>)data["info"]);
         Player.AddRewards((List<object>)data["rewards"]);
@@ -96,7 +67,7 @@ public class ShopGarageTests
     public void CoinsBoughtWithGemsChangeBothBalances()
     {
         Dictionary<string, object> result;
-        Assert.True(Call<Dictionary<string, object>>(done => StoreAPIHandler.PurchaseCoinPackage("COINS_PACK_M", done), out result));
+        Assert.True(Wait<Dictionary<string, object>>(done => StoreAPIHandler.PurchaseCoinPackage("COINS_PACK_M", done), out result));
 
         // COINS_PACK_M: 5000 coins and 500 extra for 45 gems.
         Assert.Equal(8500, Coins);
@@ -109,7 +80,7 @@ public class ShopGarageTests
     [Fact]
     public void APurchaseWithTooFewGemsIsRefusedAndChangesNothing()
     {
-        ClearPopups();
+        ClosePopups();
         bool? ok = null;
         Dictionary<string, object> result = null;
         // COINS_PACK_L costs 100 gems; the player has 50.
@@ -121,7 +92,7 @@ public class ShopGarageTests
         Assert.Null(result);
         Assert.Equal(3000, Coins);
         Assert.Equal(50, Gems);
-        Assert.True(Call(PlayerAPIHandler.ReloadAllPlayerData));
+        Assert.True(Wait(PlayerAPIHandler.ReloadAllPlayerData));
         Assert.Equal(3000, Coins);
         Assert.Equal(50, Gems);
     }
@@ -131,11 +102,11 @@ public class ShopGarageTests
     {
         // A story race on stage a1s01 takes 5 of the 30 stamina.
         string raceId;
-        Assert.True(Call<string>(done => RaceAPIHandler.StartStoryRace("a1s01",
+        Assert.True(Wait<string>(done => RaceAPIHandler.StartStoryRace("a1s01",
             new Dictionary<string, object> { { "coinfactor", 1 }, { "expfactor", 1 }, { "itemfactor", 1 } }, done), out raceId));
         Assert.Equal(25, Player.GetStamina(StaminaType.Stamina));
 
-        Assert.True(Call(done => StoreAPIHandler.RefillStamina("Stamina", done)));
+        Assert.True(Wait(done => StoreAPIHandler.RefillStamina("Stamina", done)));
 
         // A refill adds the meter's max for 10 gems, once of the five a day.
         Assert.Equal(55, Player.GetStamina(StaminaType.Stamina));
@@ -147,12 +118,12 @@ public class ShopGarageTests
     public void AnInventoryLimitIsRaisedToItsNextStep()
     {
         // The motor inventory's second step: 30 parts for 20 gems.
-        Assert.True(Call(done => StoreAPIHandler.UpgradePartLimit("motor", 20, StoreDataManager.Currency.gems, done)));
+        Assert.True(Wait(done => StoreAPIHandler.UpgradePartLimit("motor", 20, StoreDataManager.Currency.gems, done)));
 
         Assert.Equal(30, Convert.ToInt32(Player.InventoryData["motor"]));
         Assert.Equal(30, Gems);
         // The server charged what the client took off.
-        Assert.True(Call(PlayerAPIHandler.ReloadAllPlayerData));
+        Assert.True(Wait(PlayerAPIHandler.ReloadAllPlayerData));
         Assert.Equal(30, Convert.ToInt32(Player.InventoryData["motor"]));
         Assert.Equal(30, Gems);
     }
@@ -164,16 +135,16 @@ public class ShopGarageTests
         Assert.Contains("gems_pack_s", VirtualStoreManager.GetStoreProductData().Keys);
 
         Dictionary<string, object> result;
-        Assert.False(Call<Dictionary<string, object>>(done => StoreAPIHandler.PurchaseProduct("gems_pack_s", done), out result));
+        Assert.False(Wait<Dictionary<string, object>>(done => StoreAPIHandler.PurchaseProduct("gems_pack_s", done), out result));
 
         Assert.Null(result);
         Assert.Equal(50, Gems);
-        Assert.True(Call(PlayerAPIHandler.ReloadAllPlayerData));
+        Assert.True(Wait(PlayerAPIHandler.ReloadAllPlayerData));
         Assert.Equal(50, Gems);
 
         // Paid (this test's own say), the receipt goes to the server, which gives the pack's 60 gems.
         OnePF.OpenIAB.TestPurchasesSucceed = true;
-        try { Assert.True(Call<Dictionary<string, object>>(done => StoreAPIHandler.PurchaseProduct("gems_pack_s", done), out result)); }
+        try { Assert.True(Wait<Dictionary<string, object>>(done => StoreAPIHandler.PurchaseProduct("gems_pack_s", done), out result)); }
         finally { OnePF.OpenIAB.TestPurchasesSucceed = false; }
         Assert.Equal(110, Gems);
         Assert.Equal(60, ((Dictionary<string, int>)result["update"])["gems"]);
@@ -183,11 +154,11 @@ public class ShopGarageTests
     public void ADrawTakesItsCostAndAddsAPartFromItsPool()
     {
         int partsBefore = Player.PlayerPartDict.Count;
-        Assert.True(Call(StoreAPIHandler.GetGashaponInfo));
+        Assert.True(Wait(StoreAPIHandler.GetGashaponInfo));
         Dictionary<string, object> draw = GameDataManager.StoreDataManager.GetDrawData("DRAW_NORMAL");
 
         Dictionary<string, object> result;
-        Assert.True(Call<Dictionary<string, object>>(done => StoreAPIHandler.DrawGashapon("DRAW_NORMAL", done), out result));
+        Assert.True(Wait<Dictionary<string, object>>(done => StoreAPIHandler.DrawGashapon("DRAW_NORMAL", done), out result));
 
         Assert.Equal(3000 - Convert.ToInt32(draw["cost"]), Coins);
         Dictionary<string, object> reward = (Dictionary<string, object>)((List<object>)result["rewards"]).Single();
@@ -208,7 +179,7 @@ public class ShopGarageTests
         Dictionary<string, string> newCar = Player.CreateCarFromFreeParts();
         Assert.Equal(FreeParts("sh_02").Single(), newCar["body"]);
         Assert.Equal(FreeParts("rr_02").Single(), newCar["frontroller"]);
-        Assert.True(Call(done => CustomizationAPIHandler.CreateCar(newCar, done)));
+        Assert.True(Wait(done => CustomizationAPIHandler.CreateCar(newCar, done)));
         string carId = Player.CarList.Single(id => id != starter);
         Assert.Equal(2, Player.NumOfCar);
         Assert.True(Player.IsPartInUse(newCar["motor"]));
@@ -216,15 +187,15 @@ public class ShopGarageTests
 
         Dictionary<string, string> renamed = Player.GetCarList()[carId];
         renamed["name"] = "Blue Comet";
-        Assert.True(Call(done => CustomizationAPIHandler.UpdateCar(carId, renamed, done)));
+        Assert.True(Wait(done => CustomizationAPIHandler.UpdateCar(carId, renamed, done)));
         Assert.Equal("Blue Comet", Player.GetRaceCarData(carId).Name);
 
-        Assert.True(Call(done => CustomizationAPIHandler.SetMainCar(carId, done)));
+        Assert.True(Wait(done => CustomizationAPIHandler.SetMainCar(carId, done)));
         Assert.Equal(carId, Player.MainCarId);
 
         // The garage deletes only a car that is not the main car.
-        Assert.True(Call(done => CustomizationAPIHandler.SetMainCar(starter, done)));
-        Assert.True(Call(done => CustomizationAPIHandler.DeleteCar(carId, done)));
+        Assert.True(Wait(done => CustomizationAPIHandler.SetMainCar(starter, done)));
+        Assert.True(Wait(done => CustomizationAPIHandler.DeleteCar(carId, done)));
         Assert.Equal(new List<string> { starter }, Player.CarList);
         Assert.False(Player.IsPartInUse(newCar["motor"]));
         Assert.Equal(starter, Player.MainCarId);
@@ -236,7 +207,7 @@ public class ShopGarageTests
         GetByMail(Reward("part", "m_02", 1), Reward("part", "rr_01", 1));
         List<string> sold = FreeParts("m_02").Concat(FreeParts("rr_01")).ToList();
 
-        Assert.True(Call(done => CustomizationAPIHandler.SellParts(sold, done)));
+        Assert.True(Wait(done => CustomizationAPIHandler.SellParts(sold, done)));
 
         // m_02 sells for 300, rr_01 for 100.
         Assert.Equal(3400, Coins);
@@ -250,7 +221,7 @@ public class ShopGarageTests
         List<string> parts = FreeParts("m_02").Concat(FreeParts("rr_01")).ToList();
 
         Dictionary<string, int> gained;
-        Assert.True(Call<Dictionary<string, int>>(done => CustomizationAPIHandler.DecomposeParts(parts, done), out gained));
+        Assert.True(Wait<Dictionary<string, int>>(done => CustomizationAPIHandler.DecomposeParts(parts, done), out gained));
 
         // m_02 gives 3 mat_metal_2, rr_01 2 mat_metal_1.
         Assert.Equal(new Dictionary<string, int> { { "mat_metal_2", 3 }, { "mat_metal_1", 2 } }, gained);
@@ -267,7 +238,7 @@ public class ShopGarageTests
         List<string> fodder = FreeParts("m_01");
         Assert.Equal(1, Player.GetPartsData(motor).level);
 
-        Assert.True(Call(done => CustomizationAPIHandler.UpgradePart(motor, fodder, done)));
+        Assert.True(Wait(done => CustomizationAPIHandler.UpgradePart(motor, fodder, done)));
 
         // Two level-1 m_01 give 50 exp each; level 2 starts at 100 exp. Each costs 100 coins at level 1.
         PartsData upgraded = Player.GetPartsData(motor);
@@ -288,7 +259,7 @@ public class ShopGarageTests
         Assert.NotEmpty(needs);
         int cost = GameDataManager.PartsDataManager.GetModCost(part.modSlots[0].count, part.grade);
 
-        Assert.True(Call(done => CustomizationAPIHandler.ModPart(motor, 0, done)));
+        Assert.True(Wait(done => CustomizationAPIHandler.ModPart(motor, 0, done)));
 
         foreach (Dictionary<string, object> need in needs)
             Assert.Equal(5 - Convert.ToInt32(need["qty"]), Player.GetMaterialQty((string)need["mat"]));
@@ -305,7 +276,7 @@ public class ShopGarageTests
         BodyData before = (BodyData)Player.GetPartsData(body);
         string sticker = ResourcesManager.GetStickerResList(before.resId).Keys.First(s => s != before.sticker);
 
-        Assert.True(Call(done => CustomizationAPIHandler.UpdateBodySticker(body, sticker, new Color32(0x20, 0x40, 0xC0, 0xFF), done)));
+        Assert.True(Wait(done => CustomizationAPIHandler.UpdateBodySticker(body, sticker, new Color32(0x20, 0x40, 0xC0, 0xFF), done)));
 
         BodyData after = (BodyData)Player.GetPartsData(body);
         Assert.Equal(sticker, after.sticker);
@@ -322,7 +293,7 @@ public class ShopGarageTests
         Assert.Empty(FreeParts("sh_01"));
 
         int left;
-        Assert.True(Call<int>(done => CustomizationAPIHandler.RedeemFragments("sh_01", done), out left));
+        Assert.True(Wait<int>(done => CustomizationAPIHandler.RedeemFragments("sh_01", done), out left));
 
         Assert.Equal(2, left);
         Assert.Equal(2, Player.FragmentData["sh_01"]);

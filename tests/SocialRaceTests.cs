@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static GameCalls;
 
 /// <summary>
 /// Friends, story and ranked races, mail, options and notifications through the game's handlers
@@ -34,24 +35,6 @@ public class SocialRaceTests
 
     public SocialRaceTests(StartedGame game) { Assert.True(game.LocalInitialized); }
 
-    static bool Wait(Action<Action<bool>> start)
-    {
-        bool? result = null;
-        start(ok => result = ok);
-        PlayerLoop.RunUntil(() => result.HasValue, 5000);
-        return result == true;
-    }
-
-    static T Wait<T>(Action<Action<bool, T>> start)
-    {
-        bool? result = null;
-        T data = default(T);
-        start((ok, d) => { result = ok; data = d; });
-        PlayerLoop.RunUntil(() => result.HasValue, 5000);
-        Assert.True(result == true);
-        return data;
-    }
-
     /// <summary>Signs a new player up as the sign-up screens do; the new player stays logged in.</summary>
     static Player SignUp(string name)
     {
@@ -67,14 +50,6 @@ public class SocialRaceTests
         };
     }
 
-    /// <summary>Closes whatever popups are shown or queued.</summary>
-    static void CloseShownPopups()
-    {
-        PlayerLoop.RunFrames(5);
-        for (PopupPanel shown; (shown = PopupController.GetCurrentTopPupup()) != null; PlayerLoop.RunFrames(5))
-            PopupController.DeletePopup(shown);
-    }
-
     static void LogIn(Player p)
     {
         Assert.True(Wait(done => PlayerAPIHandler.Login(p.Credential, done)));
@@ -87,7 +62,7 @@ public class SocialRaceTests
         Player ann = SignUp("Ann"), ben = SignUp("Ben");
 
         // Ben finds Ann by her friend code and asks her.
-        Dictionary<string, object> found = Wait<Dictionary<string, object>>(done => SocialAPIHandler.SearchPlayerByFriendCode(ann.FriendCode, done));
+        Dictionary<string, object> found = Result<Dictionary<string, object>>(done => SocialAPIHandler.SearchPlayerByFriendCode(ann.FriendCode, done));
         Assert.Equal("Ann", found["name"]);
         Assert.True(Wait(done => SocialAPIHandler.SendFriendRequest(ann.FriendCode, done)));
         Assert.True(Social.IsRequestSent(ann.FriendCode));
@@ -116,14 +91,14 @@ public class SocialRaceTests
     {
         Player me = SignUp("Solo");
         var search = new FriendSearch();
-        CloseShownPopups();
+        ClosePopups();
         foreach (var attempt in new[] { new[] { me.FriendCode, "ADD_SELF_ERROR" }, new[] { me.FriendCode + "X", "FRIENDCODE_FORMAT_ERROR" } })
         {
             search.Search(attempt[0]);
             PlayerLoop.RunFrames(5);
             PopupPanel popup = PopupController.GetCurrentTopPupup();
             Assert.Contains(popup.GetComponentsInChildren<UnityEngine.UI.Text>(true), t => t.text == Twitchy.Localization.TwitchyDynamicLocalizer.Get(attempt[1]));
-            CloseShownPopups();
+            ClosePopups();
         }
     }
 
@@ -135,11 +110,11 @@ public class SocialRaceTests
         CarSpecs specs = new CarSpecs(Me.GetRaceCarData(Me.MainCarId), GameDataManager.PartsDataManager.RaceStaticFactors);
         var factors = new Dictionary<string, object> { { "coinfactor", specs.coinFactor }, { "expfactor", specs.expFactor }, { "itemfactor", specs.giftFactor } };
 
-        string raceId = Wait<string>(done => RaceAPIHandler.StartStoryRace("a1s01", factors, done));
+        string raceId = Result<string>(done => RaceAPIHandler.StartStoryRace("a1s01", factors, done));
         Assert.Equal(stamina - 5, Me.GetStamina(StaminaType.Stamina));
 
         var score = new Dictionary<string, object> { { "time", 40000L }, { "score", 6500L } };
-        Dictionary<string, object> result = Wait<Dictionary<string, object>>(done => RaceAPIHandler.FinishStoryRace("a1s01", raceId, 3, score, done));
+        Dictionary<string, object> result = Result<Dictionary<string, object>>(done => RaceAPIHandler.FinishStoryRace("a1s01", raceId, 3, score, done));
         var gained = (Dictionary<string, int>)result["update"];
         Assert.Equal((int)Math.Round(150 * specs.coinFactor), gained["coins"]);
         Assert.True(gained["exp"] > 0);
@@ -154,7 +129,7 @@ public class SocialRaceTests
         Player me = SignUp("Ranked");
         Assert.True(Wait(done => EventAPIHandler.LoadPvpEvents(done)));
         string eventId = Pvp.GetPvpEventId(), stageId = Pvp.GetCurrentPvpStageId();
-        Assert.Null(Wait<Dictionary<string, object>>(done => Pvp.GetPvpTicketRecord(done)));
+        Assert.Null(Result<Dictionary<string, object>>(done => Pvp.GetPvpTicketRecord(done)));
 
         int tickets = Me.GetStamina(StaminaType.PVCTicket);
         Assert.True(Wait(done => RaceAPIHandler.RegisterRankedRace(eventId, done)));
@@ -166,15 +141,15 @@ public class SocialRaceTests
         var opponent = (Dictionary<string, object>)opponents[0];
         Assert.NotNull(Pvp.GetRaceCarData((string)opponent["id"]));
         var powerups = new Dictionary<string, object> { { "autostart", false }, { "battery", "E0001" }, { "oil", "O0001" } };
-        string raceId = Wait<string>(done => RaceAPIHandler.StartRankedRace(eventId, (string)opponent["id"], (bool)opponent["isNpc"], powerups, done));
+        string raceId = Result<string>(done => RaceAPIHandler.StartRankedRace(eventId, (string)opponent["id"], (bool)opponent["isNpc"], powerups, done));
         var score = new Dictionary<string, object> { { "time", 40000L }, { "score", 6500L } };
-        var result = Wait<Dictionary<string, object>>(done => RaceAPIHandler.FinishRankedRaces(eventId, stageId, raceId, 1, score, done));
+        var result = Result<Dictionary<string, object>>(done => RaceAPIHandler.FinishRankedRaces(eventId, stageId, raceId, 1, score, done));
         Assert.Equal("PVC", result["mode"]);
 
         Dictionary<string, object> record = Pvp.PlayerRaceRecord;
         Assert.Equal(20, Convert.ToInt32(record["rankingPts"]));
         Assert.Equal(1, Convert.ToInt32(record["wins"]));
-        List<object> board = Wait<List<object>>(done => Pvp.GetLeaderboard(done));
+        List<object> board = Result<List<object>>(done => Pvp.GetLeaderboard(done));
         var row = board.Cast<Dictionary<string, object>>().Single(r => (string)r["playerId"] == me.Id);
         Assert.Equal(record["rank"], row["rank"]);
         Assert.Equal(PvpDataManager.Badge.Bronze, Pvp.GetBadgeIdx(Convert.ToInt32(row["rankingPts"]), Convert.ToInt32(row["rank"]), Convert.ToInt32(row["total"])));
@@ -186,7 +161,7 @@ public class SocialRaceTests
         SignUp("Mail");
         Assert.True(Wait(done => PlayerAPIHandler.GetMailMessages(done)));
         var ids = new List<string> { Me.MailData.Cast<Dictionary<string, object>>().First(m => (string)m["msgType"] == "message")["msgId"].ToString() };
-        Assert.NotNull(Wait<Dictionary<string, object>>(done => PlayerAPIHandler.DeleteMail(ids, done)));
+        Assert.NotNull(Result<Dictionary<string, object>>(done => PlayerAPIHandler.DeleteMail(ids, done)));
         Me.DeleteMails(ids);
         Assert.DoesNotContain(Me.MailData.Cast<Dictionary<string, object>>(), m => (string)m["msgId"] == ids[0]);
         Assert.True(Wait(done => PlayerAPIHandler.GetMailMessages(done)));
@@ -270,7 +245,7 @@ public class SocialRaceTests
         })
         {
             GameLocalSaveManager.SaveTicketRecord(stale);
-            Assert.Null(Wait<Dictionary<string, object>>(done => Pvp.GetPvpTicketRecord(done)));
+            Assert.Null(Result<Dictionary<string, object>>(done => Pvp.GetPvpTicketRecord(done)));
             Assert.Empty(GameLocalSaveManager.GetTicketRecord());
             Assert.False(Pvp.HasTicketRecord);
         }

@@ -28,6 +28,50 @@ public class StartedGame : IDisposable
     }
 }
 
+/// <summary>Runs the game's asynchronous calls from the tests, as the screens wait for their callbacks.</summary>
+public static class GameCalls
+{
+    /// <summary>Starts a call and runs frames until its callback arrives; true if it reported success.</summary>
+    public static bool Wait(Action<Action<bool>> start, int maxFrames = 5000)
+    {
+        bool? ok = null;
+        start(result => ok = result);
+        Assert.True(PlayerLoop.RunUntil(() => ok.HasValue, maxFrames), "The call never called back.");
+        return ok.Value;
+    }
+
+    /// <summary>The same for a call that hands on data with its success.</summary>
+    public static bool Wait<T>(Action<Action<bool, T>> start, out T data, int maxFrames = 5000)
+    {
+        bool? ok = null;
+        T got = default(T);
+        start((result, d) => { ok = result; got = d; });
+        Assert.True(PlayerLoop.RunUntil(() => ok.HasValue, maxFrames), "The call never called back.");
+        data = got;
+        return ok.Value;
+    }
+
+    /// <summary>The data of a call that must succeed.</summary>
+    public static T Result<T>(Action<Action<bool, T>> start)
+    {
+        T data;
+        Assert.True(Wait(start, out data));
+        return data;
+    }
+
+    /// <summary>Takes down the popups left shown before (by the start or by other tests), so that the next one shown is
+    /// the caller's.</summary>
+    public static void ClosePopups()
+    {
+        while (PlayerLoop.RunUntil(() => PopupController.GetCurrentTopPupup() != null, 50))
+        {
+            PopupPanel popup = PopupController.GetCurrentTopPupup();
+            PopupController.DeletePopup(popup);
+            PlayerLoop.RunUntil(() => PopupController.GetCurrentTopPupup() != popup, 500);
+        }
+    }
+}
+
 [CollectionDefinition("started game")]
 public class StartedGameCollection : ICollectionFixture<StartedGame> { }
 
