@@ -11,8 +11,6 @@ namespace UnityEngine
         protected readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
         public void Call(string methodName, params object[] args) { Calls.Add(className + "." + methodName + "(" + string.Join(",", args) + ")"); }
-        public T Call<T>(string methodName, params object[] args) { Call(methodName, args); return default(T); }
-        public void CallStatic(string methodName, params object[] args) { Call(methodName, args); }
         public T CallStatic<T>(string methodName, params object[] args)
         {
             Call(methodName, args);

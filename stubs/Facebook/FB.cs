@@ -4,7 +4,7 @@ using System;
 
 namespace Facebook
 {
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
     public delegate void InitDelegate();
     public delegate void FacebookDelegate(FBResult result);
 }

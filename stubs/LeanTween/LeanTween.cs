@@ -12,7 +12,6 @@ public class LTDescr
     internal GameObject gameObject;
     public Action onComplete;
     internal Action<object> onCompleteObject;
-    internal object onCompleteParam;
     internal Action init;
     internal Action<float> apply;
     internal float time, delay, passed;
@@ -23,7 +22,6 @@ public class LTDescr
 
     public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
     public LTDescr setOnComplete(Action<object> onComplete) { onCompleteObject = onComplete; return this; }
-    public LTDescr setOnComplete(Action<object> onComplete, object onCompleteParam) { onCompleteObject = onComplete; this.onCompleteParam = onCompleteParam; return this; }
     public LTDescr setOnCompleteOnRepeat(bool isOn) { completeOnRepeat = isOn; return this; }
     public LTDescr setDelay(float delay) { this.delay = delay; return this; }
     public LTDescr setEase(LeanTweenType easeType) { ease = easeType; return this; }
@@ -37,7 +35,7 @@ public class LTDescr
     internal void Complete()
     {
         if (onComplete != null) onComplete();
-        if (onCompleteObject != null) onCompleteObject(onCompleteParam);
+        if (onCompleteObject != null) onCompleteObject(null);
     }
     internal float Ease(float t)
     {

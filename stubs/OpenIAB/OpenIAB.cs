@@ -41,8 +41,8 @@ public static class OpenIABEventManager
 
 namespace OnePF
 {
-    public enum SearchStrategy { INSTALLER, BEST_FIT, INSTALLER_THEN_BEST_FIT }
-    public enum OptionsVerifyMode { VERIFY_EVERYTHING, VERIFY_SKIP, VERIFY_ONLY_KNOWN }
+    public enum SearchStrategy { INSTALLER_THEN_BEST_FIT }
+    public enum OptionsVerifyMode { VERIFY_SKIP }
     public class Options
     {
         public bool checkInventory;

@@ -21,12 +21,11 @@ namespace UnityEngine.EventSystems
         protected override void OnDisable() { if (current == (object)this) current = null; }
     }
 
-    public class BaseEventData { public BaseEventData(EventSystem eventSystem) { } }
+    public class BaseEventData { }
 
     public class PointerEventData : BaseEventData
     {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 position, delta;
+        public Vector2 delta;
     }
 
     public interface IEventSystemHandler { }

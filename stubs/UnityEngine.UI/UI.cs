@@ -137,7 +137,7 @@ namespace UnityEngine.UI
     /// <summary>Sizes its RectTransform to the min or preferred size of its own layout elements.</summary>
     public class ContentSizeFitter : UIBehaviour, ILayoutSelfController
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+        public enum FitMode { Unconstrained, MinSize }
         [SerializeField] FitMode m_HorizontalFit, m_VerticalFit;
         public FitMode verticalFit { get { return m_VerticalFit; } set { m_VerticalFit = value; SetDirty(); } }
         protected override void OnEnable() { SetDirty(); }
@@ -259,7 +259,7 @@ namespace UnityEngine
     }
 
     [Flags]
-    public enum DrivenTransformProperties { None = 0, AnchorMaxX = 64, AnchorMaxY = 128, SizeDeltaX = 256, SizeDeltaY = 512 }
+    public enum DrivenTransformProperties { AnchorMaxX = 64, AnchorMaxY = 128, SizeDeltaX = 256, SizeDeltaY = 512 }
 
     /// <summary>In Unity it stops the editor from changing driven properties; here there is no editor.</summary>
     public struct DrivenRectTransformTracker

@@ -11,17 +11,12 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-        public static ScriptableObject CreateInstance(Type type) { ScriptableObject o = (ScriptableObject)Activator.CreateInstance(type, true); Messages.Call(o, "Awake"); Messages.Call(o, "OnEnable"); return o; }
-    }
+    public class ScriptableObject : Object { }
 
     public class TextAsset : Object
     {
         readonly byte[] data;
         public TextAsset() { data = new byte[0]; }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(string name, byte[] data) { this.name = name; this.data = data; }
         public byte[] bytes { get { return data; } }
         public string text { get { return Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); } }
@@ -58,7 +53,6 @@ namespace UnityEngine
             foreach (string f in Directory.GetFiles(dir)) if (Path.GetFileNameWithoutExtension(f) == stem) return f;
             return null;
         }
-        public static Object Load(string path) { return Load(path, null); }
         public static Object Load(string path, Type systemTypeInstance)
         {
             string file = FindFile(path);
@@ -66,15 +60,6 @@ namespace UnityEngine
             return AssetReader.Make(Path.GetFileNameWithoutExtension(file), file, File.ReadAllBytes(file), systemTypeInstance);
         }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static Object[] LoadAll(string path) { return LoadAll(path, null); }
-        public static Object[] LoadAll(string path, Type type)
-        {
-            string dir = Path.Combine(Root, path);
-            List<Object> l = new List<Object>();
-            if (Directory.Exists(dir)) foreach (string f in Directory.GetFiles(dir)) { Object o = AssetReader.Make(Path.GetFileNameWithoutExtension(f), f, File.ReadAllBytes(f), type); if (o != null) l.Add(o); }
-            return l.ToArray();
-        }
-        public static T[] LoadAll<T>(string path) where T : Object { return Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o); }
         public static void UnloadAsset(Object assetToUnload) { }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
     }
@@ -100,41 +85,14 @@ namespace UnityEngine
             }
             catch (InvalidDataException) { return null; }
         }
-        public static AssetBundle LoadFromMemory(byte[] binary) { return CreateFromMemoryImmediate(binary); }
-        public static AssetBundle CreateFromFile(string path) { return File.Exists(path) ? CreateFromMemoryImmediate(File.ReadAllBytes(path)) : null; }
-        public static AssetBundle LoadFromFile(string path) { return CreateFromFile(path); }
         public Object mainAsset { get { return Load("mainAsset"); } }
-        public bool Contains(string name) { return entries.ContainsKey(name); }
         public Object Load(string name) { return Load(name, null); }
         public Object Load(string name, Type type)
         {
             KeyValuePair<string, byte[]> e;
             return entries.TryGetValue(name, out e) ? AssetReader.Make(name, e.Key, e.Value, type) : null;
         }
-        public T LoadAsset<T>(string name) where T : Object { return Load(name, typeof(T)) as T; }
-        public Object LoadAsset(string name) { return Load(name); }
-        public Object LoadAsset(string name, Type type) { return Load(name, type); }
-        public Object[] LoadAll() { List<Object> l = new List<Object>(); foreach (string k in entries.Keys) { Object o = Load(k); if (o != null) l.Add(o); } return l.ToArray(); }
-        public Object[] LoadAll(Type type) { List<Object> l = new List<Object>(); foreach (string k in entries.Keys) { Object o = Load(k, type); if (o != null) l.Add(o); } return l.ToArray(); }
-        public string[] GetAllAssetNames() { return new List<string>(entries.Keys).ToArray(); }
         public void Unload(bool unloadAllLoadedObjects) { entries.Clear(); }
-    }
-
-    public sealed class WWWForm
-    {
-        readonly Dictionary<string, string> fields = new Dictionary<string, string>();
-        public void AddField(string fieldName, string value) { fields[fieldName] = value; }
-        public void AddField(string fieldName, int i) { fields[fieldName] = i.ToString(); }
-        public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
-        public byte[] data
-        {
-            get
-            {
-                List<string> parts = new List<string>();
-                foreach (KeyValuePair<string, string> kv in fields) parts.Add(Uri.EscapeDataString(kv.Key) + "=" + Uri.EscapeDataString(kv.Value));
-                return Encoding.UTF8.GetBytes(string.Join("&", parts));
-            }
-        }
     }
 
     /// <summary>WWW: file:// URLs are read at once; http(s):// URLs are fetched for real in the background.</summary>
@@ -148,8 +106,6 @@ namespace UnityEngine
         public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
 
         public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -182,17 +138,11 @@ namespace UnityEngine
         }
         public bool isDone { get { return task == null || task.IsCompleted; } }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public float uploadProgress { get { return isDone ? 1f : 0f; } }
-        public int bytesDownloaded { get { return isDone && data != null ? data.Length : 0; } }
         public string error { get { return isDone ? err : null; } }
         public byte[] bytes { get { return isDone ? data ?? new byte[0] : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
         public AssetBundle assetBundle { get { return isDone && data != null ? AssetBundle.CreateFromMemoryImmediate(data) : null; } }
-        public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
         public void Dispose() { }
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
-        public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
     }
 }

@@ -11,42 +11,17 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started;
-        public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return PlayerLoop.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            IEnumerator e = Messages.Find(GetType(), methodName).Invoke(this, Messages.Find(GetType(), methodName).GetParameters().Length == 0 ? null : new[] { value }) as IEnumerator;
-            Coroutine c = StartCoroutine(e);
-            c.methodName = methodName;
-            return c;
-        }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
-        public void StopCoroutine(IEnumerator routine) { PlayerLoop.StopCoroutines(this, c => c.root == routine); }
-        public void StopCoroutine(string methodName) { PlayerLoop.StopCoroutines(this, c => c.methodName == methodName); }
         public void StopAllCoroutines() { PlayerLoop.StopCoroutines(this, c => true); }
 
         public void Invoke(string methodName, float time) { PlayerLoop.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { PlayerLoop.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { PlayerLoop.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
-        public bool IsInvoking() { return PlayerLoop.IsInvoking(this, null); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -54,9 +29,7 @@ namespace UnityEngine
         public bool MoveNext() { return keepWaiting; }
         public void Reset() { }
     }
-    public class WaitUntil : CustomYieldInstruction { Func<bool> p; public WaitUntil(Func<bool> predicate) { p = predicate; } public override bool keepWaiting { get { return !p(); } } }
-    public class WaitWhile : CustomYieldInstruction { Func<bool> p; public WaitWhile(Func<bool> predicate) { p = predicate; } public override bool keepWaiting { get { return p(); } } }
-    public class AsyncOperation : YieldInstruction { public bool isDone = true; public float progress = 1f; public bool allowSceneActivation = true; public int priority; }
+    public class AsyncOperation : YieldInstruction { public bool isDone = true; }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -66,23 +39,15 @@ namespace UnityEngine
         internal object waitingFor;
         internal float waitUntil;
         internal bool stopped, done, endOfFrame;
-        internal string methodName;
     }
 
     public static class Time
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = PlayerLoop.FrameStep;
-        public static float fixedTime { get { return time; } }
-        public static float unscaledTime { get { return time; } }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static float realtimeSinceStartup { get { return (float)PlayerLoop.clock.Elapsed.TotalSeconds; } }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
     }
 
     public static class PlayerLoop
@@ -194,7 +159,6 @@ namespace UnityEngine
         internal static void Schedule(float delay, Action action) { timed.Add(new Timed { at = Time.time + delay, repeat = -1f, action = action }); }
         internal static void AddInvoke(MonoBehaviour mb, string method, float delay, float repeat) { timed.Add(new Timed { at = Time.time + delay, repeat = repeat, owner = mb, method = method }); }
         internal static void CancelInvoke(MonoBehaviour mb, string method) { timed.RemoveAll(t => t.owner == (object)mb && (method == null || t.method == method)); }
-        internal static bool IsInvoking(MonoBehaviour mb, string method) { return timed.Exists(t => t.owner == (object)mb && (method == null || t.method == method)); }
         static void RunTimed()
         {
             foreach (Timed t in timed.ToArray())
