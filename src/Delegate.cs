@@ -11,10 +11,7 @@ public static class Delegate
 	public delegate void ActionDelegate(VoidDelegate callback);
 
 	public static void SafeCall(VoidDelegate callback) { if (callback != null) callback(); }
-	public static void SafeCall(System.Action callback) { if (callback != null) callback(); }
 	public static void SafeCall(IntDelegate callback, int value) { if (callback != null) callback(value); }
-	public static void SafeCall(System.Action<int> callback, int value) { if (callback != null) callback(value); }
 	public static void SafeCall(BooleanDelegate callback, bool value) { if (callback != null) callback(value); }
 	public static void SafeCall(GameObjectDelegate callback, GameObject go) { if (callback != null) callback(go); }
-	public static void SafeCall(SystemObjectDelegate callback, object obj) { if (callback != null) callback(obj); }
 }

@@ -1,6 +1,4 @@
-using UnityEngine;
-
-public enum EasingType { Linear, Sine, Quadratic, Cubic, Quartic, Quintic, EaseInOut }
+public enum EasingType { Cubic, EaseInOut }
 
 /// <summary>Easing of a fraction t in [0,1]: EaseIn starts slow, EaseOut ends slow, EaseInOut both.</summary>
 public static class Easing
@@ -9,11 +7,7 @@ public static class Easing
 	{
 		switch (type)
 		{
-			case EasingType.Sine: return 1f - Mathf.Cos(t * Mathf.PI / 2f);
-			case EasingType.Quadratic: return t * t;
 			case EasingType.Cubic: return t * t * t;
-			case EasingType.Quartic: return t * t * t * t;
-			case EasingType.Quintic: return t * t * t * t * t;
 			case EasingType.EaseInOut: return EaseInOut(t, EasingType.Cubic);
 			default: return t;
 		}

@@ -7,8 +7,6 @@ public class ParticleSystem2D : MonoBehaviour
 {
 	[SerializeField] protected ParticleSystem particles;
 
-	public ParticleSystem Particles { get { return particles; } }
-
 	/// <summary>
 	/// Starts with _particleNum particles on screen at once, then keeps emitting.
 	/// </summary>

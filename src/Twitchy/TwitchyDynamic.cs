@@ -32,8 +32,6 @@ namespace Twitchy
 
 
 		#region Properties
-		public int StateNum { get { return stateNum; } }
-
 		public List<AnimationCurve> AnimCurves { get { return animCurves; } }
 
 		/// <summary>

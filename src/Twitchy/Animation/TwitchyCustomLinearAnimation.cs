@@ -25,12 +25,6 @@ namespace Twitchy.Animation
 		////<summary>
 		protected Vector3 startPos;
 
-		public List<Vector3> StateOffsets{
-			get{
-				return stateOffsets;
-			}
-		}
-
 		public void AcceptSetRequestedStateIndex(int _stateIndex){
 			AcceptSetRequestedStateIndex(_stateIndex, null);
 		}

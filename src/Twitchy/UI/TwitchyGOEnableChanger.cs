@@ -14,8 +14,6 @@ namespace Twitchy.UI
 		[Tooltip("Whether the game objects are on, for each state.")]
 		protected bool[] isStateEnabled = new bool[0];
 
-		public GameObject[] GOs { get { return gos; } }
-
 		protected override void ReportState()
 		{
 			for (int i = 0; i < gos.Length; i++)

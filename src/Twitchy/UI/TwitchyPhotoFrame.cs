@@ -14,8 +14,6 @@ namespace Twitchy.UI
 		[SerializeField]
 		protected Image photo;
 
-		public Image Photo { get { return photo; } }
-
 		public void FrameSprite(Sprite _sprite)
 		{
 			photo.sprite = _sprite;
