@@ -43,37 +43,7 @@ public class ModelCar : MonoBehaviour {
 	}
 
 	void Awake() {
-		// The car prefab holds its parts and trail; a car made without one gets blank parts.
-		if (parts == null || parts.Length == 0) {
-			CreateParts();
-		}
-		if (trail == null) {
-			GameObject trailGO = new GameObject("Trail");
-			trailGO.transform.SetParent(CacheTransform, false);
-			trail = trailGO.AddComponent<Trail>();
-		}
 		GetPart(PartsID.Chassis).onMounted += HandleOnChassisMounted;
-	}
-
-	private void CreateParts() {
-		PartsID[] ids = (PartsID[])System.Enum.GetValues(typeof(PartsID));
-		parts = new Parts[ids.Length];
-		foreach (PartsID partId in ids) {
-			GameObject partGO = new GameObject(partId.ToString());
-			Transform parent = CacheTransform;
-			if (partId >= PartsID.FLTire && partId <= PartsID.BRTire) {
-				parent = parts[(int)partId - 4].CacheTransform;
-			}
-			partGO.transform.SetParent(parent, false);
-			Parts part;
-			if (partId == PartsID.Body) part = partGO.AddComponent<BodyParts>();
-			else if (partId == PartsID.Chassis) part = partGO.AddComponent<ChassisParts>();
-			else if (partId == PartsID.Gearset) part = partGO.AddComponent<GearsetParts>();
-			else if (partId >= PartsID.FLWheel && partId <= PartsID.BRWheel) part = partGO.AddComponent<WheelParts>();
-			else part = partGO.AddComponent<Parts>();
-			part.id = partId;
-			parts[(int)partId] = part;
-		}
 	}
 
 	/// <summary>

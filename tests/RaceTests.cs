@@ -106,6 +106,38 @@ public class RaceTests : IDisposable
     }
 
     /// <summary>
+    /// The car model as its prefab holds it (the prefab is scene data): a part for every PartsID, the tires on their
+    /// wheels, and the trail, set in ModelCar's serialized fields as the scene's loading sets them (see InitScene).
+    /// </summary>
+    static ModelCar CarModel()
+    {
+        GameObject go = new GameObject("ModelCar");
+        go.SetActive(false);
+        ModelCar model = go.AddComponent<ModelCar>();
+        PartsID[] ids = (PartsID[])Enum.GetValues(typeof(PartsID));
+        Parts[] carParts = new Parts[ids.Length];
+        foreach (PartsID id in ids)
+        {
+            GameObject partGO = new GameObject(id.ToString());
+            partGO.transform.SetParent(id >= PartsID.FLTire && id <= PartsID.BRTire ? carParts[(int)id - 4].transform : go.transform, false);
+            Parts part;
+            if (id == PartsID.Body) part = partGO.AddComponent<BodyParts>();
+            else if (id == PartsID.Chassis) part = partGO.AddComponent<ChassisParts>();
+            else if (id == PartsID.Gearset) part = partGO.AddComponent<GearsetParts>();
+            else if (id >= PartsID.FLWheel && id <= PartsID.BRWheel) part = partGO.AddComponent<WheelParts>();
+            else part = partGO.AddComponent<Parts>();
+            part.id = id;
+            carParts[(int)id] = part;
+        }
+        GameObject trail = new GameObject("Trail");
+        trail.transform.SetParent(go.transform, false);
+        InitScene.SetSerialized(model, "parts", carParts);
+        InitScene.SetSerialized(model, "trail", trail.AddComponent<Trail>());
+        go.SetActive(true);
+        return model;
+    }
+
+    /// <summary>
     /// Races the cars on the track (car i on lane i) as RaceManager does: a holder with a
     /// CarStatusController and the car's model for each, Init, TurnOn, then a fixed step a frame.
     /// Runs until every car has reached the goal or failed.
@@ -118,7 +150,7 @@ public class RaceTests : IDisposable
         {
             GameObject holder = Make("CAR" + i.ToString("00"));
             CarStatusController car = holder.AddComponent<CarStatusController>();
-            ModelCar model = new GameObject("ModelCar").AddComponent<ModelCar>();
+            ModelCar model = CarModel();
             model.CacheTransform.SetParent(holder.transform);
             car.Init(i, specs[i], factors, track, model);
 
