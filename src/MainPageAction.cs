@@ -566,7 +566,7 @@ public class MainPageAction : TwitchyAction
 				                              PartsType,true);
 				item.Text = string.Empty;
 				
-				// Wheel crowns are drawn as a tinted base icon with a sticker icon layered over
+				// Bodies are drawn as a tinted base icon with a sticker icon layered over
 				// it.
 				if(PartsType == PartsType.body)
 				{
