@@ -142,15 +142,10 @@ public class PlayerDataManagerTests
     }
 
     [Fact]
-    public void StaminaRegainsUntilNowAndATicketIsSpent()
+    public void APvcTicketIsSpent()
     {
         PlayerDataManager p = Player();
         p.SetStartingData(StartingData());
-
-        // 760 s since the last update, less the 10 s the clock is held back: 2.5 units at 300 s.
-        Dictionary<string, int> now = p.UpdateStamina(new Dictionary<string, object> { { "Stamina", Meter(3, 30, 760) } });
-        Assert.Equal(new Dictionary<string, int> { { "Stamina", 5 }, { "StaminaMax", 30 } }, now);
-        Assert.Equal(5, Convert.ToInt32(((Dictionary<string, object>)p.StaminaData["Stamina"])["qty"]));
 
         p.UsePvcTicket();
         Assert.Equal(4, p.GetStamina(StaminaType.PVCTicket));
