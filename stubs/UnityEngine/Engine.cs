@@ -32,21 +32,16 @@ namespace UnityEngine
         }
         public static string unityVersion { get { return "4.6.0"; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static string loadedLevelName { get; private set; } = "init";
-        /// <summary>Set by Quit; the host decides what to do.</summary>
-        public static bool quitRequested { get; private set; }
-        public static readonly List<string> openedURLs = new List<string>();
-        public static void Quit() { quitRequested = true; }
-        public static void OpenURL(string url) { openedURLs.Add(url); }
-        /// <summary>Scenes are not written: loading one clears the objects, and the host builds the scene again.</summary>
-        public static void LoadLevel(string name) { loadedLevelName = name; levelLoadRequested = name; }
-        public static string levelLoadRequested;
+        /// <summary>Nothing quits, no page opens and no scene loads here (scenes are not written).</summary>
+        public static void Quit() { }
+        public static void OpenURL(string url) { }
+        public static void LoadLevel(string name) { }
     }
 
     public static class Screen
     {
-        public static int width { get; set; } = 1280;
-        public static int height { get; set; } = 720;
+        public static int width { get; } = 1280;
+        public static int height { get; } = 720;
         public static float dpi { get { return 160f; } }
         public static int sleepTimeout { get; set; }
     }
@@ -88,8 +83,8 @@ namespace UnityEngine
     {
         public static int touchCount { get { return 0; } }
         public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index"); }
-        public static Vector3 mousePosition { get; set; }
-        public static Vector3 acceleration { get; set; }
+        public static Vector3 mousePosition { get; }
+        public static Vector3 acceleration { get; }
         public static bool GetKeyDown(KeyCode key) { return false; }
     }
 
@@ -110,7 +105,7 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        public List<Keyframe> keyList = new List<Keyframe>();
+        [SerializeField] List<Keyframe> keyList = new List<Keyframe>();
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { foreach (Keyframe k in keys) AddKey(k); }
         public Keyframe[] keys { get { return keyList.ToArray(); } set { keyList = new List<Keyframe>(); foreach (Keyframe k in value) AddKey(k); } }

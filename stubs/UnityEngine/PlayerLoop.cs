@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop, MonoBehaviour, coroutines, Invoke and Time.
-// The host (the start program, the tests) drives it with PlayerLoop.RunFrame(s): the one addition to Unity's surface.
+// The host (the start program, the tests) drives it with PlayerLoop.RunFrame(s), an addition to Unity's surface.
 // Each frame advances Time by a fixed step, then runs Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate,
 // end-of-frame coroutines, and the destroys queued during the frame.
 using System;
