@@ -14,11 +14,11 @@ public class CarMovement : MoveOnTrack
 		float addsize=0;
 		while (newt < t) {
 			addsize += sizes[currPt];
-			newt = (s + addsize + sizes[currPt]) / mag;
 			++currPt;
 			// Indices wrap modulo posPath.Length-1, so the last point is never used as a control
 			// point.
 			currPt = (int)Mathf.Repeat ((float)currPt, (posPath.Length-1));
+			newt = (s + addsize + sizes[currPt]) / mag;
 		}
 		s += addsize;
 		double newt0 = s / mag;

@@ -317,8 +317,6 @@ public class CarSpecs {
                                         modAttrVal[11] += modAttrData.valueType == ValueType.value ? modAttrData.value : jumpSpeedDec * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.stabSegmentSafe:
-                                        // Slot 12 is filled here but never read. The safe band is
-                                        // later boosted by a fixed 12% instead.
                                         modAttrVal[12] += modAttrData.valueType == ValueType.value ? modAttrData.value : stabSegments[0] * (modAttrData.value / 100f);
                                         break;
                                     case ModAttributeType.stabSegmentNormal:
@@ -404,9 +402,9 @@ public class CarSpecs {
         jumpSpeedDec += modAttrVal[11];
 
         // The segments are normalised so the first three sum to 1. For example 0.5, 0.3 and 0.2
-        // become 0.56, 0.3 and 0.2, giving a total of 1.06 and shares of about 0.528, 0.283 and
-        // 0.189. A total of zero would divide by zero.
-        stabSegments[0] += stabSegments[0] * 0.12f;
+        // with a safe-segment mod of 0.06 become 0.56, 0.3 and 0.2, giving a total of 1.06 and
+        // shares of about 0.528, 0.283 and 0.189. A total of zero would divide by zero.
+        stabSegments[0] += modAttrVal[12];
         stabSegments[1] += modAttrVal[13];
         stabSegments[2] += modAttrVal[14];
         float segTotal = stabSegments[0] + stabSegments[1] + stabSegments[2];

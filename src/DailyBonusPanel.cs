@@ -236,7 +236,7 @@ public class DailyBonusPanel : UIPanelView
 			else if (type == "premiumTicket")
 			{
 				item.icon = premiumTicketIcon;
-				TwitchyDynamicLocalizer.Get(id);
+				item.Text = TwitchyDynamicLocalizer.Get(id);
 			}
 
 			return true;

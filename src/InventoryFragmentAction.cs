@@ -130,7 +130,7 @@ using UnityEngine;
                 PartsType type = PartsDataManager.GetPartsTypeByPartId (id);
                 item.Text = string.Empty;
                 item.rank = UIResourceManager.GetGradeIcon ((GradeStar)grade);
-                UIResourceManager.SetPartIcon (id, item.IconImage, type);
+                UIResourceManager.SetPartIcon (modelId, item.IconImage, type);
                 if (type == PartsType.body)
                 {
                     // The cast to PartItemCell assumes body cells in this popup are PartItemCell.

@@ -172,11 +172,10 @@ public class Mini4WD : MonoBehaviour {
 		// drop faster.
 		stabilityDecRate = (1f - Mathf.Abs(steerangle)) * staticFactors.STEERANGLE_STAB_FACTOR * 
 				(1f+velocity*staticFactors.VELOCITY_DEC_STAB_FACTOR) * specs.stabDecRate;
+		stabilityChangeRate = -stabilityDecRate;
 		if(cornering || waving){
 			stabilityChangeRate += specs.cornerStability;
 		}
-
-		stabilityChangeRate = -stabilityDecRate;
 	}
 	
 	/// <summary>

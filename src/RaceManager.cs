@@ -671,17 +671,17 @@ public class RaceManager : Twitchy.TwitchySingleton<RaceManager> {
             carPos.Sort((int p1, int p2) => {
               return carFinishTime[p1].CompareTo(carFinishTime[p2]);
             });
-            winRace = true;
+            winRace = carPos[0] == playerCarIdx;
             AudioManager.PlaySFX(AudioManager.SFXEnum.RACE_WIN);
           }
           break;
 
         case WinType.time_attack:
-          winRace = true;
+          winRace = timePass <= winValue;
           break;
       }
     } else {
-      winRace = true;
+      winRace = false;
     }
     
     foreach (var s in motorSoundEffectSource) {
@@ -754,9 +754,9 @@ public class RaceManager : Twitchy.TwitchySingleton<RaceManager> {
       if (time < star_time) {
         ++star;
       }
-      return 3;
+      return star;
     }
-    return 3;
+    return 0;
   }
 
   public void StaticExitRace(bool playerQuit = false) {

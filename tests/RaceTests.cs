@@ -34,6 +34,7 @@ public class RaceTests : IDisposable
         public int goalLap;
         public float goalTime = float.PositiveInfinity;
         public float failTime = float.PositiveInfinity;
+        public float lowestStability = 1;
     }
 
     readonly List<GameObject> made = new List<GameObject>();
@@ -128,6 +129,7 @@ public class RaceTests : IDisposable
                 else run.lapEnds.Add(lap);
             };
             car.OnCarFail += idx => run.failTime = clock.timePass;
+            car.OnCarStabilityChanged += (stability, jump) => run.lowestStability = Mathf.Min(run.lowestStability, stability);
             runs.Add(run);
             clock.cars.Add(car);
         }
@@ -218,6 +220,62 @@ public class RaceTests : IDisposable
         }
         // The same seed repeats the same race.
         Assert.Equal(failTimes[0], failTimes[1]);
+    }
+
+    [Fact]
+    public void CornerStabilityAndTheSafeSegmentModKeepTheCarSafer()
+    {
+        Track track = LoadTrack();
+        // Both drain their stability three times as fast in the turns, where the corner stability
+        // is added back: with twice as much, the car keeps more of it (in the safe band, no roll fails).
+        CarSpecs plain = new CarSpecs(StartPackCar(), factors);
+        CarSpecs steady = new CarSpecs(StartPackCar(), factors);
+        plain.stabDecRate *= 3;
+        steady.stabDecRate *= 3;
+        steady.cornerStability *= 2;
+        Assert.True(Race(track, steady)[0].lowestStability > Race(track, plain)[0].lowestStability);
+
+        // The bands from RaceData (safe 0.5, normal 0.3, danger 0.2) stay as they are without a mod;
+        // a safe-segment mod of 0.25 makes the safe band 0.75 / 1.25 = 0.6 and the danger band 0.16.
+        RaceCarData modded = StartPackCar();
+        modded.partsDict[EditablePartTypeEnum.chassis].modSlots = new[] { new ModSlotData {
+            type = ModSlotType.sta, subType = "STA_SAFE", value = 2, count = 1,
+            attributes = new[] { new ModAttributeData { type = ModAttributeType.stabSegmentSafe, valueType = global::ValueType.value, value = 0.25f } } } };
+        CarSpecs safer = new CarSpecs(modded, factors);
+        Assert.Equal(0.5f, plain.stabSegments[0], 5);
+        Assert.Equal(0.6f, safer.stabSegments[0], 5);
+        Assert.Equal(0.16f, safer.stabSegments[2], 5);
+    }
+
+    [Fact]
+    public void CarMovementReportsTheSegmentThatHoldsTheCar()
+    {
+        Track track = LoadTrack();
+        for (int lane = 0; lane < track.lanesData.numOfLanes; lane++)
+        {
+            // Where each segment of the lane begins, and the lane's length, from its points.
+            Vector3[] points = track.GetLanePositionArray(lane);
+            float[] starts = new float[points.Length];
+            for (int i = 1; i < points.Length; i++) starts[i] = starts[i - 1] + (points[i] - points[i - 1]).magnitude;
+            float length = starts[points.Length - 1];
+
+            CarMovement move = Make("CarMovement").AddComponent<CarMovement>();
+            move.Init(lane, track, factors.OFF_TRACK_DIS, factors.GRAVITY);
+            move.StartMove();
+            // A fast car (40 km/h) at the race's fourfold speed-up (0.08 s a step) moves 6.4 units a
+            // step, more than the turns' shorter segments.
+            move.Speed = 40;
+            int steps = 0;
+            move.onMove += pIdx => {
+                // Progress is the share of the lap; CarMovement places the car at that share of its lane.
+                if (move.Progress >= 1) return;
+                float distance = move.Progress * length;
+                Assert.InRange(distance, starts[pIdx] - 0.001f, starts[pIdx + 1] + 0.001f);
+                steps++;
+            };
+            while (move.Progress < 1) move.UpdateMove(0.08f);
+            Assert.True(steps > points.Length);
+        }
     }
 
     [Fact]
