@@ -29,6 +29,12 @@ public class SocialRaceTests
         public void Search(string code) { searchingFriend(code); }
     }
 
+    /// <summary>Reaches the options page's "show secret code" button.</summary>
+    class Options : OptionAction
+    {
+        public void ShowSecretCode() { handleOnClickShowSecretCodeBtn(); }
+    }
+
     static PlayerDataManager Me { get { return GameDataManager.PlayerDataManager; } }
     static SocialManager Social { get { return GameDataManager.SocialManager; } }
     static PvpDataManager Pvp { get { return GameDataManager.PvpDataManager; } }
@@ -192,6 +198,22 @@ public class SocialRaceTests
 
         Assert.Equal(0.25f, AudioManager.GetBGMVolume());
         Assert.Equal(0.75f, AudioManager.GetSFXVolume());
+    }
+
+    [Fact]
+    public void OptionsShowTheSavedSecretCode()
+    {
+        Player me = SignUp("Secret");
+        ClosePopups();
+        new Options().ShowSecretCode();
+        PopupPanel warning = PopupController.GetCurrentTopPupup();
+        warning.onResponded(PopupPanel.ResponseEnum.Yes);
+        PopupController.DeletePopup(warning);
+        PlayerLoop.RunFrames(5);
+
+        PopupPanel shown = PopupController.GetCurrentTopPupup();
+        Assert.Contains(shown.GetComponentsInChildren<UnityEngine.UI.Text>(true), t => t.text.Contains((string)me.Credential["secret"]));
+        ClosePopups();
     }
 
     [Fact]
