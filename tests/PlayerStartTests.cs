@@ -85,6 +85,20 @@ public class PlayerStartTests
     }
 
     [Fact]
+    public void TheAccountIsRestoredWithTheShownFriendCodeAndItsSecret()
+    {
+        // Options and the title screen show the friend code as the player's ID; the restore sends what was typed.
+        string playerId = NewPlayer();
+        string friendCode = Player.FriendCode;
+        string secret = (string)GameLocalSaveManager.GetPlayerCredential()["secret"];
+        GameLocalSaveManager.RemovePlayerCredential();
+
+        Assert.True(Wait(done => PlayerAPIHandler.Login(new Dictionary<string, object> { { "playerId", friendCode }, { "secret", secret } }, done)));
+        Assert.Equal(playerId, Player.PlayerId);
+        Assert.Equal(playerId, GameLocalSaveManager.GetPlayerCredential()["playerId"]);
+    }
+
+    [Fact]
     public void AnUnknownSessionIsRenewedByLoggingInAgain()
     {
         string playerId = NewPlayer();

@@ -202,7 +202,8 @@ public partial class GameServer
         }
         else
         {
-            if (playerId == null || !players.TryGetValue(playerId, out p)) return Error(404, "SRVERR_IDNOTFOUND", "Player not found");
+            // The ID the game shows and a restore sends may be the friend code (FRIENDCODE_LOGIN).
+            if (playerId == null || !players.TryGetValue(playerId, out p) && (p = ByCode(playerId)) == null) return Error(404, "SRVERR_IDNOTFOUND", "Player not found");
             if (secret != p.Secret) return Error(403, "SRVERR_INVALID", "Wrong secret");
         }
         return Ok(new Dictionary<string, object>
