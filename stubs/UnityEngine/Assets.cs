@@ -36,6 +36,7 @@ namespace UnityEngine
             if (type == null || type == typeof(Object) || type == typeof(TextAsset))
             {
                 if (fileName.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase) && type == null) return Prefab.Read(name, data);
+                if (fileName.EndsWith(".asset", StringComparison.OrdinalIgnoreCase) && type == null) return Prefab.ReadAsset(name, data);
                 if (fileName.EndsWith(".png", StringComparison.OrdinalIgnoreCase) && type == null) { Texture2D t = new Texture2D(2, 2); t.LoadImage(data); t.name = name; return t; }
                 return new TextAsset(name, data);
             }
