@@ -159,6 +159,31 @@ public class PlayerStartTests
     }
 
     [Fact]
+    public void ARedeemedRewardMailShowsItsItemsInThePopup()
+    {
+        NewPlayer();
+        var rewards = new List<object>
+        {
+            new Dictionary<string, object> { { "type", "coins" }, { "qty", 300 } },
+            new Dictionary<string, object> { { "type", "mat" }, { "id", "mat_plastic_1" }, { "qty", 3 } }
+        };
+        List<string> msgIds = new List<string> { game.Scene.Server.SendRewardMail(Player.PlayerId, rewards) };
+        Dictionary<string, object> answer = Result<Dictionary<string, object>>(done => PlayerAPIHandler.RedeemMail(msgIds, done));
+        ClosePopups();
+
+        // What the mailbox shows for the redeemed mail (MainPageAction.HandleOnClickSystemMail).
+        typeof(MainPageAction).GetMethod("ShowGotItemPopup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(new MainPageAction(), new object[] { ((Dictionary<string, object>)answer["data"])["rewards"], string.Empty });
+        PlayerLoop.RunFrames(10);
+
+        ItemMessagePopup popup = Assert.IsType<ItemMessagePopup>(PopupController.GetCurrentTopPupup());
+        RankedItemCell[] cells = popup.GetComponentsInChildren<RankedItemCell>();
+        Assert.Equal(new[] { "x300", "x3" }, Array.ConvertAll(cells, c => c.Text));
+        Assert.NotNull(cells[1].IconImage.sprite);
+        ClosePopups();
+    }
+
+    [Fact]
     public void TheDailyBonusIsClaimedOnceADay()
     {
         NewPlayer();
