@@ -41,7 +41,9 @@ public static class Program
             ", gems " + player.GetCurrency(StoreDataManager.Currency.gems));
         Console.WriteLine("parts: " + player.PlayerPartDict.Count + ", cars: " + player.NumOfCar + ", main car " + player.MainCarId);
         Console.WriteLine("events: " + string.Join(", ", GameDataManager.StageDataManager.GetCurrentEventIds()));
-        Console.WriteLine("daily bonus due: " + player.HasDailyBonus() + ", mails: " + player.MailData.Count);
+        // Today's bonus is still to be taken while the open bonus days run ahead of the redeemed ones.
+        Dictionary<string, object> bonus = player.HasDailyBonus() ? (Dictionary<string, object>)player.DailyBonusData["record"] : null;
+        Console.WriteLine("daily bonus due: " + (bonus != null && Convert.ToInt32(bonus["bonusDays"]) > Convert.ToInt32(bonus["redeemedDays"])) + ", mails: " + player.MailData.Count);
     }
 
     static void Report()
