@@ -85,6 +85,20 @@ public class PlayerStartTests
     }
 
     [Fact]
+    public void TheAccountIsRestoredWithTheShownFriendCodeAndItsSecret()
+    {
+        // Options and the title screen show the friend code as the player's ID; the restore sends what was typed.
+        string playerId = NewPlayer();
+        string friendCode = Player.FriendCode;
+        string secret = (string)GameLocalSaveManager.GetPlayerCredential()["secret"];
+        GameLocalSaveManager.RemovePlayerCredential();
+
+        Assert.True(Wait(done => PlayerAPIHandler.Login(new Dictionary<string, object> { { "playerId", friendCode }, { "secret", secret } }, done)));
+        Assert.Equal(playerId, Player.PlayerId);
+        Assert.Equal(playerId, GameLocalSaveManager.GetPlayerCredential()["playerId"]);
+    }
+
+    [Fact]
     public void AnUnknownSessionIsRenewedByLoggingInAgain()
     {
         string playerId = NewPlayer();
@@ -142,6 +156,31 @@ public class PlayerStartTests
 
         Assert.Equal(coins + 2000, Player.GetCurrency(StoreDataManager.Currency.coins));
         Assert.Equal(gems + 20, Player.GetCurrency(StoreDataManager.Currency.gems));
+    }
+
+    [Fact]
+    public void ARedeemedRewardMailShowsItsItemsInThePopup()
+    {
+        NewPlayer();
+        var rewards = new List<object>
+        {
+            new Dictionary<string, object> { { "type", "coins" }, { "qty", 300 } },
+            new Dictionary<string, object> { { "type", "mat" }, { "id", "mat_plastic_1" }, { "qty", 3 } }
+        };
+        List<string> msgIds = new List<string> { game.Scene.Server.SendRewardMail(Player.PlayerId, rewards) };
+        Dictionary<string, object> answer = Result<Dictionary<string, object>>(done => PlayerAPIHandler.RedeemMail(msgIds, done));
+        ClosePopups();
+
+        // What the mailbox shows for the redeemed mail (MainPageAction.HandleOnClickSystemMail).
+        typeof(MainPageAction).GetMethod("ShowGotItemPopup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(new MainPageAction(), new object[] { ((Dictionary<string, object>)answer["data"])["rewards"], string.Empty });
+        PlayerLoop.RunFrames(10);
+
+        ItemMessagePopup popup = Assert.IsType<ItemMessagePopup>(PopupController.GetCurrentTopPupup());
+        RankedItemCell[] cells = popup.GetComponentsInChildren<RankedItemCell>();
+        Assert.Equal(new[] { "x300", "x3" }, Array.ConvertAll(cells, c => c.Text));
+        Assert.NotNull(cells[1].IconImage.sprite);
+        ClosePopups();
     }
 
     [Fact]
