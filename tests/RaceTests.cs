@@ -170,6 +170,167 @@ public class RaceTests : IDisposable
         return runs;
     }
 
+    /// <summary>
+    /// A prefab's own widgets, as the prefab holds them: each serialized field of a game component
+    /// type that InitScene.Blank leaves empty gets a blank one (one of each type, an animation a
+    /// blank controller), wired the same way, and sprite lists get blank sprites.
+    /// </summary>
+    static void Widgets(Component view, Dictionary<Type, object> made)
+    {
+        made.TryAdd(view.GetType(), view);
+        for (Type t = view.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
+                Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                if (element == typeof(Twitchy.TwitchyAnimation)) element = typeof(Twitchy.TwitchyAnimationController);
+                if (element != typeof(GameObject) && element != typeof(Sprite) && (!typeof(Component).IsAssignableFrom(element) || element.IsAbstract || element.Assembly == typeof(Component).Assembly)) continue;
+                Array items = f.GetValue(view) as Array;
+                if (items != null && items.Length > 0)
+                {
+                    foreach (object item in items) if (item is Component c) Widgets(c, made);
+                    continue;
+                }
+                if (!f.FieldType.IsArray && f.GetValue(view) as UnityEngine.Object != null) continue;
+                object blank;
+                if (!made.TryGetValue(element, out blank))
+                {
+                    if (element == typeof(GameObject)) { GameObject go = new GameObject(f.Name); go.transform.SetParent(view.transform); blank = go; }
+                    else if (element == typeof(Sprite)) blank = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
+                    else blank = typeof(InitScene).GetMethod("Blank").MakeGenericMethod(element).Invoke(null, new[] { view.transform,
+                        typeof(RaceTests).GetMethod("Wire", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(element).Invoke(null, new object[] { made }) });
+                    made[element] = blank;
+                }
+                if (!f.FieldType.IsArray) { f.SetValue(view, blank); continue; }
+                items = Array.CreateInstance(f.FieldType.GetElementType(), 4);
+                for (int i = 0; i < 4; i++) items.SetValue(blank, i);
+                f.SetValue(view, items);
+            }
+    }
+
+    static Action<T> Wire<T>(Dictionary<Type, object> made) where T : Component { return v => Widgets(v, made); }
+
+    /// <summary>
+    /// The race scene's parts that RaceManager's serialized fields hold, as the scene wires them
+    /// (blank art): the track builder with a blank prefab for each track part type and its camera,
+    /// the car model prefab, the environment holder and the engine sounds; and the race's view.
+    /// </summary>
+    RaceManager RaceScene(out RaceStatusPanelView view)
+    {
+        Transform prefabs = Make("prefabs").transform;
+        prefabs.gameObject.SetActive(false);
+        GameObject scene = Make("RaceScene");
+        scene.SetActive(false);
+        RaceManager race = scene.AddComponent<RaceManager>();
+        TrackBuilder builder = InitScene.Blank<TrackBuilder>(scene.transform);
+        builder.partsPrefabs = new GameObject[Enum.GetValues(typeof(TrackPartsType)).Length];
+        for (int i = 0; i < builder.partsPrefabs.Length; i++)
+        {
+            builder.partsPrefabs[i] = new GameObject(((TrackPartsType)i).ToString());
+            builder.partsPrefabs[i].transform.SetParent(prefabs);
+        }
+        builder.cameraConroller = InitScene.Blank<RaceCameraConroller>(scene.transform, c => {
+            c.cameraPointPrefab = InitScene.Blank<CameraPoint>(prefabs);
+            c.startCamPoint = InitScene.Blank<CameraPoint>(c.transform);
+            c.failCamPoint = InitScene.Blank<CameraPoint>(c.transform);
+            c.cameraPoints = new List<CameraPoint>();
+        });
+        InitScene.SetSerialized(race, "trackBuilder", builder);
+        ModelCar model = CarModel();
+        model.transform.SetParent(prefabs);
+        InitScene.SetSerialized(race, "carModelPrefab", model);
+        InitScene.SetSerialized(race, "environmentHolder", new GameObject("Environment").transform);
+        foreach (string clip in new[] { "carOn", "carLoop", "carOff" }) InitScene.SetSerialized(race, clip, new AudioClip());
+        InitScene.SetSerialized(race, "carSfxClips", new AudioClip[0]);
+        InitScene.SetSerialized(race, "lightMapShader", new Shader());
+        scene.SetActive(true);
+        view = InitScene.Blank<RaceStatusPanelView>(scene.transform, Wire<RaceStatusPanelView>(new Dictionary<Type, object>()));
+        // The start button's image, its target graphic.
+        UnityEngine.UI.Button start = (UnityEngine.UI.Button)typeof(RaceStatusPanelView).GetField("startBtn", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
+        start.image = start.gameObject.AddComponent<UnityEngine.UI.Image>();
+        return race;
+    }
+
+    /// <summary>What the race reports when it ends (RaceManager.onEndRace).</summary>
+    class Result
+    {
+        public bool win;
+        public int stars;
+        public float time;
+        public int score;
+    }
+
+    /// <summary>
+    /// A story stage raced as LoadInGameAction and InGameAction run it: the player's car against the
+    /// stage's opponents, each with the race battery, loaded by RaceManager from the stage's rules,
+    /// its view set up and counted down with the auto start, until the race reports its end.
+    /// </summary>
+    Result RaceStage(string stageId, RaceCarData player)
+    {
+        Dictionary<string, object> stage = GameDataManager.StageDataManager.GetStoryStage(stageId);
+        List<RaceCarData> cars = new List<RaceCarData> { player };
+        foreach (object enemy in (List<object>)stage["enemy_id"])
+        {
+            RaceCarData enemyData = GameDataManager.StageDataManager.GetEnemyRaceCarData((string)enemy);
+            enemyData.partsDict.Add(EditablePartTypeEnum.battery, new BatteryData(parts.GetPartsDict("E0001")));
+            cars.Add(enemyData);
+        }
+        RaceStatusPanelView view;
+        RaceManager race = RaceScene(out view);
+        // The opponents' dash at the start and the stability rolls come from one seed.
+        UnityEngine.Random.InitState(7);
+        Result result = null;
+        race.onEndRace = (win, stars, time, score) => result = new Result { win = win, stars = stars, time = time, score = score };
+        bool loaded = false;
+        race.Load(RaceMode.STORY, 1, stage, cars, 0, (progress, step) => loaded = progress >= 1);
+        Assert.True(PlayerLoop.RunUntil(() => loaded, 1000));
+        race.SetupView(view, race.ReadyToCountDown);
+        Assert.True(PlayerLoop.RunUntil(() => result != null, 20000));
+        UnityEngine.Object.DestroyImmediate(race.gameObject);
+        return result;
+    }
+
+    [Fact]
+    public void StageRaceResultFollowsTheStageRules()
+    {
+        // a1s01 (win_opponent, en_01): the start pack car finishes first, under star_time (45 s)
+        // and above star_score (6000): won, three stars.
+        Result ahead = RaceStage("a1s01", StartPackCar());
+        Assert.True(ahead.win);
+        Assert.InRange(ahead.time, 0, 45000);
+        Assert.True(ahead.score > 6000);
+        Assert.Equal(3, ahead.stars);
+
+        // a1s02 adds en_02, its parts upgraded: the car finishes in the same time, behind it: lost.
+        Result behind = RaceStage("a1s02", StartPackCar());
+        Assert.Equal(ahead.time, behind.time);
+        Assert.False(behind.win);
+        Assert.Equal(0, behind.stars);
+
+        // a1s03 (time_attack, 60 s): won; under star_time (40 s), not above star_score (8000): two stars.
+        Result timed = RaceStage("a1s03", StartPackCar());
+        Assert.True(timed.win);
+        Assert.InRange(timed.time, 0, 40000);
+        Assert.InRange(timed.score, 0, 8000);
+        Assert.Equal(2, timed.stars);
+
+        // A stability decay mod of 19 on the chassis (twenty times the car's own 1) throws the car
+        // off in a turn: the race is lost.
+        RaceCarData shaky = StartPackCar();
+        Mod(shaky, ModAttributeType.stabDecRate, 19);
+        Result thrownOff = RaceStage("a1s01", shaky);
+        Assert.True(thrownOff.time < ahead.time);
+        Assert.False(thrownOff.win);
+        Assert.Equal(0, thrownOff.stars);
+    }
+
+    /// <summary>A mod slot on the car's chassis that adds value to the attribute.</summary>
+    static void Mod(RaceCarData car, ModAttributeType type, float value)
+    {
+        car.partsDict[EditablePartTypeEnum.chassis].modSlots = new[] { new ModSlotData { type = ModSlotType.sta, value = 2, count = 1,
+            attributes = new[] { new ModAttributeData { type = type, valueType = global::ValueType.value, value = value } } } };
+    }
+
     [Fact]
     public void StartPackCarGetsItsFiguresFromItsParts()
     {
@@ -270,9 +431,7 @@ public class RaceTests : IDisposable
         // The bands from RaceData (safe 0.5, normal 0.3, danger 0.2) stay as they are without a mod;
         // a safe-segment mod of 0.25 makes the safe band 0.75 / 1.25 = 0.6 and the danger band 0.16.
         RaceCarData modded = StartPackCar();
-        modded.partsDict[EditablePartTypeEnum.chassis].modSlots = new[] { new ModSlotData {
-            type = ModSlotType.sta, subType = "STA_SAFE", value = 2, count = 1,
-            attributes = new[] { new ModAttributeData { type = ModAttributeType.stabSegmentSafe, valueType = global::ValueType.value, value = 0.25f } } } };
+        Mod(modded, ModAttributeType.stabSegmentSafe, 0.25f);
         CarSpecs safer = new CarSpecs(modded, factors);
         Assert.Equal(0.5f, plain.stabSegments[0], 5);
         Assert.Equal(0.6f, safer.stabSegments[0], 5);
