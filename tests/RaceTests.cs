@@ -178,37 +178,35 @@ public class RaceTests : IDisposable
     static void Widgets(Component view, Dictionary<Type, object> made)
     {
         made.TryAdd(view.GetType(), view);
-        for (Type t = view.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+        foreach (FieldInfo f in InitScene.SerializedFields(view.GetType()))
+        {
+            Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+            if (element == typeof(Twitchy.TwitchyAnimation)) element = typeof(Twitchy.TwitchyAnimationController);
+            if (element != typeof(GameObject) && element != typeof(Sprite) && (!typeof(Component).IsAssignableFrom(element) || element.IsAbstract || element.Assembly == typeof(Component).Assembly)) continue;
+            Array items = f.GetValue(view) as Array;
+            if (items != null && items.Length > 0)
             {
-                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
-                Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-                if (element == typeof(Twitchy.TwitchyAnimation)) element = typeof(Twitchy.TwitchyAnimationController);
-                if (element != typeof(GameObject) && element != typeof(Sprite) && (!typeof(Component).IsAssignableFrom(element) || element.IsAbstract || element.Assembly == typeof(Component).Assembly)) continue;
-                Array items = f.GetValue(view) as Array;
-                if (items != null && items.Length > 0)
-                {
-                    foreach (object item in items) if (item is Component c) Widgets(c, made);
-                    continue;
-                }
-                if (!f.FieldType.IsArray && f.GetValue(view) as UnityEngine.Object != null) continue;
-                object blank;
-                if (!made.TryGetValue(element, out blank))
-                {
-                    if (element == typeof(GameObject)) { GameObject go = new GameObject(f.Name); go.transform.SetParent(view.transform); blank = go; }
-                    else if (element == typeof(Sprite)) blank = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
-                    else blank = typeof(InitScene).GetMethod("Blank").MakeGenericMethod(element).Invoke(null, new[] { view.transform,
-                        typeof(RaceTests).GetMethod("Wire", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(element).Invoke(null, new object[] { made }) });
-                    made[element] = blank;
-                }
-                if (!f.FieldType.IsArray) { f.SetValue(view, blank); continue; }
-                items = Array.CreateInstance(f.FieldType.GetElementType(), 4);
-                for (int i = 0; i < 4; i++) items.SetValue(blank, i);
-                f.SetValue(view, items);
+                foreach (object item in items) if (item is Component c) Widgets(c, made);
+                continue;
             }
+            if (!f.FieldType.IsArray && f.GetValue(view) as UnityEngine.Object != null) continue;
+            object blank;
+            if (!made.TryGetValue(element, out blank))
+            {
+                if (element == typeof(GameObject)) { GameObject go = new GameObject(f.Name); go.transform.SetParent(view.transform); blank = go; }
+                else if (element == typeof(Sprite)) blank = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
+                else blank = typeof(RaceTests).GetMethod("BlankWidgets", BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(element).Invoke(null, new object[] { view.transform, made });
+                made[element] = blank;
+            }
+            if (!f.FieldType.IsArray) { f.SetValue(view, blank); continue; }
+            items = Array.CreateInstance(f.FieldType.GetElementType(), 4);
+            for (int i = 0; i < 4; i++) items.SetValue(blank, i);
+            f.SetValue(view, items);
+        }
     }
 
-    static Action<T> Wire<T>(Dictionary<Type, object> made) where T : Component { return v => Widgets(v, made); }
+    /// <summary>A blank T (InitScene.Blank) with its widgets blank.</summary>
+    static T BlankWidgets<T>(Transform parent, Dictionary<Type, object> made) where T : Component { return InitScene.Blank<T>(parent, v => Widgets(v, made)); }
 
     /// <summary>
     /// The race scene's parts that RaceManager's serialized fields hold, as the scene wires them
@@ -244,7 +242,7 @@ public class RaceTests : IDisposable
         InitScene.SetSerialized(race, "carSfxClips", new AudioClip[0]);
         InitScene.SetSerialized(race, "lightMapShader", new Shader());
         scene.SetActive(true);
-        view = InitScene.Blank<RaceStatusPanelView>(scene.transform, Wire<RaceStatusPanelView>(new Dictionary<Type, object>()));
+        view = BlankWidgets<RaceStatusPanelView>(scene.transform, new Dictionary<Type, object>());
         // The start button's image, its target graphic.
         UnityEngine.UI.Button start = (UnityEngine.UI.Button)typeof(RaceStatusPanelView).GetField("startBtn", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
         start.image = start.gameObject.AddComponent<UnityEngine.UI.Image>();
