@@ -248,9 +248,8 @@ public class CarRoomController : TwitchySingleton<CarRoomController>
 
         tempPoint.LookAt(modifiedLookAtPos);
         Vector3 finalPos = tempPoint.position;
-        // The copy's aimed angles are added to the look point's own angles to form the tween
-        // target.
-        Vector3 finalEuler = tempPoint.eulerAngles + lookToPointTrans.eulerAngles;
+        // The copy's aimed world angles form the tween target.
+        Vector3 finalEuler = tempPoint.eulerAngles;
         Destroy(tempPoint.gameObject);
 
         // A zero time snaps to the unadjusted look point, so the pixel offset is only honoured
