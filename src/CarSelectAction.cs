@@ -106,12 +106,16 @@ public class CarSelectAction:CarEditGroupAction{
 		var raceCarData = GameDataManager.PlayerDataManager.GetRaceCarData(CarEditGroupAction.ModifiedCarDetail);
 		carDetailPanel.SetPartsData(selectedCar.Value,raceCarData);
 		
-		// The drag, tap and button handlers use +=, so each page entry adds one more subscription
-		// to the panel.
+		// The drag, tap and button handlers are removed before being added, so each page entry
+		// keeps a single subscription on the panel.
 		carDetailPanel.OnClickBackButton = pageBacked;
+		carDetailPanel.onCarDrag -= handleOnCarDrag;
 		carDetailPanel.onCarDrag += handleOnCarDrag;
+		carDetailPanel.onCarEndDrag -= handleOnCarEndDrag;
 		carDetailPanel.onCarEndDrag += handleOnCarEndDrag;
+		carDetailPanel.onCarTapped -= handleOnCarTapped;
 		carDetailPanel.onCarTapped += handleOnCarTapped;
+		carDetailPanel.OnClickPanelButton -= handleOnClickCarDetailPanelBtn;
 		carDetailPanel.OnClickPanelButton += handleOnClickCarDetailPanelBtn;
 		carDetailPanel.PlayViewEnterAnimation();
 	}
