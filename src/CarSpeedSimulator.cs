@@ -80,9 +80,9 @@ public class CarSpeedSimulator : MonoBehaviour {
 		{
 				float deltaTorque = motor.torque - TorqueLoad ();
 				if (deltaTorque > 0) {
-						return motor.torque / 1000 / (tire.radius / 1000) / (TotalWeight () / 1000f);
+						return deltaTorque / 1000 / (tire.radius / 1000) / (TotalWeight () / 1000f);
 				} else {
-						return motor.torque / 1000 / (tire.radius / 1000) / (TotalWeight () / 1000f);
+						return deltaTorque / 1000 / (tire.radius / 1000) / (TotalWeight () / 1000f);
 				}
 
 		}
