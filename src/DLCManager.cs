@@ -282,7 +282,7 @@ public class DLCManager : TwitchySingleton<DLCManager>
     {
         // load mesh list
         _downloadedMeshDict = new Dictionary<string, string>();
-        string[] fileArray = Directory.GetFiles(dataSavePath+"Meshs/");
+        string[] fileArray = Directory.Exists(dataSavePath + "Meshs/") ? Directory.GetFiles(dataSavePath+"Meshs/") : new string[0];
         foreach (string s in fileArray)
         {
             int start = s.LastIndexOf('/');
@@ -292,7 +292,7 @@ public class DLCManager : TwitchySingleton<DLCManager>
 
         // load Texture List
         _downloadedTextureDict = new Dictionary<string, string>();
-        fileArray = Directory.GetFiles(dataSavePath + "Textures/");
+        fileArray = Directory.Exists(dataSavePath + "Textures/") ? Directory.GetFiles(dataSavePath + "Textures/") : new string[0];
 
         foreach (string s in fileArray)
         {
@@ -303,7 +303,7 @@ public class DLCManager : TwitchySingleton<DLCManager>
 
         // load Ref List
         _downloadedRefDict = new Dictionary<string, string>();
-        fileArray = Directory.GetFiles(dataSavePath + "Ref/");
+        fileArray = Directory.Exists(dataSavePath + "Ref/") ? Directory.GetFiles(dataSavePath + "Ref/") : new string[0];
 
         foreach (string s in fileArray)
         {
@@ -422,6 +422,9 @@ public class DLCManager : TwitchySingleton<DLCManager>
         if (!string.IsNullOrEmpty(www.error))
         {
             TwitchyDebug.Log("DownloadAsset error:" + www.error);
+            progressCallback.Invoke(1, true, www.error);
+            www.Dispose();
+            yield break;
         }
 
         // save asset bundle to local files

@@ -108,6 +108,15 @@ public class StartUpTests
         }
         finally { game.Scene.Server.Maintenance = false; }
         Assert.Equal("SRV_MAINT", error);
+
+        // A download the server answers with an error is reported and not recorded as installed.
+        error = null;
+        bool done = false;
+        var missing = new Dictionary<string, object> { { "id", "missing" }, { "name", "missing" }, { "type", "unity3d" }, { "version", 1 }, { "baseUrl", game.Scene.ServerUrl + "content/" } };
+        UnityEngine.Object.FindObjectOfType<DLCManager>().StartDownloadAsset(new List<Dictionary<string, object>> { missing }, 0, (i, p) => { }, () => done = true, (i, e) => error = e);
+        Assert.True(PlayerLoop.RunUntil(() => done, 5000));
+        Assert.NotNull(error);
+        Assert.False(GameLocalSaveManager.GetUpdateHistory().ContainsKey("missing"));
     }
 
     [Fact]
