@@ -209,6 +209,7 @@ public class DialogPanel : UIPanelView {
 
 	protected void HandleClick()
 	{
+		if(!isNextActionPlayable) return;
 		isNextActionPlayable = false;
 		PlayNextAction();
 	}
