@@ -118,6 +118,8 @@ public class DrawPanelView : UIPanelView
     protected void setPackageCells()
     {
         buttonsData = new List<ListScroller_ButtonData>();
+        packageCellsSlides.Clear();
+        packageCells.Clear();
 
         // One page per four packages, rounded up: 9 packages give ceil(9/4f) = 3 pages, and 0
         // packages give none.
