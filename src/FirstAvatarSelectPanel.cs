@@ -179,13 +179,16 @@ public class FirstAvatarSelectPanel : NewPlayerPanel
 
 		buttonsAnimController.LayeredAnimations[0, 0] = buttonAnims[characterListScroller.ButtonContainer.CurrentClosestButtonIndex];
 
-		// Select stays disabled until the entry animation finishes; the given callback is not
-		// forwarded.
+		// Select stays disabled until the entry animation finishes; the given callback then runs.
 		enableOrDisableSelectBtn(false);
 
 		Action action = ()=>
 		{
 			enableOrDisableSelectBtn(true);
+			if(_callback != null)
+			{
+				_callback();
+			}
 		};
 		
 		base.PlayViewEnterAnimation(action);
