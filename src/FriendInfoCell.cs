@@ -64,21 +64,28 @@ public class FriendInfoCell : ItemTextCell {
 	}
 
 	/// <summary>
-	/// Listeners are added, never removed, so calling this twice on one cell fires the callback
-	/// twice per click.
+	/// Listeners are removed before being added, so calling this again on one cell still fires the
+	/// callback once per click.
 	/// </summary>
 	public void SetButtonListener(ButtonMode mode, int idx, Action<int, ButtonIdx> callback) {
 		cellIdx = idx;
 
 		OnClickButton = callback;
+		cellButtons[(int)ButtonIdx.Home].onClick.RemoveListener(onClickHomeButton);
+		cellButtons[(int)ButtonIdx.Gift].onClick.RemoveListener(onClickGiftButton);
+		cellButtons[(int)ButtonIdx.Remove].onClick.RemoveListener(onClickRemoveButton);
+		cellButtons[(int)ButtonIdx.Accept].onClick.RemoveListener(onClickAcceptButton);
+		cellButtons[(int)ButtonIdx.Add].onClick.RemoveListener(onClickAddButton);
 		cellButtons[(int)ButtonIdx.Home].onClick.AddListener(onClickHomeButton);
 		cellButtons[(int)ButtonIdx.Gift].onClick.AddListener(onClickGiftButton);
 		cellButtons[(int)ButtonIdx.Remove].onClick.AddListener(onClickRemoveButton);
 		cellButtons[(int)ButtonIdx.Accept].onClick.AddListener(onClickAcceptButton);
 		cellButtons[(int)ButtonIdx.Add].onClick.AddListener(onClickAddButton);
 		
-		// Only buttons for the given mode are switched on here; none are switched off, so a reused
-		// cell keeps buttons shown by an earlier mode.
+		// Mode buttons are switched off first, then only buttons for the given mode are switched on.
+		for (int i = (int)ButtonIdx.Gift; i <= (int)ButtonIdx.Add; i++) {
+			cellButtons[i].gameObject.SetActive(false);
+		}
 		cellButtons[(int)ButtonIdx.Home].gameObject.SetActive(true);
 		if (mode == ButtonMode.InList) {
 			// bgSprites needs at least two entries: 0 for InList and New, 1 for Waiting and
