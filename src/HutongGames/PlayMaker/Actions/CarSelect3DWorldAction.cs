@@ -179,6 +179,10 @@ namespace HutongGames.PlayMaker.Actions
 									panel.SetWorldTouchable(true);
 								});
 						}
+						else
+						{
+							panel.SetWorldTouchable(true);
+						}
 
 						removePage(MainUIController.PageEnum.Loader, null, MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
 					});
