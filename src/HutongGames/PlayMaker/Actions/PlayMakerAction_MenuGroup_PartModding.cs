@@ -377,7 +377,7 @@ namespace HutongGames.PlayMaker.Actions {
                                 }
                             }
                             else {
-                                CarEditGroupAction.partsWithOriCarsRefRemoved.Add(partData.id, partData.carId);
+                                CarEditGroupAction.partsWithOriCarsRefRemoved[partData.id] = partData.carId;
                             }
                         }
                         else {
@@ -430,9 +430,12 @@ namespace HutongGames.PlayMaker.Actions {
 
         private void changeType(int _idx) {
             // The model still shows a part that was focused but not equipped, so the equipped part
-            // is put back before the type changes. partIDEquipped must not be null here, or the
-            // part data lookup and its use fail.
-            if (partIDEquipped != partIDFocused) {
+            // is put back before the type changes. With nothing equipped, the previewed part is
+            // unmounted instead.
+            if (partIDEquipped == null && partIDFocused != null) {
+                CarRoomController.Instance.UnmountCarPart(CarEditGroupAction.editablePartType);
+            }
+            else if (partIDEquipped != partIDFocused) {
                 PartsData partData = GameDataManager.PlayerDataManager.GetPartsData(partIDEquipped);
                 string partSticker = (CarEditGroupAction.partsType == PartsType.body) ? ((BodyData)partData).sticker : string.Empty;
 
