@@ -196,7 +196,7 @@ public class InventoryPartPanel : UIPanelView
 		}
 
 		//Filter part reference by type first.
-		if (otherFilter == OtherFilterEnum.type) 
+		if (_otherFilter == OtherFilterEnum.type) 
 		{
 			for (int i = 0; i < _partsTypesFilter.Count; i++) 
 			{
