@@ -45,12 +45,15 @@ using ThirdPartyHandleAPI.Util;
       } else {
         powerups.Add ("oil", "O0001");
       }
-      // On failure nothing follows: the loading panel stays up and the action never finishes.
+      // On failure the loading panel is removed and the page goes back.
       RaceAPIHandler.StartRankedRace (pvpEventId.Value, opponentIDSelected.Value, opponentIsNpc.Value, powerups, (bool succeed, string data) => {
         if (succeed) {
           // raceID holds the string the server returned.
           raceID.Value = data;
           LoadInGame ();
+        } else {
+          MainUIController.Instance.DestroyPanelView (MainUIController.PanelViewID.Loading);
+          pageBacked ();
         }
       });
     }
