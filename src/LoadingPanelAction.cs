@@ -31,10 +31,14 @@ using HutongGames.PlayMaker;
                 CarManager.SetupPlayerCar (CarRoomController.Instance.CustomModelCar, carId, (string carName) => {
                     // Hack fix for Post on main exit disable the car due to no click(but cars still being loaded last page)
                     CarRoomController.Instance.HideCar ();
-                    // Finish only runs from the setup callback, so when a car id was already set
-                    // the state never finishes here.
+                    // Finish runs from the setup callback; when a car id was already set
+                    // the state finishes right away instead.
                     this.Finish ();
                 });
+            }
+            else
+            {
+                this.Finish ();
             }
         }
 
