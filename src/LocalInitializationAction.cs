@@ -19,13 +19,17 @@ using HutongGames.PlayMaker;
         ResourcesManager.Initialize(
          (bool success) =>
          {
-            // If a step fails the chain stops, so _callback never runs and the action never
-            // finishes.
+            // If a step fails the failure is logged and the chain stops, so _callback never runs
+            // and the action does not finish.
             if (success)
             {
               if (_completionRatioCallback != null)
                 _completionRatioCallback(0.2f);
               this.pageLoading(1, _callback, _completionRatioCallback);
+            }
+            else
+            {
+              Debug.LogError("ResourcesManager initialization failed.");
             }
         });
         break;
@@ -41,6 +45,7 @@ using HutongGames.PlayMaker;
             }
             else
             {
+              Debug.LogError("GameDataManager initialization failed.");
            }
         });
         break;
