@@ -120,9 +120,10 @@ namespace LogicalClasses
 		
 		public static List<CarData> AcceptGenerateCars(string _carsDataJsonString)
 		{
-			List<CarData> theCars = (List<CarData>) Json.Deserialize(_carsDataJsonString);
-			foreach(CarData car in theCars)
+			List<object> theCars = (List<object>) Json.Deserialize(_carsDataJsonString);
+			foreach(object car in theCars)
 			{
+				new CarData((Dictionary<string, System.Object>) car);
 			}
 			return CarData.Cars;
 		}
@@ -133,7 +134,21 @@ namespace LogicalClasses
 		/// </summary>
 		public static string AcceptSerializeCars()
 		{
-			return Json.Serialize(cars);
+			List<object> carList = new List<object>();
+			foreach(CarData car in cars)
+			{
+				Dictionary<string, System.Object> carDict = new Dictionary<string, System.Object>();
+				carDict["id"] = car.id;
+				carDict["level"] = car.level;
+				carDict["speed"] = car.speed;
+				carDict["acceleration"] = car.acceleration;
+				carDict["weight"] = car.weight;
+				carDict["handling"] = car.handling;
+				carDict["traction"] = car.traction;
+				carDict["name"] = car.name;
+				carList.Add(carDict);
+			}
+			return Json.Serialize(carList);
 		}
 	}
 }
