@@ -344,6 +344,10 @@ public class MainPageAction : TwitchyAction
 					LoadMailData(GameDataManager.PlayerDataManager.MailData);
 					ShowMailPanel(newsPageBack);
 				}
+				else
+				{
+					newsPageBack();
+				}
 			});
 		}
 		else
