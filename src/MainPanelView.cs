@@ -150,6 +150,7 @@ public class MainPanelView : UIPanelView
     /// </summary>
     IEnumerator OpenFacebookPageEnumerator()
     {        
+        leftApp = false;
         Application.OpenURL("fb://page/FACEBOOK_PAGE_ID");
         yield return new WaitForSeconds(1f);
 
