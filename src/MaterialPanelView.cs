@@ -109,9 +109,8 @@ public class MaterialPanelView : UIPanelView
                 // The popup allows picking up to the full stack size of this cell.
                 numberPopPanel.SetPartsData(_cell.Quantity, _cell.Quantity);
                 
-                // Added with += on a shared panel, so each opening adds another handler to the
-                // same panel.
-                numberPopPanel.onSelected += (bool _isSelected, int _value) =>
+                // Set with = on a shared panel, so each opening replaces the earlier handler.
+                numberPopPanel.onSelected = (bool _isSelected, int _value) =>
                     {
                         if(_isSelected)
                         {
@@ -121,6 +120,7 @@ public class MaterialPanelView : UIPanelView
                                 _cell.CurrentState = SelectableCell.State.Highlight;
                                 _cell.HighlightNo = _value.ToString();
                                 selectedValue = _value;
+                                materialCellsSelected[_cell] = selectedValue;
                             }
                         }
                         
