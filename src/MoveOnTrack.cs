@@ -464,6 +464,9 @@ public class MoveOnTrack : MonoBehaviour {
 						eventIdx = 0;
 				}
 			} else {
+				if (eventIdx >= eventData.Length && eventData.Length > 0)
+					eventIdx = eventData.Length - 1;
+
 				while (eventIdx > 0 && eventData[eventIdx].point >= pIdx) {
 					if (onEnterTrackPoint != null)
 						onEnterTrackPoint(targetLaneIdx, eventData[eventIdx]);
