@@ -95,12 +95,18 @@ public class OptionAction : TwitchyAction {
     protected override void firstPageEntering() 
     {
         base.firstPageEntering();
-        // Handlers are added with += on each entry, so they pile up if the panel view is reused
-        // between entries.
+        // Handlers are removed before being added on each entry, so a reused panel view holds
+        // each handler once.
         optionData = GameLocalSaveManager.GetOptionData();
 
         optionPanel = (OptionPanelView)(MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.Option));
 
+        optionPanel.onChangeLanguage -= handleOnChangeLanguage;
+        optionPanel.OnClickFacebookConnectBtn -= handleOnClickFacebookConnectBtn;
+        optionPanel.OnClickDeleteAccountBtn -= handleOnClickDeleteAccountBtn;
+        optionPanel.OnClickShowSecretCodeBtn -= handleOnClickShowSecretCodeBtn;
+        optionPanel.onBGMVolumeChange -= handleOnBGMVolumeChange;
+        optionPanel.onSFXVolumeChange -= handleOnSFXVolumeChange;
         optionPanel.onChangeLanguage += handleOnChangeLanguage;
         optionPanel.OnClickFacebookConnectBtn += handleOnClickFacebookConnectBtn;
         optionPanel.OnClickDeleteAccountBtn += handleOnClickDeleteAccountBtn;
