@@ -62,7 +62,8 @@ public class PartModAction : CarEditGroupAction
                 PartModPanel _panel = MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.PartMod) as PartModPanel;
                 _panel.SetStartingState(partModifying);
                 _panel.OnClickBackButton = pageBacked;
-                // Listeners are added on every entry; if the panel is reused, they pile up.
+                // The panel's OnDisable removes the button's listeners, so each entry adds one; the
+                // slot handler is set with = and replaced on every entry.
                 _panel.ButtonList[0].onClick.AddListener(delegate {
                     PopPartElementPanel();
                 });
@@ -70,7 +71,7 @@ public class PartModAction : CarEditGroupAction
                 Action modPartConfirmPopPanelBack = delegate {
                     removePage(MainUIController.PageEnum.ModPartConfirmPopPanel, null, MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
                 };
-                _panel.OnModPartBtnClicked += delegate(int _btnIdx) {
+                _panel.OnModPartBtnClicked = delegate(int _btnIdx) {
                     FlurryTopManager.LogClickMod(partModifying.type, partModifying.partsId, partModifying.modSlots[_btnIdx].type, partModifying.modSlots[_btnIdx].subType, partModifying.modSlots[_btnIdx].value);
                     addPage(MainUIController.PageEnum.ModPartConfirmPopPanel, delegate {
                         ModPartConfirmPopPanel _modPanel = MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.ModPartConfirmPopPanel) as ModPartConfirmPopPanel;
