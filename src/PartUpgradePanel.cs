@@ -58,6 +58,8 @@ public class PartUpgradePanel : UIPanelView
     [SerializeField]
     protected int partToLoadPerFrame = 1;
 
+    private Coroutine loadingPartRoutine;
+
     protected string partIDFocused;
 
     public Action<List<string>> OnPartsSelected;
@@ -256,7 +258,11 @@ public class PartUpgradePanel : UIPanelView
                 Destroy(partCell.gameObject);
             }
         }
-        StartCoroutine(loadingPart(_partInvsIDs));
+        if (loadingPartRoutine != null)
+        {
+            StopCoroutine(loadingPartRoutine);
+        }
+        loadingPartRoutine = StartCoroutine(loadingPart(_partInvsIDs));
     }
 
     protected override void SetInternalBtns()
