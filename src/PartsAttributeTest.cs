@@ -185,7 +185,7 @@ public class PartsAttributeTest : MonoBehaviour
         {
             // Above max torque the same slope continues, added on top of maxCurrentCnsp. MaxTorque
             // equal to Torque divides by zero.
-            currentReq = motor.maxCurrentCnsp + (motor.maxCurrentCnsp - motor.currentCnsp) * (torqueLoad - motor.Torque) / (motor.MaxTorque - motor.Torque);
+            currentReq = motor.maxCurrentCnsp + (motor.maxCurrentCnsp - motor.currentCnsp) * (torqueLoad - motor.MaxTorque) / (motor.MaxTorque - motor.Torque);
         }
         // The battery limit caps the draw.
         if(currentReq > battery.maxCurrent)
