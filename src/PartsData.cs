@@ -199,10 +199,9 @@ public class PartsData
                 attrib.type = Util.ParseTo<ModAttributeType>((string)attribDict["attribute"]);  // 適応する属性を設定
                 attrib.valueType = Util.ParseTo<ValueType>((string)attribDict["valueType"]);    // 適応する属性値のタイプを設定
                 float calcValue = 0.0f;     // 計算後の値
-                // A value above 1.0 selects the fixed procVal. A value from 0 to 1 acts as a blend
-                // factor between minVal and maxVal. A value of exactly 1.0 goes to the lerp and
-                // gives maxVal.
-                if (modData.value > 1.0f)   // 1.0以上という条件はモッドの属性タイプ[1or2]対処
+                // A value of 1.0 or above selects the fixed procVal. A value from 0 up to but not
+                // including 1 acts as a blend factor between minVal and maxVal.
+                if (modData.value >= 1.0f)   // 1.0以上という条件はモッドの属性タイプ[1or2]対処
                 {
                     calcValue = Convert.ToInt32(attribDict["procVal"]);
                 }
