@@ -310,20 +310,22 @@ public class PartsDetailsBox : MonoBehaviour
      */
     private void setModSlot(ModSlotData[] modSlots)
     {
-        // A null slot array disables the Mod button and returns before the existing slot buttons
-        // are cleared or rebuilt.
-        if (modSlots == null)
-        {
-            SetButtonInteractable(MenuBtnIdx.Mod, false);
-            return;
-        }
-
         // Old slot buttons are dropped before new ones are made, so indices always run 0..Length-1
         // and match partData.modSlots.
         while (modIndexButtons.Count > 0)
         {
             Destroy(modIndexButtons[0].gameObject);
             modIndexButtons.RemoveAt(0);
+        }
+
+        // A null slot array disables the Mod button and returns after the existing slot buttons
+        // are cleared, without rebuilding them.
+        if (modSlots == null)
+        {
+            displayModIdx = -1;
+            modDisplayPanel.gameObject.SetActive(false);
+            SetButtonInteractable(MenuBtnIdx.Mod, false);
+            return;
         }
 
         for (int i = 0; i < modSlots.Length; i++)
