@@ -347,7 +347,7 @@ public static class PlayerAPIHandler
 					else 
 					{
 						FacebookManager.Logout();
-						GameLocalSaveManager.RemovePlayerLocalData();
+						GameLocalSaveManager.RemoveFacebookAccess();
 						// A social account already linked elsewhere is final: a message is shown
 						// with no retry, and the caller gets false.
 						if((string)_returnData["error"] == "SRVERR_DUPID")
