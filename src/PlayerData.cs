@@ -419,7 +419,11 @@ public class PlayerData
 	public static List<PlayerData> AcceptRetrieveRankedPlayerData(int _startingIndex, int _count)
 	{
 		List<PlayerData> rankedPlayerData = new List<PlayerData>();
-		for(int i = _startingIndex; i < _startingIndex + _count; i++)
+		if(rankedPlayers == null)
+		{
+			RetrieveRankedPlayersData();
+		}
+		for(int i = _startingIndex; i < _startingIndex + _count && i < rankedPlayers.Count; i++)
 		{
 			rankedPlayerData.Add(RankedPlayers[i]);
 		}
