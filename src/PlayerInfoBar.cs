@@ -213,7 +213,7 @@ public class PlayerInfoBar : UIPanelView
     /// Unsubscribes from the static timers so they keep no reference to this bar. Removing a
     /// handler that was never added does nothing.
     /// </summary>
-    private void OnDestory()
+    private void OnDestroy()
     {
         StaminaTimer.OnTick = null;
         StaminaTimer.OnValueChange -= HandleOnUpdataStamina;
