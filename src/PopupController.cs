@@ -103,19 +103,19 @@ public class PopupController : TwitchySingleton<PopupController>
 	
 	protected void endPopupSession() {
 		
-		// The field is cleared before the leave animation ends, so the callback destroys the
-		// captured panel rather than whatever the field holds later.
+		// The field is cleared once the leave animation ends, and the callback destroys the
+		// captured panel.
 		var temp_popupDimBackgroundPanel = popupDimBackgroundPanel;
 		popupDimBackgroundPanel.PlayViewLeaveAnimation(() => {
 			MonoBehaviour.Destroy(temp_popupDimBackgroundPanel.gameObject);
+			popupDimBackgroundPanel = null;
 			// Popups queued while the dim panel was fading out would otherwise never be shown.
 			if(popupQueue.Count >= 1) {
 				startPopupSession();
 			}
 		});
-		// Clearing this at once lets addPopopToDisplayQueue see the session as over, though it
-		// still returns early until this fade finishes.
-		popupDimBackgroundPanel = null;
+		// Keeping the dim panel set until the fade finishes makes addPopopToDisplayQueue return
+		// early and leave the restart to the callback.
 		topPopup = null;
 	}
 	
@@ -151,12 +151,12 @@ public class PopupController : TwitchySingleton<PopupController>
 	/// while a session is open.
 	/// </summary>
 	protected void handleOnStaticAndCoverPagesMovedForward() {
-		if(popupDimBackgroundPanel == null) 
+		if(popupDimBackgroundPanel == null || topPopup == null) 
 			return;
 		
 		popupDimBackgroundPanel.transform.SetAsLastSibling();
-		// topPopup is set whenever the dim panel exists during a session, because
-		// startPopupSession shows a popup straight away.
+		// topPopup is null only while the dim panel fades out after a session, which the check
+		// above skips; startPopupSession shows a popup straight away.
 		topPopup.transform.SetAsLastSibling();
 	}
 	
