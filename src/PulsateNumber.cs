@@ -180,6 +180,15 @@ public class PulsateNumber : MonoBehaviour
     }
 
     /// <summary>
+    /// Raises the disable event.
+    /// </summary>
+    private void OnDisable()
+    {
+        // Unity stops running coroutines on disable, so the next count must be allowed to start.
+        finished = true;
+    }
+
+    /// <summary>
     /// Pendings to add coins.
     /// </summary>
     /// <returns>The to add coins.</returns>
