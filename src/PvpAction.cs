@@ -32,6 +32,8 @@ public class PvpAction : PvpGroupAction
                     stageIDSelected.Value = GameDataManager.PvpDataManager.GetCurrentPvpStageId();
                     pvpRaceData = GameDataManager.PvpDataManager.GetPvpStage(stageIDSelected.Value);
                     UpdatePvpData();
+                    pvpGroupLabelPanel.onExpiredTimer -= SetNoTicketRecord;
+                    pvpGroupLabelPanel.onExpiredTimer += SetNoTicketRecord;
                     ReloadExpiredTimerAndRound();
                 }
                 else
@@ -82,6 +84,7 @@ public class PvpAction : PvpGroupAction
         pvpPanel.OnClickPanelButton = handleOnClickPvpPanelBtn;
 
         // Subscribed with +=, so OnExit must remove it to avoid duplicate handlers on re-entry.
+        pvpGroupLabelPanel.OnClickCarBtns -= handleOnClickCarBtns;
         pvpGroupLabelPanel.OnClickCarBtns += handleOnClickCarBtns;
 		
 		// Returning from another group action keeps the existing cars and only replays enter
@@ -121,8 +124,14 @@ public class PvpAction : PvpGroupAction
 
     protected void popPvpRewardPopPanelPanel()
     {
-        Action PvpRewardPopPanelPageBack = () =>
+        Action PvpRewardPopPanelPageBack = null;
+        PvpRewardPopPanelPageBack = () =>
         {
+            pvpRewardPopPanel.OnSwitchTab -= PvpRewardPopPanelSwitchTab;
+            pvpRewardPopPanel.OnClickLeaderboardButton -= HandelOnClickLeaderboardButton;
+            pvpRewardPopPanel.OnClickBackButton -= PvpRewardPopPanelPageBack;
+            PopPanelDimBackgroundPanel dimPanel = MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.PopPanelDimBackground) as PopPanelDimBackgroundPanel;
+            dimPanel.OnClickDimBackground -= PvpRewardPopPanelPageBack;
             removePage(MainUIController.PageEnum.PvpRewardPopPanel, null, MainUIController.ChangePanelSubmission.ChangeActionFlag.IgnoreTitle);
         };
 
@@ -140,7 +149,9 @@ public class PvpAction : PvpGroupAction
             pvpRewardPopPanel = MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.PvpRewardPopPanel) as PvpRewardPopPanel;
             pvpRewardPopPanel.SetRewardData(badge, GameDataManager.PvpDataManager.PvpRewards);		
 			
+			pvpRewardPopPanel.OnSwitchTab -= PvpRewardPopPanelSwitchTab;
 			pvpRewardPopPanel.OnSwitchTab += PvpRewardPopPanelSwitchTab;
+            pvpRewardPopPanel.OnClickLeaderboardButton -= HandelOnClickLeaderboardButton;
             pvpRewardPopPanel.OnClickLeaderboardButton += HandelOnClickLeaderboardButton;
             // The same close action is wired to the back button and to taps on the dim background.
             pvpRewardPopPanel.OnClickBackButton += PvpRewardPopPanelPageBack;
