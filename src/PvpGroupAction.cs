@@ -40,6 +40,7 @@ public class PvpGroupAction : TwitchyGroupedAction
     protected static int opponenetInfoSelectedIdx;
     protected static int opponentSelectedIdxCarShown;
 	protected static int currentEnterAnimIdx;
+	private static int opponentCarRequestNo;
 
     protected static Dictionary<string, Dictionary<string, string>> carsDatas = null;
 
@@ -66,6 +67,7 @@ public class PvpGroupAction : TwitchyGroupedAction
 		// Records the request; if another changeOpponentCar starts before the car loads, the
 		// finished one no longer matches and skips its animation and callback.
 		currentEnterAnimIdx = enterAnimIdx;
+		int requestNo = ++opponentCarRequestNo;
         // The opponent car first returns to state 0; the new car is loaded only once that state is
         // accepted.
         pvpWorld.Cars[1].Anims[0].AcceptSetRequestedStateIndex(0, () =>
@@ -83,7 +85,7 @@ public class PvpGroupAction : TwitchyGroupedAction
             CarManager.SetupRaceCar(pvpWorld.Cars[1].car, raceCarData,
                 (string carName) =>
                 {
-					if(currentEnterAnimIdx == enterAnimIdx)
+					if(currentEnterAnimIdx == enterAnimIdx && requestNo == opponentCarRequestNo)
 					{
 	                    pvpWorld.Cars[1].Anims[0].RequestedStateIndex = enterAnimIdx;
 	                    if (_callback != null) _callback();
