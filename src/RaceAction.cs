@@ -158,6 +158,9 @@ public class PvpTrackInfoAction : PvpGroupAction {
 	public override void OnExit () {
 		PvpGroupAction.pvpGroupLabelPanel.OnClickCarBtns -= handleOnClickCarBtns;
 		PvpGroupAction.pvpGroupLabelPanel.onExpiredTimer -= SetNoTicketRecord;
+		pvpTrackInfoPanel.OnClickPanelButton -= handleOnClickPvpTrackInfoPanelBtn;
+		pvpTrackInfoPanel.OnClickBackButton -= pageBacked;
+		pvpTrackInfoPanel.OnChangeLane -= handleOnClickChangeLane;
 		base.OnExit ();
 	}
 	public override void OnEnter () {
