@@ -133,6 +133,9 @@ public class RaceCameraConroller : MonoBehaviour {
 			camPoint.SetData((Dictionary<string, object>)camPoints[i]);
 			cameraPoints.Add(camPoint);
 		}
+
+		if (targetPointIdx >= cameraPoints.Count)
+			targetPointIdx = 0;
 	}
 
 	public string BuildCamData() {
