@@ -46,26 +46,26 @@ public class RaceCarData {
 	/// </summary>
 	public RollerWidthSetUp GetRollerWidthSetUp() {
 		int frontTotal = 0;
-		if (partsDict.ContainsKey(EditablePartTypeEnum.frontroller)) {
+		if (partsDict.ContainsKey(EditablePartTypeEnum.frontroller) && partsDict[EditablePartTypeEnum.frontroller] != null) {
 			frontTotal = (int)((RollerData) partsDict[EditablePartTypeEnum.frontroller]).size;
 		}
 
 		int midTotal = 0;
-		if (partsDict.ContainsKey(EditablePartTypeEnum.midroller)) {
+		if (partsDict.ContainsKey(EditablePartTypeEnum.midroller) && partsDict[EditablePartTypeEnum.midroller] != null) {
 			midTotal = (int)((RollerData) partsDict[EditablePartTypeEnum.midroller]).size;
 		}
 		int rearTotal = 0;
-		if (partsDict.ContainsKey(EditablePartTypeEnum.rearroller)) {
+		if (partsDict.ContainsKey(EditablePartTypeEnum.rearroller) && partsDict[EditablePartTypeEnum.rearroller] != null) {
 			rearTotal = (int)((RollerData) partsDict[EditablePartTypeEnum.rearroller]).size;
 		}
 
-		if (partsDict.ContainsKey(EditablePartTypeEnum.frontstay)) {
+		if (partsDict.ContainsKey(EditablePartTypeEnum.frontstay) && partsDict[EditablePartTypeEnum.frontstay] != null) {
 			frontTotal += (int)((StayData) partsDict[EditablePartTypeEnum.frontstay]).size;
 		}
-		if (partsDict.ContainsKey(EditablePartTypeEnum.midstay)) {
+		if (partsDict.ContainsKey(EditablePartTypeEnum.midstay) && partsDict[EditablePartTypeEnum.midstay] != null) {
 			midTotal += (int)((StayData) partsDict[EditablePartTypeEnum.midstay]).size;
 		}
-		if (partsDict.ContainsKey(EditablePartTypeEnum.rearstay)) {
+		if (partsDict.ContainsKey(EditablePartTypeEnum.rearstay) && partsDict[EditablePartTypeEnum.rearstay] != null) {
 			rearTotal += (int)((StayData) partsDict[EditablePartTypeEnum.rearstay]).size;
 		}
 		// Front is compared only with the larger of mid and rear.
@@ -104,24 +104,24 @@ public class RaceCarData {
 		// -1 marks a missing roller, so it never wins the Max below unless the stay adjustment
 		// lowers the others.
 		int frontRat = -1;
-		if (partsDict.ContainsKey(EditablePartTypeEnum.frontroller)) {
+		if (partsDict.ContainsKey(EditablePartTypeEnum.frontroller) && partsDict[EditablePartTypeEnum.frontroller] != null) {
 			frontRat = (int)((RollerData) partsDict[EditablePartTypeEnum.frontroller]).rollerType;
 		}
 
 		int midRat = -1;
-		if (partsDict.ContainsKey(EditablePartTypeEnum.midroller)) {
+		if (partsDict.ContainsKey(EditablePartTypeEnum.midroller) && partsDict[EditablePartTypeEnum.midroller] != null) {
 			midRat = (int)((RollerData) partsDict[EditablePartTypeEnum.midroller]).rollerType;
 		}
 
 		int rearRat = -1;
-		if (partsDict.ContainsKey(EditablePartTypeEnum.rearroller)) {
+		if (partsDict.ContainsKey(EditablePartTypeEnum.rearroller) && partsDict[EditablePartTypeEnum.rearroller] != null) {
 			rearRat = (int)((RollerData) partsDict[EditablePartTypeEnum.rearroller]).rollerType;
 		}
 
 		if (midRat < 0 && rearRat < 0) 
             return RollerHeight.UNABLE;
 
-		if (partsDict.ContainsKey(EditablePartTypeEnum.rearstay)) {
+		if (partsDict.ContainsKey(EditablePartTypeEnum.rearstay) && partsDict[EditablePartTypeEnum.rearstay] != null) {
 			// The rear stay's rollerHeight shifts the rear value by (height - 2), e.g. height 3
 			// adds 1. A rearstay with no rear roller starts from -1.
 			rearRat += (int)((RearStayData) partsDict[EditablePartTypeEnum.rearstay]).rollerHeight - 2;
