@@ -135,6 +135,7 @@ public class RaceCarSelect3DWorldAction : RaceCarSelectGroupAction
   	carSelect3DWorldPanel = ((CarSelect3DWorldPanel)MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.CarSelect3DWorld));
     carSelect3DWorldPanel.SetSelectMode();
     carSelect3DWorldPanel.MenuBackButtonHandled = true;
+    carSelect3DWorldPanel.OnClickBackButton -= pageBacked;
     carSelect3DWorldPanel.OnClickBackButton += pageBacked;
     carSelect3DWorldPanel.SetCurtainSprite(MainUIController.Instance.BackgroundController.LastMainBGSprite);
 
