@@ -45,6 +45,7 @@ public class RaceCarSelectAction : RaceMenuGroupAction
 
 	protected override void firstPageEntering() {
 		StageSelectCarPanelView stageSelectCarPanel = ((StageSelectCarPanelView)MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.StageSelectCar));
+		stageSelectCarPanel.OnClickPanelButton -= handleOnClickStageSelectCarPanelBtn;
 		stageSelectCarPanel.OnClickPanelButton += handleOnClickStageSelectCarPanelBtn;
 
 		stageSelectCarPanel.OnClickBackButton = pageBacked;
