@@ -107,19 +107,19 @@ public class RaceMenuGroupAction : TwitchyGroupedAction
             break;
           }
         }
-        // After the last stage, the selection moves to the act at array index ORDER (one past its
-        // ORDER-1 position), wrapping around, and starts at stages[0]. The stage list comes from
-        // the act just finished, so it assumes acts share the same stage ids.
+        // After the last stage, the selection moves to the act at array index ORDER+1, wrapping
+        // around, and starts at the first stage of that act.
         if(pos_of_stages >= number_of_stages - 1)
         {
           // jump to the next tap.
 
           string[] current_acts_order;
           int noOrderNum;
-          int current_pos = Convert.ToInt32(actEventBlock["ORDER"]) - 1;
+          int current_pos = Convert.ToInt32(actEventBlock["ORDER"]);
           extractRaceGroupDataOrder(raceGroupData,out current_acts_order,out noOrderNum);
           actEventIDSelected.Value = current_acts_order[MathGeneral.IndexLoop(current_acts_order.Length, current_pos,1)];
-          stageIDSelected.Value = (string)((Dictionary<string,object>)stages[0])["STAGE_ID"];
+          List<object> next_act_stages = (List<object>)((Dictionary<string, object>)raceGroupData[actEventIDSelected.Value])["STAGES"];
+          stageIDSelected.Value = (string)((Dictionary<string,object>)next_act_stages[0])["STAGE_ID"];
         }
         else
         {
