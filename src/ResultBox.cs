@@ -117,6 +117,7 @@ public class ResultBox : MonoBehaviour
 	{
 		// Init methods fill a holder and then park the panel off screen; Show methods fade it in,
 		// slide it, play the holder animation, then bring in the buttons.
+		this.isPvp = false;
 		stageHolder.Init(level, exp, expGetter);
 
 		this.Reset();
