@@ -67,7 +67,7 @@ public class ScrollRectItemListener : MonoBehaviour
 		}
 		// Only rows whose visibility changes are toggled, comparing old and new bounds instead of
 		// touching every item.
-		int newTopIdx = Mathf.Max(-1, Mathf.Min(scrollRectItemList.Count - 1, _idx - 1));
+		int newTopIdx = Mathf.Max(-1, Mathf.Min(scrollRectItemList.Count - 1, _idx));
 		int newBottomIdx = Mathf.Min(scrollRectItemList.Count - 1, newTopIdx + itemShowCount);
 		
 		if (hideIdxTop < newTopIdx)
