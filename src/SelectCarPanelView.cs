@@ -405,9 +405,14 @@ public class SelectCarPanelView : UIPanelView
 
 		// Shadows live on the background canvas, not under this panel, so they must be destroyed
 		// explicitly; AcceptSetCarShadows must rebuild them before they are used again.
-		for (int i = 0; i < carShadows.Count; ++i)
+		if (carShadows != null)
 		{
-			Destroy (carShadows[i]);
+			for (int i = 0; i < carShadows.Count; ++i)
+			{
+				carDataCellContainer.Movers.Remove(carShadows[i]);
+				Destroy (carShadows[i]);
+			}
+			carShadows.Clear();
 		}
 	}
 
