@@ -222,7 +222,14 @@ public class ShellEditPanel : UIPanelView
 
     public override void PlayViewEnterAnimation(Action _callback)
     {
-        ShowColorPicker(() => { });
+        if (editColorMode == true)
+        {
+            ShowColorPicker(() => { });
+        }
+        else
+        {
+            ShowStickers(() => { });
+        }
 
         base.PlayViewEnterAnimation(_callback);
     }
