@@ -51,7 +51,10 @@ public class AddFriendsAction : SocialGroupAction
 	{
 		// The same delegate goes to the dim background and the back button, so either one closes
 		// the popup.
-		System.Action popPanelBack = ()=>{
+		System.Action popPanelBack = null;
+		popPanelBack = ()=>{
+			((PopPanelDimBackgroundPanel)MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.PopPanelDimBackground)).OnClickDimBackground -= popPanelBack;
+			((SocialSearchFriendPopPanel)MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.SocialSearchFriendPopPanel)).OnClickBackButton -= popPanelBack;
 			removePage(MainUIController.PageEnum.SocialSearchFriendPopPanel);
 		};
 
@@ -65,6 +68,8 @@ public class AddFriendsAction : SocialGroupAction
 				searchFriendUI.OnClickBackButton += popPanelBack;
 
 				searchFriendUI.OnSearch = (string _friendToSearch) =>{
+					popBack.OnClickDimBackground -= popPanelBack;
+					searchFriendUI.OnClickBackButton -= popPanelBack;
 					// The search popup is fully removed before the search runs, so the loader and
 					// result popup do not stack on it.
 					removePage(MainUIController.PageEnum.SocialSearchFriendPopPanel,  ()=>{
@@ -77,7 +82,10 @@ public class AddFriendsAction : SocialGroupAction
 
 	protected void popSearchFriendResultPopPanel(string _friendToSearch, Dictionary<string, object> infoData)
 	{
-		System.Action popPanelBack = ()=>{
+		System.Action popPanelBack = null;
+		popPanelBack = ()=>{
+			((PopPanelDimBackgroundPanel)MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.PopPanelDimBackground)).OnClickDimBackground -= popPanelBack;
+			((SocialSearchFriendResultPopPanel)MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.SocialSearchFriendResultPopPanel)).OnClickBackButton -= popPanelBack;
 			removePage(MainUIController.PageEnum.SocialSearchFriendResultPopPanel);
 		};
 
@@ -91,7 +99,9 @@ public class AddFriendsAction : SocialGroupAction
 
 				popBack.OnClickDimBackground += popPanelBack;
 				searchFriendUI.OnClickBackButton += popPanelBack;
+				searchFriendUI.OnClickAddPlayer -= HandleOnClickAddFriend;
 				searchFriendUI.OnClickAddPlayer += HandleOnClickAddFriend;
+				searchFriendUI.OnClickPlayerHome -= HandleOnClickFriendHome;
 				searchFriendUI.OnClickPlayerHome += HandleOnClickFriendHome;
 
 				searchFriendUI.SetFriendData(_friendToSearch, infoData);
@@ -101,8 +111,8 @@ public class AddFriendsAction : SocialGroupAction
 	}
 
 	/// <summary>
-	/// Handlers are added with +=, so each time this page is entered they are added again and one
-	/// click can fire them more than once.
+	/// Handlers are added with += here and taken off again in atBeginLeave, so they do not pile up
+	/// across entries.
 	/// </summary>
 	protected override void firstPageEntering()
 	{
@@ -119,6 +129,17 @@ public class AddFriendsAction : SocialGroupAction
 		addFriendPanel.PlayViewEnterAnimation();
 
 		base.firstPageEntering();
+	}
+
+	protected override void atBeginLeave(string _executingEvent)
+	{
+		addFriendPanel.OnEnterAnimComplete -= HandleOnPanelEnterAnimationEnd;
+		addFriendPanel.OnClickAddPlayer -= HandleOnClickAddFriend;
+		addFriendPanel.OnClickPlayerHome -= HandleOnClickFriendHome;
+		addFriendPanel.OnClickRemovePlayer -= HandleOnClickRemoveFriend;
+		addFriendPanel.OnClickAcceptPlayer -= HandleOnClickAcceptFriend;
+		addFriendPanel.OnClickPanelButton -= HandleOnClickPanelButton;
+		base.atBeginLeave(_executingEvent);
 	}
 
 	/// <summary>
@@ -298,6 +319,10 @@ public class FriendsAction : SocialGroupAction
 
 	protected override void atBeginLeave(string _executingEvent)
 	{
+		friendPanel.OnEnterAnimComplete -= HandleOnPanelEnterAnimationEnd;
+		friendPanel.OnClickGiftPlayer -= HandleOnClickGiftFriend;
+		friendPanel.OnClickPlayerHome -= HandleOnClickFriendHome;
+		friendPanel.OnClickRemovePlayer -= HandleOnClickRemoveFriend;
 		base.atBeginLeave(_executingEvent);
 	}
 
