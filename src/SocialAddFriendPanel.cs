@@ -68,8 +68,7 @@ public class SocialAddFriendPanel : UIPanelView
                 friendItem.SetButtonListener(FriendInfoCell.ButtonMode.Pending, idx, HandeleOnClickPlayerButton);
 
                 scrollRectItemListener.AddItem(item.GetComponent<ScrollRectItem>());
-                // This compares against the recommended count, not the received count.
-                if (idx == randomPlayerList.Count - 1)
+                if (idx == receivedRequestsList.Count - 1)
                 {
                     scrollRectItemListener.EnableItems();
                 }
