@@ -320,9 +320,12 @@ public class StageMenuView : UIPanelView
     public override void PlayViewEnterAnimation(Action _callback)
     {
         // Swap animations
-        trackContainerAnim = panelChangeAnimationController.LayeredAnimations[0, 0];
-        stageListScrollerAnim = panelChangeAnimationController.LayeredAnimations[1, 0];
-        focusArrowGroupAnim = panelChangeAnimationController.LayeredAnimations[1, 1];
+        if (trackContainerAnim == null && stageListScrollerAnim == null && focusArrowGroupAnim == null)
+        {
+            trackContainerAnim = panelChangeAnimationController.LayeredAnimations[0, 0];
+            stageListScrollerAnim = panelChangeAnimationController.LayeredAnimations[1, 0];
+            focusArrowGroupAnim = panelChangeAnimationController.LayeredAnimations[1, 1];
+        }
 
         panelChangeAnimationController.LayeredAnimations[0, 0] = trackContainerAnim;
         panelChangeAnimationController.LayeredAnimations[0, 1] = null;
@@ -354,7 +357,7 @@ public class StageMenuView : UIPanelView
         }
 
         // Setting every button to state 1 and restarting optimisation happen in this callback. The
-        // incoming _callback is not passed to the base method.
+        // incoming _callback runs after these steps.
         Action __callback = () =>
         {
             for (int i = 0; i < buttons.Count; ++i)
@@ -363,6 +366,9 @@ public class StageMenuView : UIPanelView
             }
 
             stageListScroller.StartAllOptimizations();
+
+            if (_callback != null)
+                _callback();
         };
 
         base.PlayViewEnterAnimation(__callback);
