@@ -72,12 +72,13 @@ public class StorePackageCell : ItemTextCell {
 	}
 
 	/// <summary>
-	/// Each call adds another click listener to the buy button.
+	/// Each call replaces the click listener on the buy button.
 	/// </summary>
 	public void SetupButtonListener(int idx, System.Action<int, StorePackageCell> callback) {
 		buttonIdx = idx;
 
 		OnClickButton = callback;
+		button.onClick.RemoveListener(onClickButton);
 		button.onClick.AddListener(onClickButton);
 	}
 
