@@ -28,10 +28,13 @@ public class TiledMiniMap : MonoBehaviour {
         float maxZ = 0f;
 
         foreach (Image img in partsList) {
-            if (minX > img.rectTransform.rect.min.x) minX = img.rectTransform.rect.min.x;
-            if (minY > img.rectTransform.rect.min.y) minY = img.rectTransform.rect.min.y;
-            if (maxX < img.rectTransform.rect.max.x) maxX = img.rectTransform.rect.max.x;
-            if (maxY < img.rectTransform.rect.max.y) maxY = img.rectTransform.rect.max.y;
+            Vector2 offset = img.rectTransform.localPosition;
+            Vector2 rMin = img.rectTransform.rect.min + offset;
+            Vector2 rMax = img.rectTransform.rect.max + offset;
+            if (minX > rMin.x) minX = rMin.x;
+            if (minY > rMin.y) minY = rMin.y;
+            if (maxX < rMax.x) maxX = rMax.x;
+            if (maxY < rMax.y) maxY = rMax.y;
         }
 
         return new Bounds(new Vector3((maxX + minX) / 2, (maxY + minY) / 2, 0), new Vector3((maxX - minX) / 2, (maxY - minY) / 2, 0));
@@ -58,6 +61,9 @@ public class TiledMiniMap : MonoBehaviour {
             Vector3 xPos = x.rectTransform.anchoredPosition3D;
             return -(xPos.z.CompareTo(y.rectTransform.anchoredPosition3D.z));
         });
+
+        if (partsList.Count == 0)
+            return;
 
         int firstSiblingIndex = partsList[0].rectTransform.GetSiblingIndex();
 
