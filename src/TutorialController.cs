@@ -45,6 +45,7 @@ public class TutorialController : TwitchySingleton<TutorialController> {
 	
 	void EndTutorial()
 	{
+		MainUIController.Instance.onPanelsAdded -= OnPanelsAdded;
 		AppsFlyerManager.EventTracking("finished_tutorial", null);
 		
 		MainUIController.Instance.TutorialDone = true;
@@ -165,8 +166,8 @@ public class TutorialController : TwitchySingleton<TutorialController> {
 			}
 			else if (contentValue == "LastNewPart") {
 				PartsSelectPanel partsSelect = (PartsSelectPanel)MainUIController.Instance.GetPanelView(MainUIController.PanelViewID.PartSelect);
-				List<string> freebies = GameDataManager.PlayerDataManager.GetFreeParts(PartsType.motor);
-				// Picks the newest free motor part; an empty list throws here.
+				List<string> freebies = GameLocalSaveManager.LastNewParts;
+				// Picks the newest part, the same one the pointer highlights; an empty list throws here.
 				PartSelectCell cell = partsSelect.GetPartCell(freebies[freebies.Count-1]);
 				cell.InvokeClickButton();
 			}
