@@ -398,9 +398,9 @@ namespace Twitchy.Animation
 				return;
 			}
 			
-			// Asks for the state after the default one, but only when that index still counts as
-			// within stateNum.
-			if(stateNum >= defaultState + 1){
+			// Asks for the state after the default one, but only when that index is still below
+			// stateNum.
+			if(stateNum > defaultState + 1){
 				RequestedStateIndex = defaultState + 1;
 			}
 			
