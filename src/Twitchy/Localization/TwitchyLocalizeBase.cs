@@ -141,7 +141,7 @@ namespace Twitchy.Localization
             defaultLanguageKey = knownLanguages[0];
         }
         else
-          defaultLanguageKey = "ZH-HK";
+          defaultLanguageKey = knownLanguages.Length > 0 ? knownLanguages[0] : "ZH-HK";
       }
     }
 
