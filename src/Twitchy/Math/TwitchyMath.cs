@@ -152,9 +152,10 @@ namespace Twitchy.Math
 			// Transform negative loops to positive loops.
 			else if (distance < 0)
 			{
+				distance %= containerLength;
 				distance += containerLength;
-				// A single add fixes only steps of less than one length below zero; a delta beyond
-				// that can still return a negative result.
+				// Reducing first keeps any step below zero within one length, so the add always
+				// gives a positive result.
 				distance %= containerLength;
 			}
 			return distance;
@@ -162,9 +163,9 @@ namespace Twitchy.Math
 
     public static int GetCirclePartWithAngleNo(int dividedCircleParts, float angle)
     {
-      // Integer division, so 360 parts that do not divide evenly lose their fraction; for example,
-      // 7 parts give a size of 51.
-      float partSize = 360 / dividedCircleParts;
+      // Float division, so parts that do not divide 360 evenly keep their fraction; for example,
+      // 7 parts give a size of about 51.43.
+      float partSize = 360f / dividedCircleParts;
       float halfPartSize = partSize / 2; 
       int partNo = Mathf.FloorToInt(angle / partSize);
       int realPartNoWithHalfPartScreening = partNo;
