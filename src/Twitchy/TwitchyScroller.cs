@@ -72,6 +72,7 @@ namespace Twitchy
 		//To here: Cosmetic
 
 		protected bool isSet; 
+		private Vector3 lastItemsOutOfBoundaryDelta;
 		#endregion
 
 		#region Constructor(s)
@@ -371,7 +372,10 @@ namespace Twitchy
 			requestedFocusButton = items[requestedFocusButtonIndex];
 
 			if(gameObject.activeSelf == true)
+			{
+				StopAllCoroutines();
 				StartCoroutine(FocusItem(_callback));
+			}
 		}
 
 		protected void Move(Vector3 _velocity)
@@ -405,7 +409,7 @@ namespace Twitchy
 				itemsLogicalPos[i] += _velocity;
 			}
 
-			ReportItemsOutOfBoundary();
+			lastItemsOutOfBoundaryDelta = ReportItemsOutOfBoundary();
 			ReportItemsVisualPos();		//	This should be after move func.
 
 			if(onItemMove != null)
@@ -427,7 +431,7 @@ namespace Twitchy
 			Vector3 distance = focusPos - requestedFocusButton.transform.localPosition;
 			// Duration scales with distance. Example: two item gaps take 2 * perItemMovingTime. If
 			// movingDistancePerSecond is 0, runTime is not finite.
-			float runTime = perItemMovingTime * (distance.magnitude/movingDistancePerSecond);
+			float runTime = distance.magnitude/movingDistancePerSecond;
 
 			List<Vector3> originalItemsPos = new List<Vector3>();
 			for(int i = 0; i < Items.Count; i++) originalItemsPos.Add(Items[i].transform.localPosition);
@@ -505,9 +509,8 @@ namespace Twitchy
 				averageDistanceBetweenItems = (items[items.Count - 1].transform.localPosition - items[0].transform.localPosition) / (items.Count - 1);
 				avarageWorldDistanceBetweenItems = Items[0].transform.TransformVector(averageDistanceBetweenItems);
 
-				// Uses the difference in distance from the origin of the first two items, not the
-				// distance between them.
-				movingDistancePerSecond = Mathf.Abs(items[0].transform.localPosition.magnitude - items[1].transform.localPosition.magnitude) / perItemMovingTime;
+				// Uses the distance between the first two items.
+				movingDistancePerSecond = (items[1].transform.localPosition - items[0].transform.localPosition).magnitude / perItemMovingTime;
 			}
 
 			itemsLogicalPos.Clear();
@@ -639,7 +642,7 @@ namespace Twitchy
 
 			if(isAlsoMoveMovers)
 			{
-				MoveMovers(_delta);
+				MoveMovers(_delta + Items[0].transform.TransformVector(lastItemsOutOfBoundaryDelta));
 			}
 		}
 
