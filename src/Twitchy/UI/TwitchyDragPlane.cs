@@ -154,13 +154,13 @@ namespace Twitchy.UI
 
                     // Calculating delta when crossing left or right boundaries
 
-                    if (_delta.x > 0.0f && targetArray[2].x < borderVectorAry[2].x)
+                    if (_delta.x > 0.0f && targetArray[0].x >= borderVectorAry[0].x)
                     {
-                        // Horizontal motion stops outright once the mover's right edge is inside
-                        // the border's right edge; there is no elastic give on this axis.
+                        // Horizontal motion stops outright once the mover's left edge reaches
+                        // the border's left edge; there is no elastic give on this axis.
                         _delta.x = 0.0f;
                     }
-                    else if (_delta.x < 0.0f && targetArray[0].x > borderVectorAry[0].x)
+                    else if (_delta.x < 0.0f && targetArray[2].x <= borderVectorAry[2].x)
                     {
                         _delta.x = 0.0f;
                     }
@@ -258,13 +258,18 @@ namespace Twitchy.UI
         }
 
         /// <summary>
-        /// The handlers are added on every enable and never removed here, so enabling the plane
-        /// again adds them a second time.
+        /// The handlers are added on every enable and removed on disable.
         /// </summary>
         private void OnEnable()
         {
             DragListener.onDrag += HandleOnDrag;
             DragListener.onEndDrag += HandleOnEndDrag;
+        }
+
+        private void OnDisable()
+        {
+            DragListener.onDrag -= HandleOnDrag;
+            DragListener.onEndDrag -= HandleOnEndDrag;
         }
 
         private void Start()
