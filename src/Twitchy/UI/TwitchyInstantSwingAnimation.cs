@@ -142,6 +142,13 @@ namespace Twitchy.UI
 			// Off is handled below only by cancelling tweens; the object stays wherever the
 			// running leg left it.
 			animationState = stateAry[CurrentStateIndex];
+			
+			if( beginInterval != null){
+				beginInterval.cancel();
+			}
+			if( halfInterval != null){
+				halfInterval.cancel();
+			}
 				
 			if(animationState == TwitchyAnimation.AnimationStates.Animate ){
 				AnimationProcessIndex = 1;
