@@ -155,8 +155,16 @@ public class TwitchyBezierSpline : MonoBehaviour
 		{
 			// This removes the last three points so the previous end joint becomes the end again.
 			// A single curve (four points) is never removed.
-			controlPoints.RemoveRange(controlPoints.Count - 4, 3);
+			controlPoints.RemoveRange(controlPoints.Count - 3, 3);
 			controlPointsModes.RemoveAt(controlPointsModes.Count - 1);
+			
+			if (IsLoop == true)
+			{
+				// Closing the loop again makes the new last point equal point 0 and copies its mode.
+				controlPoints[controlPoints.Count - 1] = controlPoints[0];
+				controlPointsModes[controlPointsModes.Count - 1] = controlPointsModes[0];
+				EnforceControlPointMode(0);
+			}
 		}
 	}
 	
@@ -212,9 +220,9 @@ public class TwitchyBezierSpline : MonoBehaviour
 	{
 		int curveIdx = (_index + 1) / 3;
 		BezierControlPointMode mode = controlPointsModes[curveIdx];
-		// Free joints are never adjusted. In a loop, the joint that serves as both start and end
-		// is also skipped.
-		if (mode == BezierControlPointMode.Free || (IsLoop == true && (curveIdx == 0 || curveIdx == controlPointsModes.Count - 1)))
+		// Free joints are never adjusted. In an open spline, the start and end joints have only
+		// one handle and are also skipped.
+		if (mode == BezierControlPointMode.Free || (IsLoop == false && (curveIdx == 0 || curveIdx == controlPointsModes.Count - 1)))
 		{
 			return;
 		}
