@@ -50,6 +50,7 @@ public class UIBackgroundController : MonoBehaviour {
 			1,
 			() => {
 				mainChangeBG.gameObject.SetActive(false);
+				if (_callback != null) _callback();
 			}
 		);
 	}
@@ -76,7 +77,7 @@ public class UIBackgroundController : MonoBehaviour {
 	}
 	public void SetAvatarPosition(Vector3 position)
 	{
-		avatarDisplay.rectTransform.TransformPoint(position);
+		avatarDisplay.rectTransform.localPosition = position;
 	}
 
 	public void AcceptAddGOToBackCanvas(GameObject _go)
