@@ -47,7 +47,7 @@ public class PartTypeFilterPopPanel : PopPanel {
 	}
 
 	protected override void SetInternalBtns() {
-		// The handler is attached before the base setup runs, and again each time this is called.
+		// The handler is attached before the base setup runs.
 		internalButtonAry[0].onSubBtnClicked += handleOnClickPartTypeSubBtn;
 		
 		base.SetInternalBtns();

@@ -89,6 +89,8 @@ public class UIPanelView : MonoBehaviour
 
     protected bool isSet = false;
 
+    private bool isInternalBtnsSet = false;
+
     [SerializeField]
     protected int[] enterAnimationStatesSteps = { 0, 1 };
 
@@ -372,9 +374,12 @@ public class UIPanelView : MonoBehaviour
 	protected virtual void Set()
 	{
         SetAutoLocalization();
-        // Click handlers are added with +=, so each extra call to Set, for example through
-        // AcceptReset, adds another handler.
-        SetInternalBtns();
+        // Click handlers are added with +=, so they are added only on the first call to Set.
+        if (!isInternalBtnsSet)
+        {
+            isInternalBtnsSet = true;
+            SetInternalBtns();
+        }
 	}
 
     protected virtual void SetInternalBtns()
