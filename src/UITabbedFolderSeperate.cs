@@ -30,7 +30,7 @@ public class UITabbedFolderSeperate : MonoBehaviour {
 
     protected void OnEnable()
     {
-        currentTab = 0;
+        OnClickTab(0);
 
         if (selectedTabSpr != null)
         {
