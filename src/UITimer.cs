@@ -74,8 +74,8 @@ public class UITimer : MonoBehaviour
     /// </summary>
     public void DisableTimer()
     {
-        // StopAllCoroutines does not cancel the Invoke calls that drive this timer.
         StopAllCoroutines();
+        CancelInvoke("ExpiredTimer");
         this.TargetText.text = string.Empty;
         gameObject.SetActive(false);
     }
@@ -87,6 +87,7 @@ public class UITimer : MonoBehaviour
     public void SetCountDownTimer(DateTime _expireTime)
     {
         this.expireTime = _expireTime;
+        CancelInvoke("ExpiredTimer");
         // Computes the text immediately so no stale value shows when the object is activated.
         this.ExpiredTimer();
 

@@ -17,6 +17,7 @@ namespace UnityEngine
         public void StopAllCoroutines() { PlayerLoop.StopCoroutines(this, c => true); }
 
         public void Invoke(string methodName, float time) { PlayerLoop.AddInvoke(this, methodName, time, -1f); }
+        public void CancelInvoke(string methodName) { PlayerLoop.CancelInvoke(this, methodName); }
     }
 
     public class YieldInstruction { }
