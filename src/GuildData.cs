@@ -107,14 +107,18 @@ public class GuildData
 	}
 	
 	/// <summary>
-	/// Returns entries from startingIndex to startingIndex plus count minus one. Top guilds must
-	/// already be loaded by calling GetRankedPlayerDataTotalNum, and the range must lie inside the
-	/// list or the indexer throws; with 4 guilds, start 2 and count 2 returns the last two.
+	/// Returns entries from startingIndex to startingIndex plus count minus one, stopping at the end
+	/// of the list; top guilds not yet loaded are loaded first. With 4 guilds, start 2 and count 2
+	/// returns the last two.
 	/// </summary>
 	public static List<GuildData> AcceptLoadGuildsBriefingData(int _startingIndex, int _count)
 	{
 		List<GuildData> rankedGuildData = new List<GuildData>();
-		for(int i = _startingIndex; i < _startingIndex + _count; i++)
+		if(topGuilds == null)
+		{
+			ReportLoadGuildsBriefingData();
+		}
+		for(int i = _startingIndex; i < _startingIndex + _count && i < topGuilds.Count; i++)
 		{
 			rankedGuildData.Add(TopGuilds[i]);
 		}
