@@ -20,12 +20,13 @@ public class PartItemCell : RankedItemCell {
 	}
 
 	/// <summary>
-	/// Each call adds another listener, so set up a cell once.
+	/// Each call replaces the click listener on the button.
 	/// </summary>
 	public void SetupButtonListener(int idx, System.Action<int, ItemCell> callback) {
 		buttonIdx = idx;
 
 		OnClickButton = callback;
+		button.onClick.RemoveListener(onClickButton);
 		button.onClick.AddListener(onClickButton);
 	}
 
