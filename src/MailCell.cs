@@ -22,12 +22,13 @@ public class MailCell : ItemCell {
 	}
 
 	/// <summary>
-	/// Adds a listener every call; repeat calls make one click invoke the callback several times.
+	/// Each call replaces the click listener on the button.
 	/// </summary>
 	public void SetupButtonListener(int idx, System.Action<int, ItemCell> callback) {
 		buttonIdx = idx;
 
 		OnClickButton = callback;
+		button.onClick.RemoveListener(onClickButton);
 		button.onClick.AddListener(onClickButton);
 	}
 
