@@ -56,12 +56,13 @@ public class PlayerRecordCell : ItemTextCell {
 	}
 
 	/// <summary>
-	/// Listeners accumulate on homeBtn if this is called more than once.
+	/// Each call replaces the click listener on homeBtn.
 	/// </summary>
 	public void SetupButtonListener(int idx, System.Action<int, PlayerRecordCell> callback) {
 		buttonIdx = idx;
 
 		OnClickButton = callback;
+		homeBtn.onClick.RemoveListener(onClickButton);
 		homeBtn.onClick.AddListener(onClickButton);
 	}
 
