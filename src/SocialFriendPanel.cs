@@ -67,8 +67,7 @@ public class SocialFriendPanel : UIPanelView
             friendItem.SetButtonListener(FriendInfoCell.ButtonMode.Waiting, idx, HandeleOnClickPlayerButton);
 
             scrollRectItemListener.AddItem(item.GetComponent<ScrollRectItem>());
-            // This compares against the friend count, not the sent count.
-            if (idx == currentFriendList.Count - 1)
+            if (idx == sentRequestsList.Count - 1)
             {
                 scrollRectItemListener.EnableItems();
             }
