@@ -58,11 +58,15 @@ public class RaceCarDetailAction : RaceCarSelectGroupAction {
 		carDetailPanel.SetPartsData(selectedCar.Value, toBeSelectedCarData);
 		// Assigning rather than adding means the back button has exactly one handler.
 		carDetailPanel.OnClickBackButton = pageBacked;
-		// These handlers are added with += and this class never removes them, so each time the
-		// page is entered another copy is registered.
+		// The handlers are removed before being added, so each page entry keeps a single
+		// subscription on the panel.
+		carDetailPanel.onCarDrag -= handleOnCarDrag;
 		carDetailPanel.onCarDrag += handleOnCarDrag;
+		carDetailPanel.onCarEndDrag -= handleOnCarEndDrag;
 		carDetailPanel.onCarEndDrag += handleOnCarEndDrag;
+		carDetailPanel.onCarTapped -= handleOnCarTapped;
 		carDetailPanel.onCarTapped += handleOnCarTapped;
+		carDetailPanel.OnClickPanelButton -= handleOnClickCarDetailPanelBtn;
 		carDetailPanel.OnClickPanelButton += handleOnClickCarDetailPanelBtn;
 		carDetailPanel.PlayViewEnterAnimation();
 		carDetailPanel.PlayAnimation((int)RaceCarDetailPanel.AnimStateIndex.Enter, true);
