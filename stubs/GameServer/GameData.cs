@@ -64,13 +64,13 @@ namespace GameServerStandIn
         }
 
         // Values read back from a saved state arrive as JsonElement; they are turned into the plain shapes.
-        public static Dictionary<string, object> D(object o)
+        public static Dictionary<string, object> AsDict(object o)
         {
             if (o is JsonElement) o = ToPlain((JsonElement)o);
             return o as Dictionary<string, object>;
         }
 
-        public static List<object> L(object o)
+        public static List<object> AsList(object o)
         {
             if (o is JsonElement) o = ToPlain((JsonElement)o);
             return o as List<object>;
@@ -82,13 +82,13 @@ namespace GameServerStandIn
             return d != null && d.TryGetValue(key, out v) ? v : null;
         }
 
-        public static string S(object o)
+        public static string AsString(object o)
         {
             if (o == null) return null;
             return Convert.ToString(o, CultureInfo.InvariantCulture);
         }
 
-        public static int I(object o, int fallback = 0)
+        public static int AsInt(object o, int fallback = 0)
         {
             if (o == null) return fallback;
             if (o is bool) return (bool)o ? 1 : 0;
@@ -97,17 +97,17 @@ namespace GameServerStandIn
             return fallback;
         }
 
-        public static double F(object o, double fallback = 0)
+        public static double AsDouble(object o, double fallback = 0)
         {
             double d;
             if (o != null && double.TryParse(Convert.ToString(o, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out d)) return d;
             return fallback;
         }
 
-        public static bool B(object o)
+        public static bool AsBool(object o)
         {
             if (o is bool) return (bool)o;
-            string s = S(o);
+            string s = AsString(o);
             return s == "1" || string.Equals(s, "true", StringComparison.OrdinalIgnoreCase);
         }
     }
@@ -142,17 +142,17 @@ namespace GameServerStandIn
 
         public Dictionary<string, object> Game(string name)
         {
-            return Json.D(Load("gameData.unity3d", name)) ?? new Dictionary<string, object>();
+            return Json.AsDict(Load("gameData.unity3d", name)) ?? new Dictionary<string, object>();
         }
 
         public Dictionary<string, object> Stage(string name)
         {
-            return Json.D(Load("stageData.unity3d", name)) ?? new Dictionary<string, object>();
+            return Json.AsDict(Load("stageData.unity3d", name)) ?? new Dictionary<string, object>();
         }
 
         public Dictionary<string, object> Section(Dictionary<string, object> table, string key)
         {
-            return Json.D(Json.Get(table, key)) ?? new Dictionary<string, object>();
+            return Json.AsDict(Json.Get(table, key)) ?? new Dictionary<string, object>();
         }
 
         /// <summary>The definition of a part by its id, from PartsData (grouped by part type).</summary>
@@ -161,8 +161,8 @@ namespace GameServerStandIn
             if (partId == null) return null;
             foreach (var type in Game("PartsData"))
             {
-                var parts = Json.D(type.Value);
-                if (parts != null && parts.ContainsKey(partId)) return Json.D(parts[partId]);
+                var parts = Json.AsDict(type.Value);
+                if (parts != null && parts.ContainsKey(partId)) return Json.AsDict(parts[partId]);
             }
             return null;
         }
@@ -172,7 +172,7 @@ namespace GameServerStandIn
         {
             foreach (var type in Game("PartsData"))
             {
-                var parts = Json.D(type.Value);
+                var parts = Json.AsDict(type.Value);
                 if (parts != null && parts.ContainsKey(partId)) return type.Key;
             }
             return null;
@@ -192,11 +192,11 @@ namespace GameServerStandIn
         static Dictionary<string, object> FindStage(Dictionary<string, object> table, string stageId)
         {
             if (stageId == null) return null;
-            if (table.ContainsKey(stageId)) return Json.D(table[stageId]);
+            if (table.ContainsKey(stageId)) return Json.AsDict(table[stageId]);
             foreach (var entry in table)
             {
-                var stage = Json.D(entry.Value);
-                if (stage != null && Json.S(Json.Get(stage, "stage_id")) == stageId) return stage;
+                var stage = Json.AsDict(entry.Value);
+                if (stage != null && Json.AsString(Json.Get(stage, "stage_id")) == stageId) return stage;
             }
             return null;
         }
@@ -204,7 +204,7 @@ namespace GameServerStandIn
         public Dictionary<string, object> PvpStage(string stageId)
         {
             var stages = Section(Stage("PvpData"), "stages");
-            return stageId != null && stages.ContainsKey(stageId) ? Json.D(stages[stageId]) : null;
+            return stageId != null && stages.ContainsKey(stageId) ? Json.AsDict(stages[stageId]) : null;
         }
     }
 }

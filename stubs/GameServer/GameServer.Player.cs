@@ -13,10 +13,10 @@ public partial class GameServer
 
     Dictionary<string, object> StartPack(string packId)
     {
-        foreach (object o in Json.L(Json.Get(Beginning, "startPack")) ?? new List<object>())
+        foreach (object o in Json.AsList(Json.Get(Beginning, "startPack")) ?? new List<object>())
         {
-            var pack = Json.D(o);
-            if (pack != null && Json.S(Json.Get(pack, "packId")) == packId) return pack;
+            var pack = Json.AsDict(o);
+            if (pack != null && Json.AsString(Json.Get(pack, "packId")) == packId) return pack;
         }
         return null;
     }
@@ -28,14 +28,14 @@ public partial class GameServer
     void NewPlayer(PlayerState p, Dictionary<string, object> pack, DateTime now)
     {
         var begin = Beginning;
-        p.Coins = Json.I(Json.Get(begin, "startCoins"));
-        p.Gems = Json.I(Json.Get(begin, "startGems"));
+        p.Coins = Json.AsInt(Json.Get(begin, "startCoins"));
+        p.Gems = Json.AsInt(Json.Get(begin, "startGems"));
         p.TutorialDone = !TutorialStages().Any();
         var meters = data.Section(begin, "meters");
         foreach (string name in MeterNames)
         {
             var m = data.Section(meters, name);
-            p.Stamina[name] = new PlayerState.Meter { Max = Json.I(Json.Get(m, "max")), Interval = Json.I(Json.Get(m, "interval")), LastUpdate = now };
+            p.Stamina[name] = new PlayerState.Meter { Max = Json.AsInt(Json.Get(m, "max")), Interval = Json.AsInt(Json.Get(m, "interval")), LastUpdate = now };
         }
         LevelUp(p);
         foreach (var meter in p.Stamina.Values) meter.Qty = meter.Max;
@@ -43,17 +43,17 @@ public partial class GameServer
         foreach (var limitCost in data.Section(data.Game("StoreData"), "LimitCost"))
         {
             // Without a starting size the first step of the shop's size list is the start.
-            var sizes = Json.L(Json.Get(Json.D(limitCost.Value), "size"));
-            if (sizes != null && sizes.Count > 0) p.Limits[limitCost.Key] = Json.I(sizes[0]);
+            var sizes = Json.AsList(Json.Get(Json.AsDict(limitCost.Value), "size"));
+            if (sizes != null && sizes.Count > 0) p.Limits[limitCost.Key] = Json.AsInt(sizes[0]);
         }
-        foreach (var limit in limits) p.Limits[limit.Key] = Json.I(limit.Value);
+        foreach (var limit in limits) p.Limits[limit.Key] = Json.AsInt(limit.Value);
 
         var car = new Dictionary<string, string>();
         foreach (var mount in data.Section(pack, "car"))
         {
-            if (mount.Key == "name") { car["name"] = Json.S(mount.Value); continue; }
-            var def = Json.D(mount.Value);
-            string partId = def != null ? Json.S(Json.Get(def, "partId")) : Json.S(mount.Value);
+            if (mount.Key == "name") { car["name"] = Json.AsString(mount.Value); continue; }
+            var def = Json.AsDict(mount.Value);
+            string partId = def != null ? Json.AsString(Json.Get(def, "partId")) : Json.AsString(mount.Value);
             if (string.IsNullOrEmpty(partId)) continue;
             PlayerState.Part part = NewPart(p, partId, def);
             car[mount.Key] = part.ItemId;
@@ -66,18 +66,18 @@ public partial class GameServer
             foreach (var mount in car) if (mount.Key != "name") p.Parts[mount.Value].CarId = carId;
             p.MainCar = carId;
         }
-        foreach (object extra in Json.L(Json.Get(pack, "parts")) ?? new List<object>())
-            NewPart(p, Json.D(extra) != null ? Json.S(Json.Get(Json.D(extra), "partId")) : Json.S(extra), Json.D(extra));
+        foreach (object extra in Json.AsList(Json.Get(pack, "parts")) ?? new List<object>())
+            NewPart(p, Json.AsDict(extra) != null ? Json.AsString(Json.Get(Json.AsDict(extra), "partId")) : Json.AsString(extra), Json.AsDict(extra));
 
-        foreach (object m in Json.L(Json.Get(begin, "mail")) ?? new List<object>())
+        foreach (object m in Json.AsList(Json.Get(begin, "mail")) ?? new List<object>())
         {
-            var mail = Json.D(m);
+            var mail = Json.AsDict(m);
             if (mail == null) continue;
             p.Mails.Add(new PlayerState.Mail
             {
-                MsgId = p.NextId("m"), MsgType = Json.S(Json.Get(mail, "msgType")) ?? "message", Flags = 0,
-                Expires = Json.I(Json.Get(mail, "days")) > 0 ? now.AddDays(Json.I(Json.Get(mail, "days"))).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) : null,
-                Payload = Json.D(Json.Get(mail, "payload")) ?? new Dictionary<string, object>()
+                MsgId = p.NextId("m"), MsgType = Json.AsString(Json.Get(mail, "msgType")) ?? "message", Flags = 0,
+                Expires = Json.AsInt(Json.Get(mail, "days")) > 0 ? now.AddDays(Json.AsInt(Json.Get(mail, "days"))).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) : null,
+                Payload = Json.AsDict(Json.Get(mail, "payload")) ?? new Dictionary<string, object>()
             });
         }
     }
@@ -87,12 +87,12 @@ public partial class GameServer
     {
         var part = new PlayerState.Part
         {
-            ItemId = p.NextId("p"), PartId = partId, PartType = data.PartType(partId) ?? Json.S(Json.Get(def, "partType")),
-            Exp = Json.I(Json.Get(def, "exp")), Color = Json.I(Json.Get(def, "color"), Json.I(Json.Get(data.Part(partId), "color"))),
-            Sticker = Json.S(Json.Get(def, "sticker")) ?? Json.S(Json.Get(data.Part(partId), "sticker"))
+            ItemId = p.NextId("p"), PartId = partId, PartType = data.PartType(partId) ?? Json.AsString(Json.Get(def, "partType")),
+            Exp = Json.AsInt(Json.Get(def, "exp")), Color = Json.AsInt(Json.Get(def, "color"), Json.AsInt(Json.Get(data.Part(partId), "color"))),
+            Sticker = Json.AsString(Json.Get(def, "sticker")) ?? Json.AsString(Json.Get(data.Part(partId), "sticker"))
         };
-        foreach (object slot in Json.L(Json.Get(def, "slot")) ?? new List<object>())
-            if (Json.D(slot) != null) part.Slot.Add(Json.D(slot));
+        foreach (object slot in Json.AsList(Json.Get(def, "slot")) ?? new List<object>())
+            if (Json.AsDict(slot) != null) part.Slot.Add(Json.AsDict(slot));
         p.Parts[part.ItemId] = part;
         return part;
     }
@@ -100,19 +100,19 @@ public partial class GameServer
     /// <summary>Stamina's max follows the player's level: PlayerData PlayerLevel [{exp, staminaMax}].</summary>
     void LevelUp(PlayerState p)
     {
-        var levels = Json.L(Json.Get(data.Game("PlayerData"), "PlayerLevel")) ?? new List<object>();
+        var levels = Json.AsList(Json.Get(data.Game("PlayerData"), "PlayerLevel")) ?? new List<object>();
         PlayerState.Meter stamina;
         if (levels.Count == 0 || !p.Stamina.TryGetValue("Stamina", out stamina)) return;
-        var reached = levels.Select(Json.D).Where(l => p.Exp >= Json.I(Json.Get(l, "exp"))).LastOrDefault() ?? Json.D(levels[0]);
-        stamina.Max = Json.I(Json.Get(reached, "staminaMax"), (int)stamina.Max);
+        var reached = levels.Select(Json.AsDict).Where(l => p.Exp >= Json.AsInt(Json.Get(l, "exp"))).LastOrDefault() ?? Json.AsDict(levels[0]);
+        stamina.Max = Json.AsInt(Json.Get(reached, "staminaMax"), (int)stamina.Max);
     }
 
     IEnumerable<string> TutorialStages()
     {
         foreach (var entry in data.Stage("ActData"))
         {
-            var stage = Json.D(entry.Value);
-            if (stage != null && Json.S(Json.Get(stage, "act_id")) == "a0") yield return Json.S(Json.Get(stage, "stage_id")) ?? entry.Key;
+            var stage = Json.AsDict(entry.Value);
+            if (stage != null && Json.AsString(Json.Get(stage, "act_id")) == "a0") yield return Json.AsString(Json.Get(stage, "stage_id")) ?? entry.Key;
         }
     }
 
@@ -173,13 +173,13 @@ public partial class GameServer
         var given = new List<object>();
         foreach (object o in rewards ?? new List<object>())
         {
-            var r = Json.D(o);
+            var r = Json.AsDict(o);
             if (r == null) continue;
-            string type = Json.S(Json.Get(r, "type"));
-            int qty = Json.I(Json.Get(r, "qty"), Json.I(Json.Get(r, "value"), 1));
-            if (r.ContainsKey("rate") && RandomNumberGenerator.GetInt32(1000000) / 1000000.0 >= Json.F(r["rate"]) * itemFactor) continue;
-            string id = Json.S(Json.Get(r, "id"));
-            if (type != null && type.StartsWith("rnd", StringComparison.Ordinal)) id = Json.S(Pick(Json.L(Json.Get(r, "ids")))) ?? id;
+            string type = Json.AsString(Json.Get(r, "type"));
+            int qty = Json.AsInt(Json.Get(r, "qty"), Json.AsInt(Json.Get(r, "value"), 1));
+            if (r.ContainsKey("rate") && RandomNumberGenerator.GetInt32(1000000) / 1000000.0 >= Json.AsDouble(r["rate"]) * itemFactor) continue;
+            string id = Json.AsString(Json.Get(r, "id"));
+            if (type != null && type.StartsWith("rnd", StringComparison.Ordinal)) id = Json.AsString(Pick(Json.AsList(Json.Get(r, "ids")))) ?? id;
             var item = new Dictionary<string, object> { { "type", type }, { "qty", qty } };
             switch (type)
             {
@@ -220,15 +220,15 @@ public partial class GameServer
     // BeginningData "dailyBonus" is a list of weeks, each a list of seven {type, value}. A day's
     // bonus is claimable once per calendar day (UTC); bonusDays counts the days claimed or open.
 
-    List<object> BonusWeeks { get { return Json.L(Json.Get(Beginning, "dailyBonus")) ?? new List<object>(); } }
+    List<object> BonusWeeks { get { return Json.AsList(Json.Get(Beginning, "dailyBonus")) ?? new List<object>(); } }
 
     static string Today(DateTime now) { return now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture); }
 
     Dictionary<string, object> BonusDay(int day)
     {
         var weeks = BonusWeeks;
-        var week = Json.L(weeks[((Math.Max(day, 1) - 1) / 7) % weeks.Count]);
-        return week == null || week.Count == 0 ? null : Json.D(week[(Math.Max(day, 1) - 1) % 7 % week.Count]);
+        var week = Json.AsList(weeks[((Math.Max(day, 1) - 1) / 7) % weeks.Count]);
+        return week == null || week.Count == 0 ? null : Json.AsDict(week[(Math.Max(day, 1) - 1) % 7 % week.Count]);
     }
 
     Answer BonusInfo(Call c)
@@ -253,9 +253,9 @@ public partial class GameServer
 
     static Dictionary<string, object> BonusItem(Dictionary<string, object> day)
     {
-        string type = Json.S(Json.Get(day, "type"));
-        if (type == "part") return new Dictionary<string, object> { { "type", "part" }, { "id", Json.S(Json.Get(day, "value")) } };
-        return new Dictionary<string, object> { { "type", type == "stamina" ? "Stamina" : type }, { "qty", Json.I(Json.Get(day, "value")) } };
+        string type = Json.AsString(Json.Get(day, "type"));
+        if (type == "part") return new Dictionary<string, object> { { "type", "part" }, { "id", Json.AsString(Json.Get(day, "value")) } };
+        return new Dictionary<string, object> { { "type", type == "stamina" ? "Stamina" : type }, { "qty", Json.AsInt(Json.Get(day, "value")) } };
     }
 
     Answer BonusClaim(Call c)
@@ -276,7 +276,7 @@ public partial class GameServer
         p.Mails.RemoveAll(m => m.Expires != null && DateTime.Parse(m.Expires, CultureInfo.InvariantCulture) < now);
         return p.Mails.Select(m =>
         {
-            var d = new Dictionary<string, object> { { "msgId", m.MsgId }, { "msgType", m.MsgType }, { "flags", m.Flags }, { "payload", Json.D(m.Payload) } };
+            var d = new Dictionary<string, object> { { "msgId", m.MsgId }, { "msgType", m.MsgType }, { "flags", m.Flags }, { "payload", Json.AsDict(m.Payload) } };
             if (m.Expires != null) d["expires"] = m.Expires;
             return (object)d;
         }).ToList();
@@ -286,9 +286,9 @@ public partial class GameServer
     {
         PlayerState p = c.Player;
         string action = c.Arg("action");
-        var ids = Json.L(Json.Get(c.Dict, "msgIds"));
+        var ids = Json.AsList(Json.Get(c.Dict, "msgIds"));
         // Without msgIds the action applies to every mail.
-        var mails = p.Mails.Where(m => ids == null || ids.Any(i => Json.S(i) == m.MsgId)).ToList();
+        var mails = p.Mails.Where(m => ids == null || ids.Any(i => Json.AsString(i) == m.MsgId)).ToList();
         if (ids != null && mails.Count == 0) return Error(404, "SRVERR_NOTFOUND", "Mail not found");
         switch (action)
         {
@@ -302,7 +302,7 @@ public partial class GameServer
                 var rewards = new List<object>();
                 foreach (var m in mails.Where(m => m.MsgType == "reward" && (m.Flags & 2) == 0))
                 {
-                    rewards.AddRange(Grant(p, Json.L(Json.Get(Json.D(m.Payload), "rewards")), c.Now));
+                    rewards.AddRange(Grant(p, Json.AsList(Json.Get(Json.AsDict(m.Payload), "rewards")), c.Now));
                     m.Flags |= 2 | 4;
                 }
                 return Ok(new Dictionary<string, object> { { "info", Info(p) }, { "rewards", rewards }, { "stamina", StaminaOut(p, c.Now) } });

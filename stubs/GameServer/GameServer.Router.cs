@@ -23,8 +23,8 @@ public partial class GameServer
         public DateTime Now = DateTime.UtcNow;
 
         public string Seg(int i) { return i < Path.Length ? Path[i] : null; }
-        public Dictionary<string, object> Dict { get { return Json.D(Body) ?? new Dictionary<string, object>(); } }
-        public string Arg(string key) { return Json.S(Json.Get(Dict, key)); }
+        public Dictionary<string, object> Dict { get { return Json.AsDict(Body) ?? new Dictionary<string, object>(); } }
+        public string Arg(string key) { return Json.AsString(Json.Get(Dict, key)); }
     }
 
     /// <summary>
@@ -286,7 +286,7 @@ public partial class GameServer
         var d = new Dictionary<string, object>
         {
             { "itemId", part.ItemId }, { "partId", part.PartId }, { "partType", part.PartType }, { "exp", part.Exp },
-            { "slot", part.Slot.Select(s => (object)Json.D(s)).ToList() }, { "color", part.Color }, { "sticker", part.Sticker ?? string.Empty }
+            { "slot", part.Slot.Select(s => (object)Json.AsDict(s)).ToList() }, { "color", part.Color }, { "sticker", part.Sticker ?? string.Empty }
         };
         if (part.CarId != null) d["carId"] = part.CarId;
         return d;
@@ -328,8 +328,8 @@ public partial class GameServer
         {
             foreach (var draw in data.Game("DrawList"))
             {
-                var entry = Json.D(draw.Value);
-                bool active = entry == null || !entry.ContainsKey("active") || Json.B(entry["active"]);
+                var entry = Json.AsDict(draw.Value);
+                bool active = entry == null || !entry.ContainsKey("active") || Json.AsBool(entry["active"]);
                 result.Add(new Dictionary<string, object>
                 {
                     { "type", "draw" }, { "eventId", "draw_" + draw.Key },
@@ -360,10 +360,10 @@ public partial class GameServer
         string previous = null;
         foreach (var entry in table)
         {
-            var stage = Json.D(entry.Value);
+            var stage = Json.AsDict(entry.Value);
             if (stage == null) continue;
-            string actId = Json.S(Json.Get(stage, "act_id")) ?? string.Empty;
-            string stageId = Json.S(Json.Get(stage, "stage_id")) ?? entry.Key;
+            string actId = Json.AsString(Json.Get(stage, "act_id")) ?? string.Empty;
+            string stageId = Json.AsString(Json.Get(stage, "stage_id")) ?? entry.Key;
             var list = acts.Where(a => a.Key == actId).Select(a => a.Value).FirstOrDefault();
             if (list == null)
             {
@@ -372,7 +372,7 @@ public partial class GameServer
             }
             var activation = new Dictionary<string, object>
             {
-                { "stageId", stageId }, { "cost", Json.I(Json.Get(stage, "stam_value")) }, { "costType", Json.S(Json.Get(stage, "stam_type")) ?? costType }
+                { "stageId", stageId }, { "cost", Json.AsInt(Json.Get(stage, "stam_value")) }, { "costType", Json.AsString(Json.Get(stage, "stam_type")) ?? costType }
             };
             if (type == "story" && previous != null) activation["prereqId"] = previous;
             previous = stageId;
@@ -388,16 +388,16 @@ public partial class GameServer
     Dictionary<string, object> EventProgress(PlayerState p, IEnumerable<string> eventIds)
     {
         var result = new Dictionary<string, object>();
-        var all = Events("story").Concat(Events("race")).Select(e => Json.D(e)).ToList();
+        var all = Events("story").Concat(Events("race")).Select(e => Json.AsDict(e)).ToList();
         foreach (string id in eventIds)
         {
             if (string.IsNullOrEmpty(id)) continue;
             var progress = new Dictionary<string, object>();
-            var ev = all.FirstOrDefault(e => Json.S(e["eventId"]) == id);
+            var ev = all.FirstOrDefault(e => Json.AsString(e["eventId"]) == id);
             if (ev != null)
-                foreach (object s in Json.L(ev["stages"]))
+                foreach (object s in Json.AsList(ev["stages"]))
                 {
-                    string stageId = Json.S(Json.D(s)["stageId"]);
+                    string stageId = Json.AsString(Json.AsDict(s)["stageId"]);
                     if (p.Stages.ContainsKey(stageId)) progress[stageId] = p.Stages[stageId];
                 }
             result[id] = progress;
@@ -412,12 +412,12 @@ public partial class GameServer
         var result = new List<object>();
         foreach (var pkg in data.Section(data.Game("StoreData"), "iapPackages"))
         {
-            var entry = Json.D(pkg.Value);
+            var entry = Json.AsDict(pkg.Value);
             if (entry == null) continue;
-            string productId = Json.S(Json.Get(entry, "productId")) ?? pkg.Key;
+            string productId = Json.AsString(Json.Get(entry, "productId")) ?? pkg.Key;
             result.Add(new Dictionary<string, object>
             {
-                { "productId", productId }, { "sku", Json.S(Json.Get(entry, "sku")) ?? productId.ToLowerInvariant() },
+                { "productId", productId }, { "sku", Json.AsString(Json.Get(entry, "sku")) ?? productId.ToLowerInvariant() },
                 { "packageId", pkg.Key }, { "rewards", Json.Get(entry, "rewards") ?? new List<object>() }
             });
         }

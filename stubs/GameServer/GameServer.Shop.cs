@@ -12,10 +12,10 @@ public partial class GameServer
 
     Answer BuyCoins(Call c, string packageId)
     {
-        var pkg = Json.D(Json.Get(data.Section(Store, "CoinsPackages"), packageId));
+        var pkg = Json.AsDict(Json.Get(data.Section(Store, "CoinsPackages"), packageId));
         if (pkg == null) return Error(404, "SRVERR_NOTFOUND", "Unknown coin package " + packageId);
-        if (!Pay(c.Player, "gems", Json.I(Json.Get(pkg, "gems")))) return ShortOf("gems");
-        int coins = Json.I(Json.Get(pkg, "coins")) + Json.I(Json.Get(pkg, "extraCoins"));
+        if (!Pay(c.Player, "gems", Json.AsInt(Json.Get(pkg, "gems")))) return ShortOf("gems");
+        int coins = Json.AsInt(Json.Get(pkg, "coins")) + Json.AsInt(Json.Get(pkg, "extraCoins"));
         var rewards = Grant(c.Player, new List<object> { new Dictionary<string, object> { { "type", "coins" }, { "qty", coins } } }, c.Now);
         return Ok(new Dictionary<string, object> { { "info", Info(c.Player) }, { "rewards", rewards } });
     }
@@ -23,15 +23,15 @@ public partial class GameServer
     /// <summary>A refill adds the meter's max, paid as StoreData StaminaRefill names; "repeat" caps refills a day.</summary>
     Answer RefillStamina(Call c, string type)
     {
-        var offer = Json.D(Json.Get(data.Section(Store, "StaminaRefill"), type));
+        var offer = Json.AsDict(Json.Get(data.Section(Store, "StaminaRefill"), type));
         PlayerState.Meter meter;
         if (offer == null || !c.Player.Stamina.TryGetValue(type, out meter)) return Error(404, "SRVERR_NOTFOUND", "Unknown refill " + type);
         if (meter.RefillDate != Today(c.Now)) { meter.Refills = 0; meter.RefillDate = Today(c.Now); }
-        int repeat = string.IsNullOrEmpty(Json.S(Json.Get(offer, "repeat"))) ? -1 : Json.I(offer["repeat"]);
+        int repeat = string.IsNullOrEmpty(Json.AsString(Json.Get(offer, "repeat"))) ? -1 : Json.AsInt(offer["repeat"]);
         if (repeat >= 0 && meter.Refills >= repeat) return Error(400, "SRVERR_INVLIMIT", "No refills left today");
         if (meter.Current(c.Now) >= meter.Max) return Error(400, "SRVERR_INVALID", type + " is full");
-        string currency = Json.S(Json.Get(offer, "currency"));
-        if (!Pay(c.Player, currency, Json.I(Json.Get(offer, "cost")))) return ShortOf(currency);
+        string currency = Json.AsString(Json.Get(offer, "currency"));
+        if (!Pay(c.Player, currency, Json.AsInt(Json.Get(offer, "cost")))) return ShortOf(currency);
         meter.Add((int)meter.Max, c.Now);
         meter.Refills++;
         return Ok(new Dictionary<string, object> { { "info", Info(c.Player) }, { "stamina", StaminaOut(c.Player, c.Now) } });
@@ -40,15 +40,15 @@ public partial class GameServer
     /// <summary>Moves a limit to the next step of StoreData LimitCost[type] {size, cost, currency}.</summary>
     Answer UpgradeLimit(Call c, string type)
     {
-        var steps = Json.D(Json.Get(data.Section(Store, "LimitCost"), type));
+        var steps = Json.AsDict(Json.Get(data.Section(Store, "LimitCost"), type));
         if (steps == null) return Error(404, "SRVERR_NOTFOUND", "Unknown limit " + type);
-        var sizes = Json.L(Json.Get(steps, "size")) ?? new List<object>();
+        var sizes = Json.AsList(Json.Get(steps, "size")) ?? new List<object>();
         int current = c.Player.Limits.ContainsKey(type) ? c.Player.Limits[type] : 0;
-        int next = sizes.FindIndex(s => Json.I(s) == current) + 1;
+        int next = sizes.FindIndex(s => Json.AsInt(s) == current) + 1;
         if (next >= sizes.Count) return Error(400, "SRVERR_INVLIMIT", "Limit already at its largest");
-        string currency = Json.S(Json.L(Json.Get(steps, "currency"))[next]);
-        if (!Pay(c.Player, currency, Json.I(Json.L(Json.Get(steps, "cost"))[next]))) return ShortOf(currency);
-        c.Player.Limits[type] = Json.I(sizes[next]);
+        string currency = Json.AsString(Json.AsList(Json.Get(steps, "currency"))[next]);
+        if (!Pay(c.Player, currency, Json.AsInt(Json.AsList(Json.Get(steps, "cost"))[next]))) return ShortOf(currency);
+        c.Player.Limits[type] = Json.AsInt(sizes[next]);
         return Ok(c.Player.Limits);
     }
 
@@ -58,12 +58,12 @@ public partial class GameServer
     /// </summary>
     Answer CompletePurchase(Call c)
     {
-        var receipt = Json.D(Json.Parse(c.Arg("payload") ?? string.Empty));
-        string sku = Json.S(Json.Get(receipt, "productId"));
+        var receipt = Json.AsDict(Json.Parse(c.Arg("payload") ?? string.Empty));
+        string sku = Json.AsString(Json.Get(receipt, "productId"));
         if (string.IsNullOrEmpty(sku)) return Error(400, "SRVERR_INVALID", "No receipt");
-        var product = StoreProducts().Select(Json.D).FirstOrDefault(x => Json.S(x["sku"]) == sku || Json.S(x["productId"]) == sku);
+        var product = StoreProducts().Select(Json.AsDict).FirstOrDefault(x => Json.AsString(x["sku"]) == sku || Json.AsString(x["productId"]) == sku);
         if (product == null) return Error(404, "SRVERR_NOTFOUND", "Unknown product " + sku);
-        var rewards = Grant(c.Player, Json.L(product["rewards"]), c.Now);
+        var rewards = Grant(c.Player, Json.AsList(product["rewards"]), c.Now);
         return Ok(new Dictionary<string, object> { { "info", Info(c.Player) }, { "rewards", rewards } });
     }
 
@@ -74,12 +74,12 @@ public partial class GameServer
         var result = new Dictionary<string, object>();
         foreach (var draw in data.Game("DrawList"))
         {
-            var d = Json.D(draw.Value);
+            var d = Json.AsDict(draw.Value);
             if (d == null) continue;
             result[draw.Key] = new Dictionary<string, object>
             {
-                { "cost", Json.I(Json.Get(d, "cost")) }, { "currency", Json.S(Json.Get(d, "currency")) },
-                { "active", !d.ContainsKey("active") || Json.B(d["active"]) }
+                { "cost", Json.AsInt(Json.Get(d, "cost")) }, { "currency", Json.AsString(Json.Get(d, "currency")) },
+                { "active", !d.ContainsKey("active") || Json.AsBool(d["active"]) }
             };
         }
         return result;
@@ -87,22 +87,22 @@ public partial class GameServer
 
     Answer Draw(Call c, string drawId)
     {
-        var draw = Json.D(Json.Get(data.Game("DrawList"), drawId));
+        var draw = Json.AsDict(Json.Get(data.Game("DrawList"), drawId));
         if (draw == null) return Error(404, "SRVERR_NOTFOUND", "Unknown draw " + drawId);
-        if (draw.ContainsKey("active") && !Json.B(draw["active"])) return Error(400, "SRVERR_INVALID", "Draw not active");
-        var pool = (Json.L(Json.Get(draw, "pool")) ?? new List<object>()).Select(Json.D)
-            .Where(x => x != null && data.Part(Json.S(Json.Get(x, "partId"))) != null && Json.I(Json.Get(x, "weight"), 1) > 0).ToList();
+        if (draw.ContainsKey("active") && !Json.AsBool(draw["active"])) return Error(400, "SRVERR_INVALID", "Draw not active");
+        var pool = (Json.AsList(Json.Get(draw, "pool")) ?? new List<object>()).Select(Json.AsDict)
+            .Where(x => x != null && data.Part(Json.AsString(Json.Get(x, "partId"))) != null && Json.AsInt(Json.Get(x, "weight"), 1) > 0).ToList();
         if (pool.Count == 0) return Error(400, "SRVERR_INVALID", "Draw has no parts");
-        int roll = RandomNumberGenerator.GetInt32(pool.Sum(x => Json.I(Json.Get(x, "weight"), 1)));
+        int roll = RandomNumberGenerator.GetInt32(pool.Sum(x => Json.AsInt(Json.Get(x, "weight"), 1)));
         string partId = null;
         foreach (var entry in pool)
         {
-            roll -= Json.I(Json.Get(entry, "weight"), 1);
-            if (roll < 0) { partId = Json.S(entry["partId"]); break; }
+            roll -= Json.AsInt(Json.Get(entry, "weight"), 1);
+            if (roll < 0) { partId = Json.AsString(entry["partId"]); break; }
         }
         if (InventoryFull(c.Player, data.PartType(partId))) return Error(400, "SRVERR_INVLIMIT", "Inventory full");
-        string currency = Json.S(Json.Get(draw, "currency"));
-        if (!Pay(c.Player, currency, Json.I(Json.Get(draw, "cost")))) return ShortOf(currency);
+        string currency = Json.AsString(Json.Get(draw, "currency"));
+        if (!Pay(c.Player, currency, Json.AsInt(Json.Get(draw, "cost")))) return ShortOf(currency);
         var rewards = Grant(c.Player, new List<object> { new Dictionary<string, object> { { "type", "part" }, { "id", partId } } }, c.Now);
         return Ok(new Dictionary<string, object> { { "info", Info(c.Player) }, { "rewards", rewards } });
     }
@@ -138,7 +138,7 @@ public partial class GameServer
         var car = new Dictionary<string, string>();
         foreach (var entry in c.Dict)
         {
-            string value = Json.S(entry.Value);
+            string value = Json.AsString(entry.Value);
             if (entry.Key == "name") { car["name"] = value ?? string.Empty; continue; }
             if (entry.Key == "carId" || string.IsNullOrEmpty(value)) continue;
             PlayerState.Part part;
@@ -193,22 +193,22 @@ public partial class GameServer
     /// <summary>Level from total exp by RaceData PartsLevel (entry i = total exp for level i+1).</summary>
     int Level(int exp)
     {
-        var table = Json.L(Json.Get(data.Game("RaceData"), "PartsLevel")) ?? new List<object>();
+        var table = Json.AsList(Json.Get(data.Game("RaceData"), "PartsLevel")) ?? new List<object>();
         int level = 1;
-        for (int i = 0; i < table.Count; i++) if (exp >= Json.I(Json.Get(Json.D(table[i]), "exp"))) level = i + 1;
+        for (int i = 0; i < table.Count; i++) if (exp >= Json.AsInt(Json.Get(Json.AsDict(table[i]), "exp"))) level = i + 1;
         return level;
     }
 
     int LevelExp(int level)
     {
-        var table = Json.L(Json.Get(data.Game("RaceData"), "PartsLevel")) ?? new List<object>();
-        return level >= 1 && level <= table.Count ? Json.I(Json.Get(Json.D(table[level - 1]), "exp")) : 0;
+        var table = Json.AsList(Json.Get(data.Game("RaceData"), "PartsLevel")) ?? new List<object>();
+        return level >= 1 && level <= table.Count ? Json.AsInt(Json.Get(Json.AsDict(table[level - 1]), "exp")) : 0;
     }
 
     int UpgradeCost(int level)
     {
-        var table = Json.L(Json.Get(data.Game("RaceData"), "PartsLevel")) ?? new List<object>();
-        return level >= 1 && level < table.Count ? Json.I(Json.Get(Json.D(table[level - 1]), "upgradeCost")) : 0;
+        var table = Json.AsList(Json.Get(data.Game("RaceData"), "PartsLevel")) ?? new List<object>();
+        return level >= 1 && level < table.Count ? Json.AsInt(Json.Get(Json.AsDict(table[level - 1]), "upgradeCost")) : 0;
     }
 
     Dictionary<string, object> PartAnswer(PlayerState p, IEnumerable<string> changed, IEnumerable<string> removed)
@@ -232,35 +232,35 @@ public partial class GameServer
         PlayerState.Part part = OwnPart(p, itemId);
         if (part == null) return Error(404, "SRVERR_NOTFOUND", "Unknown part " + itemId);
         var def = data.Part(part.PartId);
-        int slotIndex = Json.I(Json.Get(c.Dict, "slot"), -1);
-        if (slotIndex < 0 || slotIndex >= Json.I(Json.Get(def, "slot"))) return Error(400, "SRVERR_INVALID", "No such slot");
-        var old = slotIndex < part.Slot.Count ? Json.D(part.Slot[slotIndex]) : null;
-        int count = Json.I(Json.Get(old, "count"));
-        string slotType = Json.S(Json.Get(old, "type")) ?? "none";
+        int slotIndex = Json.AsInt(Json.Get(c.Dict, "slot"), -1);
+        if (slotIndex < 0 || slotIndex >= Json.AsInt(Json.Get(def, "slot"))) return Error(400, "SRVERR_INVALID", "No such slot");
+        var old = slotIndex < part.Slot.Count ? Json.AsDict(part.Slot[slotIndex]) : null;
+        int count = Json.AsInt(Json.Get(old, "count"));
+        string slotType = Json.AsString(Json.Get(old, "type")) ?? "none";
         // The materials are those of the slot's present type (none for an empty slot), as the
         // client shows them before the roll.
         string materialType = slotType;
         var mods = data.Section(data.Game("ModData"), "Mod");
         if (slotType == "none")
-            slotType = Json.S(Pick(new List<object> { "spd", "sta", "fun" }.Where(t => mods.Values.Any(m => SlotTypeOf(m) == Json.S(t))).ToList())) ?? "spd";
+            slotType = Json.AsString(Pick(new List<object> { "spd", "sta", "fun" }.Where(t => mods.Values.Any(m => SlotTypeOf(m) == Json.AsString(t))).ToList())) ?? "spd";
         var fitting = mods.Where(m => SlotTypeOf(m.Value) == slotType).Select(m => (object)m.Key).ToList();
         if (fitting.Count == 0) return Error(400, "SRVERR_INVALID", "No mod for slot type " + slotType);
 
-        int grade = Json.I(Json.Get(def, "grade"), 1);
+        int grade = Json.AsInt(Json.Get(def, "grade"), 1);
         var costs = data.Section(data.Game("RaceData"), "ModCost");
         int step = Math.Min(count + 1, costs.Count);
-        int coins = Json.I(Json.Get(Json.D(Json.Get(costs, step.ToString())), "rank" + grade));
+        int coins = Json.AsInt(Json.Get(Json.AsDict(Json.Get(costs, step.ToString())), "rank" + grade));
         var needs = new Dictionary<string, int>();
-        var row = data.Section(data.Game("ModData"), "ModMaterials").Values.Select(Json.D)
-            .Where(r => Json.S(Json.Get(r, "partType")) == part.PartType && Json.S(Json.Get(r, "modSlotType")) == materialType && Json.I(Json.Get(r, "rank")) == grade).ToList();
+        var row = data.Section(data.Game("ModData"), "ModMaterials").Values.Select(Json.AsDict)
+            .Where(r => Json.AsString(Json.Get(r, "partType")) == part.PartType && Json.AsString(Json.Get(r, "modSlotType")) == materialType && Json.AsInt(Json.Get(r, "rank")) == grade).ToList();
         if (row.Count == 1)
         {
-            string own = Json.S(Json.Get(def, "decomp_mat1"));
-            if (!string.IsNullOrEmpty(own) && Json.I(Json.Get(row[0], "m0qty")) > 0) needs[own] = Json.I(row[0]["m0qty"]);
-            foreach (object m in Json.L(Json.Get(row[0], "matlist")) ?? new List<object>())
+            string own = Json.AsString(Json.Get(def, "decomp_mat1"));
+            if (!string.IsNullOrEmpty(own) && Json.AsInt(Json.Get(row[0], "m0qty")) > 0) needs[own] = Json.AsInt(row[0]["m0qty"]);
+            foreach (object m in Json.AsList(Json.Get(row[0], "matlist")) ?? new List<object>())
             {
-                string mat = Json.S(Json.Get(Json.D(m), "mat"));
-                if (mat != null) needs[mat] = (needs.ContainsKey(mat) ? needs[mat] : 0) + Json.I(Json.Get(Json.D(m), "qty"));
+                string mat = Json.AsString(Json.Get(Json.AsDict(m), "mat"));
+                if (mat != null) needs[mat] = (needs.ContainsKey(mat) ? needs[mat] : 0) + Json.AsInt(Json.Get(Json.AsDict(m), "qty"));
             }
         }
         foreach (var need in needs)
@@ -272,7 +272,7 @@ public partial class GameServer
             part.Slot.Add(new Dictionary<string, object> { { "type", "none" }, { "subType", "NONE" }, { "count", 0 }, { "value", 0 } });
         part.Slot[slotIndex] = new Dictionary<string, object>
         {
-            { "type", slotType }, { "subType", Json.S(Pick(fitting)) }, { "count", count + 1 },
+            { "type", slotType }, { "subType", Json.AsString(Pick(fitting)) }, { "count", count + 1 },
             { "value", Math.Round(RandomNumberGenerator.GetInt32(1000) / 1000.0, 3) }
         };
         return Ok(PartAnswer(p, new[] { itemId }, new string[0]));
@@ -280,7 +280,7 @@ public partial class GameServer
 
     static string SlotTypeOf(object mod)
     {
-        return Json.S(Json.Get(Json.D(mod), "slotType"));
+        return Json.AsString(Json.Get(Json.AsDict(mod), "slotType"));
     }
 
     /// <summary>The mod is applied when rolled, so confirming only returns the part.</summary>
@@ -300,7 +300,7 @@ public partial class GameServer
         PlayerState p = c.Player;
         PlayerState.Part part = OwnPart(p, itemId);
         if (part == null) return Error(404, "SRVERR_NOTFOUND", "Unknown part " + itemId);
-        var fodder = (Json.L(c.Body) ?? new List<object>()).Select(Json.S).Distinct().ToList();
+        var fodder = (Json.AsList(c.Body) ?? new List<object>()).Select(Json.AsString).Distinct().ToList();
         if (fodder.Count == 0) return Error(400, "SRVERR_INVALID", "No fodder parts");
         foreach (string id in fodder)
         {
@@ -308,13 +308,13 @@ public partial class GameServer
             if (f == null) return Error(404, "SRVERR_NOTFOUND", "Unknown part " + id);
             if (id == itemId || f.CarId != null) return Error(400, "SRVERR_INVALID", id + " cannot be used as fodder");
         }
-        int level = Level(part.Exp), maxLevel = Json.I(Json.Get(data.Part(part.PartId), "maxLevel"), 1);
+        int level = Level(part.Exp), maxLevel = Json.AsInt(Json.Get(data.Part(part.PartId), "maxLevel"), 1);
         if (level >= maxLevel) return Error(400, "SRVERR_INVALID", "Part is at its highest level");
         if (!Pay(p, "coins", UpgradeCost(level) * fodder.Count)) return ShortOf("coins");
         foreach (string id in fodder)
         {
             PlayerState.Part f = p.Parts[id];
-            part.Exp += Json.I(Json.Get(data.Part(f.PartId), "fodderExp")) * Level(f.Exp);
+            part.Exp += Json.AsInt(Json.Get(data.Part(f.PartId), "fodderExp")) * Level(f.Exp);
             p.Parts.Remove(id);
         }
         part.Exp = Math.Min(part.Exp, LevelExp(maxLevel));
@@ -332,11 +332,11 @@ public partial class GameServer
         if (!string.IsNullOrEmpty(sticker) && sticker != part.Sticker)
         {
             var cost = data.Section(data.Section(data.Game("RaceData"), "BodyEditCost"), "change_sticker");
-            string currency = Json.S(Json.Get(cost, "currency_type")) ?? "coins";
-            if (!Pay(p, currency, Json.I(Json.Get(cost, "currency")))) return ShortOf(currency);
+            string currency = Json.AsString(Json.Get(cost, "currency_type")) ?? "coins";
+            if (!Pay(p, currency, Json.AsInt(Json.Get(cost, "currency")))) return ShortOf(currency);
             part.Sticker = sticker;
         }
-        if (c.Dict.ContainsKey("color")) part.Color = Json.I(c.Dict["color"]);
+        if (c.Dict.ContainsKey("color")) part.Color = Json.AsInt(c.Dict["color"]);
         return Ok(PartAnswer(p, new[] { itemId }, new string[0]));
     }
 
@@ -346,7 +346,7 @@ public partial class GameServer
         PlayerState p = c.Player;
         string action = c.Query.ContainsKey("action") ? c.Query["action"] : null;
         if (action != "sell" && action != "decomp") return Error(400, "SRVERR_INVALID", "Unknown action " + action);
-        var ids = (Json.L(c.Body) ?? new List<object>()).Select(Json.S).Distinct().ToList();
+        var ids = (Json.AsList(c.Body) ?? new List<object>()).Select(Json.AsString).Distinct().ToList();
         if (ids.Count == 0) return Error(400, "SRVERR_INVALID", "No parts");
         foreach (string id in ids)
         {
@@ -361,23 +361,23 @@ public partial class GameServer
             p.Parts.Remove(id);
             if (action == "sell")
             {
-                rewards.Add(new Dictionary<string, object> { { "type", "coins" }, { "qty", Json.I(Json.Get(def, "sell")) } });
+                rewards.Add(new Dictionary<string, object> { { "type", "coins" }, { "qty", Json.AsInt(Json.Get(def, "sell")) } });
                 continue;
             }
             // decomp_mat1..n, each with decomp_qty1..n (1 when not given).
             for (int i = 1; def.ContainsKey("decomp_mat" + i); i++)
             {
-                string mat = Json.S(def["decomp_mat" + i]);
+                string mat = Json.AsString(def["decomp_mat" + i]);
                 if (!string.IsNullOrEmpty(mat))
-                    rewards.Add(new Dictionary<string, object> { { "type", "mat" }, { "id", mat }, { "qty", Json.I(Json.Get(def, "decomp_qty" + i), 1) } });
+                    rewards.Add(new Dictionary<string, object> { { "type", "mat" }, { "id", mat }, { "qty", Json.AsInt(Json.Get(def, "decomp_qty" + i), 1) } });
             }
         }
         var given = Grant(p, rewards, c.Now);
         var answer = PartAnswer(p, new string[0], ids);
         answer["rewards"] = given;
         var gained = new Dictionary<string, object>();
-        foreach (var r in given.Select(Json.D).Where(r => Json.S(r["type"]) == "mat"))
-            gained[Json.S(r["id"])] = Json.I(Json.Get(gained, Json.S(r["id"]))) + Json.I(r["qty"]);
+        foreach (var r in given.Select(Json.AsDict).Where(r => Json.AsString(r["type"]) == "mat"))
+            gained[Json.AsString(r["id"])] = Json.AsInt(Json.Get(gained, Json.AsString(r["id"]))) + Json.AsInt(r["qty"]);
         answer["gained"] = gained;
         return Ok(answer);
     }
@@ -387,7 +387,7 @@ public partial class GameServer
     {
         PlayerState p = c.Player;
         var def = data.Part(partId);
-        int need = Json.I(Json.Get(def, "frag"));
+        int need = Json.AsInt(Json.Get(def, "frag"));
         int have = p.Fragments.ContainsKey(partId) ? p.Fragments[partId] : 0;
         if (def == null || need <= 0) return Error(404, "SRVERR_NOTFOUND", "No fragments make " + partId);
         if (have < need) return Error(400, "SRVERR_NSF", "Not enough fragments");

@@ -20,7 +20,7 @@ public partial class GameServer
         if (p3 == "register" && n == 4) return m == "GET" ? TicketRecord(c, p2) : m == "POST" ? Register(c, p2) : null;
         if (p3 == "race" && m == "POST" && n == 4) return StartRanked(c, p2);
         if (p3 == "race" && m == "POST" && n == 5) return FinishRanked(c, p2, p4);
-        if (p3 == "board" && n == 4) return m == "GET" ? Ok(Board(p2, null)) : m == "POST" ? Ok(Board(p2, (Json.L(c.Body) ?? new List<object>()).Select(Json.S).ToList())) : null;
+        if (p3 == "board" && n == 4) return m == "GET" ? Ok(Board(p2, null)) : m == "POST" ? Ok(Board(p2, (Json.AsList(c.Body) ?? new List<object>()).Select(Json.AsString).ToList())) : null;
         return null;
     }
 
@@ -32,24 +32,24 @@ public partial class GameServer
         PlayerState p = c.Player;
         string stageId = c.Arg("stageId");
         Dictionary<string, object> ev = null, activation = null;
-        foreach (var e in Events(type).Select(Json.D))
+        foreach (var e in Events(type).Select(Json.AsDict))
         {
-            var s = Json.L(e["stages"]).Select(Json.D).FirstOrDefault(x => Json.S(x["stageId"]) == stageId);
-            if (s != null && (eventId == null || Json.S(e["eventId"]) == eventId)) { ev = e; activation = s; break; }
+            var s = Json.AsList(e["stages"]).Select(Json.AsDict).FirstOrDefault(x => Json.AsString(x["stageId"]) == stageId);
+            if (s != null && (eventId == null || Json.AsString(e["eventId"]) == eventId)) { ev = e; activation = s; break; }
         }
         if (activation == null) return Error(404, "SRVERR_NOTFOUND", "Stage not open: " + stageId);
-        string prereq = Json.S(Json.Get(activation, "prereqId"));
+        string prereq = Json.AsString(Json.Get(activation, "prereqId"));
         if (prereq != null && !p.Stages.ContainsKey(prereq)) return Error(400, "SRVERR_INVALID", "Stage locked: " + stageId);
-        string costType = Json.S(activation["costType"]);
-        int cost = Json.I(activation["cost"]);
+        string costType = Json.AsString(activation["costType"]);
+        int cost = Json.AsInt(activation["cost"]);
         PlayerState.Meter meter = p.Stamina.ContainsKey(costType) ? p.Stamina[costType] : null;
         if (meter == null || meter.Current(c.Now) < cost) return Error(400, "SRVERR_NSF", "Not enough " + costType);
         meter.Add(-cost, c.Now);
         string raceId = p.NextId("r");
         p.Races[raceId] = new PlayerState.Race
         {
-            Mode = type, StageId = stageId, EventId = Json.S(ev["eventId"]), CoinFactor = Json.F(Json.Get(c.Dict, "coinfactor"), 1),
-            ExpFactor = Json.F(Json.Get(c.Dict, "expfactor"), 1), ItemFactor = Json.F(Json.Get(c.Dict, "itemfactor"), 1)
+            Mode = type, StageId = stageId, EventId = Json.AsString(ev["eventId"]), CoinFactor = Json.AsDouble(Json.Get(c.Dict, "coinfactor"), 1),
+            ExpFactor = Json.AsDouble(Json.Get(c.Dict, "expfactor"), 1), ItemFactor = Json.AsDouble(Json.Get(c.Dict, "itemfactor"), 1)
         };
         return Ok(new Dictionary<string, object> { { "raceId", raceId }, { "stamina", StaminaOut(p, c.Now) } });
     }
@@ -62,9 +62,9 @@ public partial class GameServer
     {
         var table = data.Section(stage, "rewards");
         var rewards = new List<object>();
-        if (Json.I(Json.Get(table, "coins")) > 0) rewards.Add(new Dictionary<string, object> { { "type", "coins" }, { "qty", Json.I(table["coins"]) } });
-        if (Json.I(Json.Get(table, "exp")) > 0) rewards.Add(new Dictionary<string, object> { { "type", "exp" }, { "qty", Json.I(table["exp"]) } });
-        rewards.AddRange(Json.L(Json.Get(table, "drops")) ?? new List<object>());
+        if (Json.AsInt(Json.Get(table, "coins")) > 0) rewards.Add(new Dictionary<string, object> { { "type", "coins" }, { "qty", Json.AsInt(table["coins"]) } });
+        if (Json.AsInt(Json.Get(table, "exp")) > 0) rewards.Add(new Dictionary<string, object> { { "type", "exp" }, { "qty", Json.AsInt(table["exp"]) } });
+        rewards.AddRange(Json.AsList(Json.Get(table, "drops")) ?? new List<object>());
         return Grant(p, rewards, now, race.CoinFactor, race.ExpFactor, race.ItemFactor);
     }
 
@@ -75,7 +75,7 @@ public partial class GameServer
         if (raceId == null || !p.Races.TryGetValue(raceId, out race) || race.Mode != type || (eventId != null && race.EventId != eventId))
             return Error(404, "SRVERR_NOTFOUND", "Unknown race " + raceId);
         p.Races.Remove(raceId);
-        int stars = Json.I(Json.Get(c.Dict, "rank"));
+        int stars = Json.AsInt(Json.Get(c.Dict, "rank"));
         var rewards = new List<object>();
         if (stars > 0)
         {
@@ -116,7 +116,7 @@ public partial class GameServer
     bool TicketValid(PlayerState.Ranking r, DateTime now)
     {
         return r != null && r.TicketStart != null && r.RacesLeft > 0
-            && DateTime.Parse(r.TicketStart, CultureInfo.InvariantCulture).AddSeconds(Json.I(Json.Get(PvpSetting, "ticket_time"), 3600)) > now;
+            && DateTime.Parse(r.TicketStart, CultureInfo.InvariantCulture).AddSeconds(Json.AsInt(Json.Get(PvpSetting, "ticket_time"), 3600)) > now;
     }
 
     Dictionary<string, object> Profile(PlayerState p)
@@ -181,7 +181,7 @@ public partial class GameServer
         if (ticket == null || ticket.Current(c.Now) < 1) return Error(400, "SRVERR_NSF", "Not enough PVCTicket");
         ticket.Add(-1, c.Now);
         r.TicketStart = c.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-        r.RacesLeft = Json.I(Json.Get(PvpSetting, "ticket_round"), 1);
+        r.RacesLeft = Json.AsInt(Json.Get(PvpSetting, "ticket_round"), 1);
         // Up to two other players with a car, nearest in ranking points first.
         r.Opponents = players.Values.Where(o => o != p && o.MainCar != null && o.Cars.ContainsKey(o.MainCar))
             .OrderBy(o => Math.Abs(RankingOf(o, eventId).RankingPts - r.RankingPts)).ThenBy(o => o.PlayerId)
@@ -195,7 +195,7 @@ public partial class GameServer
         PlayerState.Ranking r = RankingOf(p, eventId);
         if (!TicketValid(r, c.Now)) return Error(400, "SRVERR_TRNRACE", "No valid ticket");
         string opponent = c.Arg("opponentId"), enemy = c.Arg("enemyId");
-        var npcs = (Json.L(Json.Get(PvpStageOf(eventId), "enemy_id")) ?? new List<object>()).Select(Json.S).ToList();
+        var npcs = (Json.AsList(Json.Get(PvpStageOf(eventId), "enemy_id")) ?? new List<object>()).Select(Json.AsString).ToList();
         if (opponent != null ? !r.Opponents.Contains(opponent) : (enemy == null || !npcs.Contains(enemy)))
             return Error(400, "SRVERR_INVALID", "Not an opponent of this ticket");
         r.RacesLeft--;
@@ -214,16 +214,16 @@ public partial class GameServer
         var stage = PvpStageOf(eventId);
         PlayerState.Ranking r = RankingOf(p, eventId);
         var rewards = new List<object>();
-        if (Json.I(Json.Get(c.Dict, "rank")) > 0)
+        if (Json.AsInt(Json.Get(c.Dict, "rank")) > 0)
         {
             r.Wins++;
-            r.RankingPts += Json.I(Json.Get(stage, "points_win"));
+            r.RankingPts += Json.AsInt(Json.Get(stage, "points_win"));
             rewards = StageRewards(p, stage, race, c.Now);
         }
         else
         {
             r.Losses++;
-            r.RankingPts = Math.Max(0, r.RankingPts + Json.I(Json.Get(stage, "points_lose")));
+            r.RankingPts = Math.Max(0, r.RankingPts + Json.AsInt(Json.Get(stage, "points_lose")));
         }
         return Ok(new Dictionary<string, object>
         {
@@ -350,7 +350,7 @@ public partial class GameServer
         string last;
         if (me.GiftTimes.TryGetValue(friendId, out last) && DateTime.Parse(last, CultureInfo.InvariantCulture).AddDays(1) > now)
             return Error(400, "SRVERR_INVALID", "Not eligible");
-        other.GiftPoints += Json.I(Json.Get(Beginning, "friendGift"), 1);
+        other.GiftPoints += Json.AsInt(Json.Get(Beginning, "friendGift"), 1);
         other.Save(stateFolder);
         me.GiftTimes[friendId] = now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         return Ok(new Dictionary<string, object> { { "friendId", friendId }, { "giftTime", me.GiftTimes[friendId] } });

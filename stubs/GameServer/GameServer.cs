@@ -249,7 +249,7 @@ public partial class GameServer : IDisposable
             string type = folderName.Substring(dot + 1);
             int version = 1;
             string versionFile = dir + ".version";
-            if (File.Exists(versionFile)) version = Json.I(File.ReadAllText(versionFile).Trim(), 1);
+            if (File.Exists(versionFile)) version = Json.AsInt(File.ReadAllText(versionFile).Trim(), 1);
             list[name] = new Dictionary<string, object>
             {
                 { "id", name }, { "name", name }, { "type", type }, { "version", version }, { "baseUrl", baseUrl + "content/" }
