@@ -44,7 +44,7 @@ public class NewPlayerChooseCarAction : NewPlayerGroupAction
 
         base.firstPageEntering();
     }
-    protected void SetBeginningCars(System.Action _dataReadyCallback,System.Action _carSetCakkbacj)
+    protected void SetBeginningCars(System.Action _dataReadyCallback,System.Action _carSetCallback)
     {
 
         // Needs groupSet to have filled beginningData first; with no "startPack" entry this
@@ -60,7 +60,7 @@ public class NewPlayerChooseCarAction : NewPlayerGroupAction
 
             if(loadCarModelCnt >= startingPacks.Count) 
             {
-                if(_carSetCakkbacj != null) _carSetCakkbacj();
+                if(_carSetCallback != null) _carSetCallback();
             }
 
         };
