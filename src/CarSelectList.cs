@@ -42,7 +42,7 @@ public class CarSelectList : MonoBehaviour {
 		for (int i = 0; i < numOfCar; i++) {
 			Vector3 carPos = new Vector3(i * distanceBetweenCars, 0, 0);
 
-			ModelCarUIInterface car = (ModelCarUIInterface)Instantiate(carPrefab);
+			ModelCarUIInterface car = Instantiate(carPrefab);
 			car.transform.SetParent(transform, false);
 			car.transform.localPosition = carPos;
 			cars.Add(car);
