@@ -67,7 +67,7 @@ public class TwitchyAction : FsmStateAction
            MainUIController.PageEnum _enterPage,
            Action _beforeEnterAnimCallback = null,
            Action _afterEnterAnimCallback = null,
-           MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = 0)
+           MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = MainUIController.ChangePanelSubmission.ChangeActionFlag.Default)
     {
 
         // The page is recorded only when its enter animation starts, so a page still queued is not
@@ -90,7 +90,7 @@ public class TwitchyAction : FsmStateAction
     protected void removePage(
            MainUIController.PageEnum _leavePage,
            Action _afterEnterAnimCallback = null,
-           MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = 0)
+           MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = MainUIController.ChangePanelSubmission.ChangeActionFlag.Default)
     {
 
         // The page is dropped from actionPages only after its leave animation, so a change made
@@ -119,7 +119,7 @@ public class TwitchyAction : FsmStateAction
             MainUIController.PageEnum _leavePage,
             Action _beforeEnterAnimCallback = null,
             Action _afterEnterAnimCallback = null,
-            MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = 0)
+            MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = MainUIController.ChangePanelSubmission.ChangeActionFlag.Default)
     {
         // Swapping updates actionPages in the before-enter step, removing the old page before
         // adding the new one.
@@ -171,7 +171,7 @@ public class TwitchyAction : FsmStateAction
 
     protected void changeAction(FsmEvent _event,
         Action _leaveCompleteCallback = null,
-        MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = 0)
+        MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = MainUIController.ChangePanelSubmission.ChangeActionFlag.Default)
     {
         changeAction(_event.Name, _leaveCompleteCallback, _changeActionFlag);
     }
@@ -182,7 +182,7 @@ public class TwitchyAction : FsmStateAction
     /// </summary>
     protected virtual void changeAction(string _eventName,
         Action _leaveCompleteCallback = null,
-        MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = 0)
+        MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = MainUIController.ChangePanelSubmission.ChangeActionFlag.Default)
     {
         List<MainUIController.PanelViewID> leavePanelIDs = new List<MainUIController.PanelViewID>();
 

@@ -60,21 +60,21 @@ public class TwitchyGroupedAction : TwitchyAction
     }
 
     protected virtual void changeGroupAction(int _groupEventIdx,
-        MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = 0)
+        MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = MainUIController.ChangePanelSubmission.ChangeActionFlag.Default)
     {
         changeGroupAction(groupInternalEvents[_groupEventIdx],
             _changeActionFlag);
     }
 
     protected virtual void changeGroupAction(FsmEvent _groupEvent,
-        MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = 0)
+        MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = MainUIController.ChangePanelSubmission.ChangeActionFlag.Default)
     {
         changeGroupAction(_groupEvent.Name,
             _changeActionFlag);
     }
 
     protected virtual void changeGroupAction(string _groupEvent,
-        MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = 0)
+        MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = MainUIController.ChangePanelSubmission.ChangeActionFlag.Default)
     {
         List<MainUIController.PanelViewID> leavePanelIDs = new List<MainUIController.PanelViewID>();
 
@@ -115,7 +115,7 @@ public class TwitchyGroupedAction : TwitchyAction
            MainUIController.PageEnum _enterPage,
            Action _beforeEnterAnimCallback = null,
            Action _afterEnterAnimCallback = null,
-           MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = 0)
+           MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = MainUIController.ChangePanelSubmission.ChangeActionFlag.Default)
     {
 
         Action tempBeforeEnterAnimCallback = () =>
@@ -137,7 +137,7 @@ public class TwitchyGroupedAction : TwitchyAction
     protected void removeGroupPage(
            MainUIController.PageEnum _leavePage,
            Action _afterEnterAnimCallback = null,
-           MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = 0)
+           MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = MainUIController.ChangePanelSubmission.ChangeActionFlag.Default)
     {
 
         Action tempAfterLeaveAnimCallback = () =>
@@ -162,7 +162,7 @@ public class TwitchyGroupedAction : TwitchyAction
             MainUIController.PageEnum _leavePage,
             Action _beforeEnterAnimCallback = null,
             Action _afterEnterAnimCallback = null,
-            MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = 0)
+            MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = MainUIController.ChangePanelSubmission.ChangeActionFlag.Default)
     {
         Action tempBeforeEnterAnimCallback = () =>
         {
@@ -185,7 +185,7 @@ public class TwitchyGroupedAction : TwitchyAction
 
     protected override void changeAction(string _eventName,
         Action _leaveCompleteCallback = null,
-        MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = 0)
+        MainUIController.ChangePanelSubmission.ChangeActionFlag _changeActionFlag = MainUIController.ChangePanelSubmission.ChangeActionFlag.Default)
     {
         List<MainUIController.PanelViewID> leavePanelIDs = new List<MainUIController.PanelViewID>();
 
