@@ -147,6 +147,7 @@ public class CarStatusController : MonoBehaviour {
 
     public void Reset() {
         this.failed = false;
+        this.goal = false;
         this.paused = false;
         this.turnOn = false;
         this.lap = 1;

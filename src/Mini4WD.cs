@@ -378,10 +378,10 @@ public class Mini4WD : MonoBehaviour {
 		stabilityIncRate = (weight * staticFactors.WEIGHT_STAB_FACTOR + Mathf.Abs(gradientPercent) * staticFactors.GRADIENT_STAB_FACTOR
 			- velocity * staticFactors.VELOCITY_INC_STAB_FACTOR) * specs.stabIncRate;
 
-		// Only a positive increase is added; a negative value leaves the rate alone rather than
-		// speeding the decay.
+		// Only a positive increase is added, for this step alone; a negative value leaves
+		// stability alone rather than speeding the decay.
 		if(stabilityIncRate>0){
-			stabilityChangeRate += stabilityIncRate;
+			stability += stabilityIncRate * delta_t;
 		}
 
 		// Stability stays clamped to the range 0 to 1.

@@ -408,13 +408,12 @@ public class RaceManager : Twitchy.TwitchySingleton<RaceManager> {
   private void ResetRace(System.Action finishCallback) {
     movingTimeScale = 1;
     finishedCar = 0;
-    totalLap = 1;
+    totalLap = trackBuilder.trackData.lanesData.numOfLanes;
     timePass = 0;
     bestLapTime = 0;
     startRace = false;
     endRace = false;
     speed = 1;
-    playerCarIdx = 0;
     playerFail = false;
     playerGoal = false;
     playerReleased = false;   

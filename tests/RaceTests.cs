@@ -322,6 +322,36 @@ public class RaceTests : IDisposable
         Assert.Equal(0, thrownOff.stars);
     }
 
+    [Fact]
+    public void ARepeatedRaceKeepsTheTracksLapsAndThePlayersCar()
+    {
+        // a1s01 with the player's car in the second slot, as a ranked race on the other lane loads it.
+        Dictionary<string, object> stage = GameDataManager.StageDataManager.GetStoryStage("a1s01");
+        RaceCarData enemy = GameDataManager.StageDataManager.GetEnemyRaceCarData((string)((List<object>)stage["enemy_id"])[0]);
+        enemy.partsDict.Add(EditablePartTypeEnum.battery, new BatteryData(parts.GetPartsDict("E0001")));
+        RaceStatusPanelView view;
+        RaceManager race = RaceScene(out view);
+        UnityEngine.Random.InitState(7);
+        List<bool> wins = new List<bool>();
+        race.onEndRace = (win, stars, time, score) => wins.Add(win);
+        bool loaded = false;
+        race.Load(RaceMode.STORY, 1, stage, new List<RaceCarData> { StartPackCar(), enemy }, 1, (progress, step) => loaded = progress >= 1);
+        Assert.True(PlayerLoop.RunUntil(() => loaded, 1000));
+        race.SetupView(view, race.ReadyToCountDown);
+        Assert.True(PlayerLoop.RunUntil(() => wins.Count == 1, 20000));
+
+        // The result's repeat button: the track's three laps, no car at the goal, the view and the result still
+        // follow the player's car (the second), and it wins again.
+        view.OnClickRepeatRace();
+        Assert.Equal(3, view.TotalLap);
+        CarStatusController[] cars = (CarStatusController[])typeof(RaceManager).GetField("carStatus", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(race);
+        Assert.All(cars, car => Assert.False(car.Goal));
+        Assert.Equal(1, typeof(RaceManager).GetField("playerCarIdx", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(race));
+        Assert.True(PlayerLoop.RunUntil(() => wins.Count == 2, 20000));
+        Assert.Equal(new[] { true, true }, wins);
+        UnityEngine.Object.DestroyImmediate(race.gameObject);
+    }
+
     /// <summary>A mod slot on the car's chassis that adds value to the attribute.</summary>
     static void Mod(RaceCarData car, ModAttributeType type, float value)
     {
@@ -491,5 +521,16 @@ public class RaceTests : IDisposable
         // a = (0.67338 - 0.56346) / 0.148 = 0.74270, v = 0.0756757 + 0.0148540 = 0.0905297 m/s.
         car.DoPhysics(0.02f);
         Assert.Equal(0.0905297f * 3.6f, car.ResultSpeed, 3);
+
+        // Stability lost while steering comes back on the straight at its rate, the same in each step.
+        car.Steerangle = 0.5f;
+        for (int i = 0; i < 25; i++) car.DoPhysics(0.02f);
+        car.Straight();
+        float before = car.Stability;
+        car.DoPhysics(0.02f);
+        float first = car.Stability - before;
+        car.DoPhysics(0.02f);
+        Assert.True(first > 0);
+        Assert.InRange((car.Stability - before - first) / first, 0.95f, 1.05f);
     }
 }
