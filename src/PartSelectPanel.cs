@@ -133,14 +133,14 @@ public class PartSelectPanel : UIPanelView
 	}
 
 	/// <summary>
-	/// Rebuilds partCells on each run, but unequiptablePartInvsIDs is never cleared, so a second
-	/// run adds an existing key and throws.
+	/// Rebuilds partCells and the unequipable hints on each run.
 	/// </summary>
 	protected IEnumerator loadingPart(List<string> _partsInvIDs)
 	{
 		isAllPartsLoaded = false;
 
 		partCells = new Dictionary<string, PartSelectableCell>();
+		unequiptablePartInvsIDs.Clear();
 
 		int framePartLoadedCnt = 0;
 		for (int i = 0; i < _partsInvIDs.Count; i++)
@@ -293,6 +293,12 @@ public class PartSelectPanel : UIPanelView
         carData = _carData;
 
 		isToLoadIcon = false;
+		// A load still running from an earlier call is stopped, and its cells leave the container.
+		if (partLoadingCoroutine != null)
+			StopCoroutine(partLoadingCoroutine);
+		if (partCells != null)
+			foreach (var cell in partCells.Values)
+				Destroy(cell.gameObject);
 		partLoadingCoroutine = StartCoroutine(loadingPart(_partInvsIDs));
 	}
 
@@ -406,12 +412,11 @@ public class PartSelectPanel : UIPanelView
 	}
     
     /// <summary>
-    /// Resets the old equipped cell and marks the new one; the old ID must already have a cell or
-    /// the lookup throws.
+    /// Resets the old equipped cell, when it is loaded, and marks the new one.
     /// </summary>
     public void SetEquipPart(string _partID = PART_EMPTY_ID, bool _isPlaySFX = true)
     {
-        if (this.partIDEquipped != null)
+        if (this.partIDEquipped != null && this.partCells.ContainsKey(this.partIDEquipped))
         {
 			this.partCells[this.partIDEquipped].ChangeUIStateToDefault();
 
@@ -423,7 +428,7 @@ public class PartSelectPanel : UIPanelView
         // Null or empty means unequip: the equipped ID becomes null.
         if (_partID == PART_EMPTY_ID || string.IsNullOrEmpty(_partID))
         {
-            if (this.partIDEquipped != null)
+            if (this.partIDEquipped != null && this.partCells.ContainsKey(this.partIDEquipped))
             {
 				this.partCells[this.partIDEquipped].ChangeUIStateToDefault();
             }

@@ -392,4 +392,42 @@ public class ShopGarageTests
         Assert.Equal(280, projected.currentExp);
         Assert.Equal(300, projected.maxExp);
     }
+    [Fact]
+    public void ThePartListIsBuiltAgainAndEquipsAPartBeforeTheEquippedOnesCellIsLoaded()
+    {
+        // The part select list with blank widgets, filled as PlayMakerAction_MenuGroup_PartModding
+        // fills it: the car's motor and chassis, on the car with its chassis taken off, where the motor can't go.
+        PartSelectableCell cell = InitScene.Blank<PartSelectableCell>(null, c => InitScene.SetSerialized(c, "changers",
+            Array.ConvertAll(new int[4], i => (Twitchy.TwitchyChanger)new GameObject("changer").AddComponent<Twitchy.UI.TwitchyGOEnableChanger>())));
+        GameObject cells = new GameObject("cells");
+        PartSelectPanel panel = InitScene.Blank<PartSelectPanel>(null, p => {
+            InitScene.SetSerialized(p, "pfb_partCell", cell);
+            InitScene.SetSerialized(p, "partSelectCellsContainer", cells);
+        });
+        string carId = Player.MainCarId;
+        Dictionary<string, string> car = Player.GetCarList()[carId];
+        string motor = car["motor"], chassis = car["chassis"];
+        car["chassis"] = string.Empty;
+        List<string> parts = new List<string> { motor, chassis };
+
+        // Set again while the first list is still loading: only the second list's two cells are left (and the prefab).
+        panel.SetStartingStates(parts, chassis, null, carId, EditablePartTypeEnum.motor, car);
+        panel.SetStartingStates(parts, chassis, null, carId, EditablePartTypeEnum.motor, car);
+        // Equipped before the chassis' cell is loaded.
+        panel.SetEquipPart(motor);
+        PlayerLoop.RunFrames(5);
+        Assert.Equal(motor, panel.partIDEquipped);
+        Assert.Equal(2, cells.transform.childCount);
+        Assert.Equal(3, UnityEngine.Object.FindObjectsOfType(typeof(PartSelectableCell)).Length);
+
+        // Set again once loaded: the list is built again, with the motor's hint.
+        panel.SetStartingStates(parts, motor, null, carId, EditablePartTypeEnum.motor, car);
+        PlayerLoop.RunFrames(5);
+        Assert.NotNull(panel.GetPartCell(chassis));
+        Assert.Equal(2, cells.transform.childCount);
+
+        UnityEngine.Object.DestroyImmediate(panel.gameObject);
+        UnityEngine.Object.DestroyImmediate(cells);
+        UnityEngine.Object.DestroyImmediate(cell.gameObject);
+    }
 }
