@@ -35,7 +35,7 @@ public class PlayerStart : PreMainLoadingAction
         return Wait(done => { PlayerAPIHandler.Signup("Player", avatar, pack, done); return true; });
     }
 
-    /// <summary>The pre-main loads; true when the mail, the last of them, has loaded.</summary>
+    /// <summary>The pre-main loads; true when the chain has run to its end, the mail the last of them.</summary>
     public static bool PreMainLoads()
     {
         bool done = false;

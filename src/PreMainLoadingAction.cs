@@ -175,13 +175,10 @@ public class PreMainLoadingAction : TwitchyAction
 			break;
 		case 5:
 			PlayerAPIHandler.GetMailMessages((bool _success)=>{
-				// The chain only continues on success, so the loading callback is reached only
-				// after mail loads.
-				if(_success)
-				{
-					if(_completionRatioCallback != null) _completionRatioCallback (1.0f);
-					pageLoading (6, _callback, _completionRatioCallback);
-				}
+				// As with the steps above, the chain goes on whether or not the mail loaded; a
+				// failed load has already offered its retry.
+				if(_completionRatioCallback != null) _completionRatioCallback (1.0f);
+				pageLoading (6, _callback, _completionRatioCallback);
 			});
 			break;
 		default:

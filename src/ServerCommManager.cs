@@ -785,7 +785,7 @@ public class ServerCommManager : TwitchySingleton<ServerCommManager>
         }
         instance.setHTTPRequestHeader (request);
         request.Send((Request internalCallback) => {
-			TwitchyDebug.Log ("UtcNow:" + DateTime.UtcNow + " action:"+ action + " apiRequest:" + requestEndpoint+ " request.response.Object.Text:" + request.response.Text);
+			TwitchyDebug.Log ("UtcNow:" + DateTime.UtcNow + " action:"+ action + " apiRequest:" + requestEndpoint+ " request.response.Object.Text:" + (request.error == null ? request.response.Text : request.error.Message));
 
             if(callback == null)
                 return ;

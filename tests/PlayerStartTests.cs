@@ -46,6 +46,9 @@ public class PlayerStartTests
             InitScene.SetSerialized(comm, "serverURL", server.Start());
         }
 
+        /// <summary>Stops answering: the game's calls to it fail.</summary>
+        public void Stop() { server.Dispose(); }
+
         public void Dispose()
         {
             InitScene.SetSerialized(comm, "serverURL", original);
@@ -107,6 +110,25 @@ public class PlayerStartTests
             Assert.True(Wait(PlayerAPIHandler.ReloadPlayerBasicData));
             Assert.Equal(playerId, Player.PlayerId);
         }
+    }
+
+    /// <summary>PreMainLoadingAction's last server load, the mail, as the loading page runs it.</summary>
+    class MailLoad : PreMainLoadingAction { public void Run(Action done) { pageLoading(5, done, null); } }
+
+    [Fact]
+    public void TheLoadingPageEndsWhenTheMailFailsAndItsRetryIsDeclined()
+    {
+        NewPlayer();
+        ClosePopups();
+        bool done = false;
+        using (RestartedServer server = new RestartedServer(game))
+        {
+            server.Stop();
+            new MailLoad().Run(() => done = true);
+            Answer(PopupPanel.ResponseEnum.No);
+            PlayerLoop.RunUntil(() => done, 100);
+        }
+        Assert.True(done);
     }
 
     [Fact]
