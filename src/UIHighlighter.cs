@@ -22,9 +22,8 @@ public class UIHighlighter : MonoBehaviour {
 	}
 	
 	public void SetGOHighlight(int level) {
-		// Wraps by the sprite count, not the object count, so objects past that count are never
-		// chosen and always turned off.
-		int i = level % highlightSprites.Length;
+		// Wraps by the object count.
+		int i = level % highlightObject.Length;
 		for (int j = 0; j < highlightObject.Length; ++j) {
 			if (highlightObject[j] != null) {
 				highlightObject[j].SetActive(j == i);

@@ -1343,8 +1343,6 @@ namespace ListScrollerCollections
 		{
 			int index = 0;
 			
-			buttonToSelect_templatePos = templateButtonRects[index].gameObject.transform.position;
-			
 			// With two or fewer templates set, the list is rebuilt from every button below this
 			// object; spacing needs at least two.
 			if(templateButtonRects.Count <= 2)
@@ -1358,6 +1356,8 @@ namespace ListScrollerCollections
 					templateButtonRects.Add(component.gameObject.GetComponent<RectTransform>());
 				}
 			}
+			
+			buttonToSelect_templatePos = templateButtonRects[index].gameObject.transform.position;
 			
 			if(Controller.IsVerticalScroll)
 			{

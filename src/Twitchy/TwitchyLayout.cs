@@ -23,8 +23,6 @@ namespace Twitchy
 		
 		protected override void Set()
 		{
-			if (isSet) return;
-			isSet = true;
 			MemorizeTemplate();
 		}
 		
@@ -44,7 +42,7 @@ namespace Twitchy
 		
 		public void AcceptSetItems(List<GameObject> _items) 
 		{
-			Set ();
+			ReportSet ();
 			items = _items;
 			
 			for (int i = 0; i < Items.Count; i++)
