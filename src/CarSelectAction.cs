@@ -17,7 +17,7 @@ public class CarSelectAction:CarEditGroupAction{
 	[UIHint(UIHint.FsmEvent)]public FsmEvent deleteCarEvent;
 	[UIHint(UIHint.FsmEvent)]public FsmEvent inventoryEvent;
 
-	protected Dictionary<string,object> carsDatas;
+	protected Dictionary<string, Dictionary<string, string>> carsDatas;
 	protected CarDetailPanel carDetailPanel;
 	
 	protected void setCarAnimAsPageSwapping(){
@@ -157,13 +157,13 @@ public class CarSelectAction:CarEditGroupAction{
 				true
 			);
 
-			var carListDatas = GameDataManager.PlayerDataManager.GetCarList();
+			carsDatas = GameDataManager.PlayerDataManager.GetCarList();
 			
 			MoveToCarSelectPage();
 
 			// The delete button shows only when the player owns more than one car, so the last car
 			// cannot be deleted.
-			if(carListDatas.Count > 1){
+			if(carsDatas.Count > 1){
 				carDetailPanel.SetEnableDeleteCarBtn(true,false);
 			}
 		});
