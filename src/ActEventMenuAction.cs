@@ -88,8 +88,8 @@ public class ActEventMenuAction : RaceMenuGroupAction
     mapView.HighLightMapPoint(_mapBtnIdx, true);
     if(_mapBtnIdx == 0) {
       MainUIController.ChangePanelSubmission changePaneSubmission;
-      // The submission is built but not used by the shown code; its callback would reload story
-      // data and redraw the act page.
+      // Creating the submission queues it; its callback reloads story data and redraws the act
+      // page.
       changePaneSubmission = new MainUIController.ChangePanelSubmission(
                                                                         MainUIController.PanelViewID.ActMenu,
                                                                         MainUIController.PanelViewID.ActMenu,
