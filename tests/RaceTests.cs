@@ -259,11 +259,11 @@ public class RaceTests : IDisposable
     }
 
     /// <summary>
-    /// A story stage raced as LoadInGameAction and InGameAction run it: the player's car against the
-    /// stage's opponents, each with the race battery, loaded by RaceManager from the stage's rules,
-    /// its view set up and counted down with the auto start, until the race reports its end.
+    /// A story stage started as LoadInGameAction and InGameAction run it: the player's car (in slot playerSlot)
+    /// against the stage's opponents, each with the race battery, loaded by RaceManager from the stage's rules, its
+    /// view set up and counted down with the auto start; each end the race reports goes to ended.
     /// </summary>
-    Result RaceStage(string stageId, RaceCarData player)
+    RaceManager StartStage(string stageId, RaceCarData player, int playerSlot, Action<Result> ended, out RaceStatusPanelView view)
     {
         Dictionary<string, object> stage = GameDataManager.StageDataManager.GetStoryStage(stageId);
         List<RaceCarData> cars = new List<RaceCarData> { player };
@@ -273,16 +273,23 @@ public class RaceTests : IDisposable
             enemyData.partsDict.Add(EditablePartTypeEnum.battery, new BatteryData(parts.GetPartsDict("E0001")));
             cars.Add(enemyData);
         }
-        RaceStatusPanelView view;
         RaceManager race = RaceScene(out view);
         // The opponents' dash at the start and the stability rolls come from one seed.
         UnityEngine.Random.InitState(7);
-        Result result = null;
-        race.onEndRace = (win, stars, time, score) => result = new Result { win = win, stars = stars, time = time, score = score };
+        race.onEndRace = (win, stars, time, score) => ended(new Result { win = win, stars = stars, time = time, score = score });
         bool loaded = false;
-        race.Load(RaceMode.STORY, 1, stage, cars, 0, (progress, step) => loaded = progress >= 1);
+        race.Load(RaceMode.STORY, 1, stage, cars, playerSlot, (progress, step) => loaded = progress >= 1);
         Assert.True(PlayerLoop.RunUntil(() => loaded, 1000));
         race.SetupView(view, race.ReadyToCountDown);
+        return race;
+    }
+
+    /// <summary>A story stage raced from the first slot until the race reports its end.</summary>
+    Result RaceStage(string stageId, RaceCarData player)
+    {
+        Result result = null;
+        RaceStatusPanelView view;
+        RaceManager race = StartStage(stageId, player, 0, ended => result = ended, out view);
         Assert.True(PlayerLoop.RunUntil(() => result != null, 20000));
         UnityEngine.Object.DestroyImmediate(race.gameObject);
         return result;
@@ -326,18 +333,9 @@ public class RaceTests : IDisposable
     public void ARepeatedRaceKeepsTheTracksLapsAndThePlayersCar()
     {
         // a1s01 with the player's car in the second slot, as a ranked race on the other lane loads it.
-        Dictionary<string, object> stage = GameDataManager.StageDataManager.GetStoryStage("a1s01");
-        RaceCarData enemy = GameDataManager.StageDataManager.GetEnemyRaceCarData((string)((List<object>)stage["enemy_id"])[0]);
-        enemy.partsDict.Add(EditablePartTypeEnum.battery, new BatteryData(parts.GetPartsDict("E0001")));
-        RaceStatusPanelView view;
-        RaceManager race = RaceScene(out view);
-        UnityEngine.Random.InitState(7);
         List<bool> wins = new List<bool>();
-        race.onEndRace = (win, stars, time, score) => wins.Add(win);
-        bool loaded = false;
-        race.Load(RaceMode.STORY, 1, stage, new List<RaceCarData> { StartPackCar(), enemy }, 1, (progress, step) => loaded = progress >= 1);
-        Assert.True(PlayerLoop.RunUntil(() => loaded, 1000));
-        race.SetupView(view, race.ReadyToCountDown);
+        RaceStatusPanelView view;
+        RaceManager race = StartStage("a1s01", StartPackCar(), 1, result => wins.Add(result.win), out view);
         Assert.True(PlayerLoop.RunUntil(() => wins.Count == 1, 20000));
 
         // The result's repeat button: the track's three laps, no car at the goal, the view and the result still

@@ -392,6 +392,7 @@ public class ShopGarageTests
         Assert.Equal(280, projected.currentExp);
         Assert.Equal(300, projected.maxExp);
     }
+
     [Fact]
     public void ThePartListIsBuiltAgainAndEquipsAPartBeforeTheEquippedOnesCellIsLoaded()
     {
